@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class SceneCanoeing : MonoBehaviour
+{
+    [SerializeField]
+    private Animation ani;
+}

@@ -1,0 +1,54 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+using AutoConfig;
+using MEvent;
+using Game;
+using UIFramework.Effect;
+
+/// <summary>
+/// Makes one cell per skinShop config entry and applies the saved ad progress before showing it.
+/// </summary>
+public class SkinShopView : MonoBehaviour
+{
+    [SerializeField] SkinShopItemRender itemRender;
+    [SerializeField] ScrollRect rect;
+
+    void Start()
+    {
+        InitSVSkin();
+    }
+
+    void OnDestroy()
+    {
+        // Frees this page's UI assets when ShopView destroys the page.
+        AssetBundleMgr.DisposeAsset(eUIType.SkinShopView);
+    }
+
+    void InitSVSkin()
+    {
+        var skinList = Singleton<AutoConfig.AutoConfig>.Instance.o_config_skinShop_map;
+        foreach (var item in skinList)
+        {
+            // The template itemRender is copied per entry; only the copies are switched on.
+            var goRender = Instantiate(itemRender.gameObject as Object) as GameObject;
+            goRender.SetActive(true);
+            goRender.transform.SetParent(this.rect.content, false);
+            var render = goRender.GetComponent<SkinShopItemRender>();
+            if (render != null)
+            {
+                o_config_skinShop config = item.Value;
+
+                var o_config = SkinMgr.Instance.GetAdRemaining(config.id);
+                if (o_config != null)
+                {
+                    // Writes the saved count into the shared config entry, so it stays there after
+                    // this view is gone.
+                    config.adRemainingCount = o_config.adRemainingCount;
+                }
+
+                render.SetConfig(config);
+            }
+        }
+    }
+}

@@ -1,0 +1,52 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Game;
+using AutoConfig;
+using UIFramework.Effect;
+using UIFramework;
+
+/// <summary>
+/// Makes one cell per vehicleShop config entry and merges the saved ad count in first.
+/// </summary>
+public class VehicleShopView : MonoBehaviour
+{
+    [SerializeField] VehicleShopItemRender itemRender;
+    [SerializeField] ScrollRect rect;
+
+    void Start()
+    {
+        InitSVVehicle();
+    }
+
+    void OnDestroy()
+    {
+        // Releases this page's assets when the page is destroyed on a page switch.
+        AssetBundleMgr.DisposeAsset(eUIType.VehicleShopView);
+    }
+
+    void InitSVVehicle()
+    {
+        var vehicleList = Singleton<AutoConfig.AutoConfig>.Instance.o_config_vehicleShop_map;
+        foreach (var item in vehicleList)
+        {
+            var goRender = Instantiate(itemRender.gameObject as Object) as GameObject;
+            goRender.SetActive(true);
+            goRender.transform.SetParent(this.rect.content, false);
+            var render = goRender.GetComponent<VehicleShopItemRender>();
+            if (render != null)
+            {
+                o_config_vehicleShop config = item.Value;
+
+                var o_config = VehicleMgr.Instance.GetAdRemaining(config.id);
+                if (o_config != null)
+                {
+                    // Copies the saved progress into the shared config entry, where it stays after
+                    // the view closes.
+                    config.adRemainingCount = o_config.adRemainingCount;
+                }
+
+                render.SetConfig(config);
+            }
+        }
+    }
+}
