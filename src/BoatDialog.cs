@@ -1,4 +1,4 @@
-using AutoConfig;
+using static AutoConfig;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -8,7 +8,7 @@ public class BoatDialog : DialogBase
 
     private void Start()
     {
-        var cfgs = Singleton<AutoConfig.AutoConfig>.Instance.o_config_boat_map;
+        var cfgs = Singleton<AutoConfig>.Instance.o_config_boat_map;
         for (int i = 0; i < Items.Length; i++)
         {
             var item = Items[i];

@@ -1,11 +1,10 @@
 using System.Collections.Generic;
 using Farm.NetRequest;
 using MEvent;
-using system;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using AutoConfig;
+using static AutoConfig;
 
 
 /// <summary>

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Farm.NetRequest;
 using UnityEngine;
 using UnityEngine.UI;
-using AutoConfig;
+using static AutoConfig;
 
 public class DailySignItemRender : MonoBehaviour
 {

@@ -4,7 +4,7 @@ using System.Linq;
 using MEvent;
 using Newtonsoft.Json;
 using UnityEngine;
-using AutoConfig;
+using static AutoConfig;
 
 public class DailySignMgr : Singleton<DailySignMgr>
 {
@@ -112,7 +112,7 @@ public class DailySignMgr : Singleton<DailySignMgr>
     public Dictionary<int, AutoConfig.o_config_dailyReward> Regenerate()
     {
         var temp = new Dictionary<int, AutoConfig.o_config_dailyReward>();
-        foreach (var c in Singleton<AutoConfig.AutoConfig>.Instance.o_config_dailyReward_map)
+        foreach (var c in Singleton<AutoConfig>.Instance.o_config_dailyReward_map)
         {
             var config = new AutoConfig.o_config_dailyReward();
             config.id = c.Value.id;

@@ -2,7 +2,7 @@ using DG.Tweening;
 using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.UI;
-using AutoConfig;
+using static AutoConfig;
 
 public class DiamondShopItemRender : MonoBehaviour
 {

@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using AutoConfig;
+using static AutoConfig;
 
 public class DiamondShopView : MonoBehaviour
 {
@@ -24,7 +24,7 @@ public class DiamondShopView : MonoBehaviour
     {
         // Clones the hidden template once per config entry, in map order. The template itself
         // stays inactive.
-        var coins = Singleton<AutoConfig.AutoConfig>.Instance.o_config_diamondShop_map.GetEnumerator();
+        var coins = Singleton<AutoConfig>.Instance.o_config_diamondShop_map.GetEnumerator();
         while (coins.MoveNext())
         {
             var config = coins.Current.Value;

@@ -1,4 +1,4 @@
-using AutoConfig;
+using static AutoConfig;
 using DG.Tweening;
 using System;
 using UnityEngine;

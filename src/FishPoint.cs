@@ -1,4 +1,4 @@
-using AutoConfig;
+using static AutoConfig;
 using System.Collections.Generic;
 using UnityEngine;
 

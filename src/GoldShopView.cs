@@ -20,7 +20,7 @@ public class GoldShopView : MonoBehaviour
     void InitSVGold()
     {
         // Builds one item per gold shop config from the inactive template.
-        var coins = Singleton<AutoConfig.AutoConfig>.Instance.o_config_goldShop_map.GetEnumerator();
+        var coins = Singleton<AutoConfig>.Instance.o_config_goldShop_map.GetEnumerator();
         while (coins.MoveNext())
         {
             var config = coins.Current.Value;

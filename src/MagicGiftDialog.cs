@@ -1,4 +1,3 @@
-using Farming.DataType;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

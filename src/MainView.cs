@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using MEvent;
 using DG.Tweening;
-using AutoConfig;
+using static AutoConfig;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;

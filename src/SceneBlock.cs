@@ -1,4 +1,4 @@
-using AutoConfig;
+using static AutoConfig;
 using UnityEngine;
 
 public abstract class SceneBlock : MonoBehaviour

@@ -627,7 +627,7 @@ private void OnEnterMoveState(string stateName)
 
     private void SelectSkin(int skinId)
     {
-        if (!Singleton<AutoConfig.AutoConfig>.Instance.o_config_skinShop_map.TryGetValue(skinId, out AutoConfig.o_config_skinShop data))
+        if (!Singleton<AutoConfig>.Instance.o_config_skinShop_map.TryGetValue(skinId, out AutoConfig.o_config_skinShop data))
         {
             return;
         }
@@ -641,7 +641,7 @@ private void OnEnterMoveState(string stateName)
 
     private void SelectVehicle(int vehicleId)
     {
-        if (!Singleton<AutoConfig.AutoConfig>.Instance.o_config_vehicleShop_map.TryGetValue(vehicleId, out AutoConfig.o_config_vehicleShop data))
+        if (!Singleton<AutoConfig>.Instance.o_config_vehicleShop_map.TryGetValue(vehicleId, out AutoConfig.o_config_vehicleShop data))
         {
             return;
         }
@@ -663,7 +663,7 @@ private void OnEnterMoveState(string stateName)
 
     private void SelectWeapon(int weaponId)
     {
-        if (!Singleton<AutoConfig.AutoConfig>.Instance.o_config_weaponShop_map.TryGetValue(weaponId, out AutoConfig.o_config_weaponShop data))
+        if (!Singleton<AutoConfig>.Instance.o_config_weaponShop_map.TryGetValue(weaponId, out AutoConfig.o_config_weaponShop data))
         {
             return;
         }

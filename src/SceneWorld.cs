@@ -1,9 +1,7 @@
-using MFarm.Config;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using MEvent;
-using TDTK;
 
 /// <summary>
 /// Builds the farm map at scene start, spread over timer ticks, then adds unlock and empty blocks
@@ -26,7 +24,7 @@ public class SceneWorld : MonoBehaviour
 	private void Awake()
 	{
 		Singleton<UIManager>.Instance.ShowMainView();
-		Singleton<UIManager>.Instance.ShowLayer<BillboardView>(eUIType.BillboardView, (object[])null);
+		Singleton<UIManager>.Instance.ShowLayer<BillboardView>(eUIType.BillboardView, null);
 		// Registered in Awake so other objects can reach the world and its parents before any
 		// Start runs.
 		Singleton<WorldMgr>.Instance.SetWorld(this);

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Game;
-using AutoConfig;
+using static AutoConfig;
 using System;
 using MEvent;
 

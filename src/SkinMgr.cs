@@ -1,4 +1,3 @@
-using Game;
 using MEvent;
 using Newtonsoft.Json;
 using System.Collections.Generic;
@@ -86,7 +85,7 @@ public class SkinMgr : Singleton<SkinMgr>
     //随机出皮肤，解锁
     public AutoConfig.o_config_skinShop RandomSkin()
     {
-        var list = Singleton<AutoConfig.AutoConfig>.Instance.o_config_skinShop_map;
+        var list = Singleton<AutoConfig>.Instance.o_config_skinShop_map;
         foreach (var item in list)
         {
             var skin = item.Value;

@@ -2,10 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using AutoConfig;
-using Game;
+using static AutoConfig;
 using MEvent;
-using TalkingDataGA;
 using Farm.NetRequest;
 
 /// <summary>

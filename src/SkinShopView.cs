@@ -1,10 +1,8 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using AutoConfig;
+using static AutoConfig;
 using MEvent;
-using Game;
-using UIFramework.Effect;
 
 /// <summary>
 /// Makes one cell per skinShop config entry and applies the saved ad progress before showing it.
@@ -27,7 +25,7 @@ public class SkinShopView : MonoBehaviour
 
     void InitSVSkin()
     {
-        var skinList = Singleton<AutoConfig.AutoConfig>.Instance.o_config_skinShop_map;
+        var skinList = Singleton<AutoConfig>.Instance.o_config_skinShop_map;
         foreach (var item in skinList)
         {
             // The template itemRender is copied per entry; only the copies are switched on.

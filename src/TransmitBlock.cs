@@ -1,4 +1,4 @@
-using AutoConfig;
+using static AutoConfig;
 using UnityEngine;
 
 public class TransmitBlock : SceneBlock

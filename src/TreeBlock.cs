@@ -1,4 +1,4 @@
-using AutoConfig;
+using static AutoConfig;
 using MEvent;
 using UnityEngine;
 
@@ -80,7 +80,7 @@ public class TreeBlock : SceneBlock
 
     protected override void InitBlock()
     {
-        if (!Singleton<AutoConfig.AutoConfig>.Instance.o_config_tree_map.TryGetValue((int)_treeType, out AutoConfig.o_config_tree data))
+        if (!Singleton<AutoConfig>.Instance.o_config_tree_map.TryGetValue((int)_treeType, out AutoConfig.o_config_tree data))
         {
             return;
         }

@@ -1,4 +1,3 @@
-using Game;
 using MEvent;
 using Newtonsoft.Json;
 using System.Collections.Generic;
@@ -67,7 +66,7 @@ public class VehicleMgr : Singleton<VehicleMgr>
     /// </summary>
     public AutoConfig.o_config_vehicleShop RandomVehicle()
     {
-        var list = Singleton<AutoConfig.AutoConfig>.Instance.o_config_vehicleShop_map;
+        var list = Singleton<AutoConfig>.Instance.o_config_vehicleShop_map;
         foreach (var item in list)
         {
             var skin = item.Value;

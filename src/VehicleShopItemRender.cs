@@ -3,10 +3,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
 
-using AutoConfig;
+using static AutoConfig;
 using MEvent;
-using Game;
-using TalkingDataGA;
 using Farm.NetRequest;
 
 /// <summary>

@@ -1,9 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Game;
-using AutoConfig;
-using UIFramework.Effect;
-using UIFramework;
+using static AutoConfig;
 
 /// <summary>
 /// Makes one cell per vehicleShop config entry and merges the saved ad count in first.
@@ -26,7 +23,7 @@ public class VehicleShopView : MonoBehaviour
 
     void InitSVVehicle()
     {
-        var vehicleList = Singleton<AutoConfig.AutoConfig>.Instance.o_config_vehicleShop_map;
+        var vehicleList = Singleton<AutoConfig>.Instance.o_config_vehicleShop_map;
         foreach (var item in vehicleList)
         {
             var goRender = Instantiate(itemRender.gameObject as Object) as GameObject;

@@ -1,4 +1,3 @@
-using MFarm.Config;
 using System;
 using UnityEngine;
 using UnityEngine.UI;

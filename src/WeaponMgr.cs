@@ -1,4 +1,3 @@
-using Game;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using UnityEngine;
@@ -80,7 +79,7 @@ public class WeaponMgr : Singleton<WeaponMgr>
     //随机出武器，解锁
     public AutoConfig.o_config_vehicleShop RandomWeapon()
     {
-        var list = Singleton<AutoConfig.AutoConfig>.Instance.o_config_vehicleShop_map;
+        var list = Singleton<AutoConfig>.Instance.o_config_vehicleShop_map;
         foreach (var item in list)
         {
             var weapon = item.Value;

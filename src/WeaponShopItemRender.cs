@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Threading;
 using DG.Tweening;
 using Farm.NetRequest;
-using Farm.NetRequest.Model;
 using MEvent;
 using UnityEngine;
 using UnityEngine.UI;

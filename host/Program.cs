@@ -1,0 +1,273 @@
+// The host: plays Unity's part for the game. It sets up the engine stand-in, starts the game-server stand-in,
+// builds each scene's root objects, runs frames and reads one command a line from standard input.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+public static class Program
+{
+    private const string BootScene = "Boot";
+
+    public static int Main()
+    {
+        CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+        Application.dataPath = FindAssets();
+        if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("FARM_SERVER_URL")))
+        {
+            var server = new GameServer.Server();
+            server.RequireRealName = Environment.GetEnvironmentVariable("FARM_SERVER_IFSMRZ") == "1";
+            Environment.SetEnvironmentVariable("FARM_SERVER_URL", server.Start());
+        }
+
+        RegisterScenes();
+        EngineHost.LoadFirstScene(BootScene);
+        EngineHost.RunFrame();
+        string line;
+        while (!EngineHost.QuitRequested && (line = Console.ReadLine()) != null)
+        {
+            var words = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0 || words[0].StartsWith("#"))
+            {
+                continue;
+            }
+            if (words[0] == "quit")
+            {
+                break;
+            }
+            Console.WriteLine(Run(words[0], words.Length > 1 ? words[1] : ""));
+        }
+        EngineHost.Quit();
+        Console.WriteLine("quit");
+        return 0;
+    }
+
+    /// <summary>The assets folder: FARM_DATA, else the first assets/ found walking up from the program or the current folder.</summary>
+    private static string FindAssets()
+    {
+        var set = Environment.GetEnvironmentVariable("FARM_DATA");
+        if (!string.IsNullOrEmpty(set))
+        {
+            return set;
+        }
+        foreach (var start in new[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory() })
+        {
+            for (var dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
+            {
+                if (Directory.Exists(Path.Combine(dir.FullName, "assets", "xml_config")))
+                {
+                    return Path.Combine(dir.FullName, "assets");
+                }
+            }
+        }
+        return Path.GetFullPath("assets");
+    }
+
+    private static string Run(string command, string rest)
+    {
+        var args = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        switch (command)
+        {
+            case "wait":
+                float seconds = float.Parse(args[0], CultureInfo.InvariantCulture);
+                EngineHost.RunSeconds(seconds);
+                return "waited " + args[0] + " s";
+            case "tap":
+                return Tap(rest.Trim());
+            case "type":
+                var field = FindActive<InputField>(args[0]);
+                if (field == null)
+                {
+                    return "no such active object: " + args[0];
+                }
+                field.text = rest.Trim().Substring(args[0].Length).Trim();
+                EngineHost.RunFrame();
+                return "typed into " + args[0];
+            case "drag":
+                return Drag(float.Parse(args[0], CultureInfo.InvariantCulture), float.Parse(args[1], CultureInfo.InvariantCulture),
+                    float.Parse(args[2], CultureInfo.InvariantCulture));
+            case "show":
+                Show();
+                return "shown";
+            default:
+                return "unknown command: " + command;
+        }
+    }
+
+    /// <summary>Clicks the active object of that name as the EventSystem would: pointer down, up and click go to the
+    /// first object from it upwards that handles each.</summary>
+    private static string Tap(string name)
+    {
+        var target = Walk().LastOrDefault(g => g.name == name && g.activeInHierarchy);
+        if (target == null)
+        {
+            return "no such active object: " + name;
+        }
+        var data = new PointerEventData(null) { position = new Vector2(Screen.width / 2f, Screen.height / 2f) };
+        Send<IPointerDownHandler>(target, h => h.OnPointerDown(data));
+        Send<IPointerUpHandler>(target, h => h.OnPointerUp(data));
+        Send<IPointerClickHandler>(target, h => h.OnPointerClick(data));
+        EngineHost.RunFrame();
+        return "tapped " + name;
+    }
+
+    private static void Send<T>(GameObject target, Action<T> call)
+    {
+        for (var t = target.transform; t != null; t = t.parent)
+        {
+            var handlers = t.GetComponents<T>();
+            if (handlers.Length > 0)
+            {
+                foreach (var h in handlers)
+                {
+                    call(h);
+                }
+                return;
+            }
+        }
+    }
+
+    /// <summary>Holds a touch that begins at the screen's centre, moves (dx, dy) pixels, stays there and ends.</summary>
+    private static string Drag(float dx, float dy, float seconds)
+    {
+        var start = new Vector2(Screen.width / 2f, Screen.height / 2f);
+        var end = start + new Vector2(dx, dy);
+        EngineHost.SetTouch(start, TouchPhase.Began);
+        EngineHost.RunFrame();
+        EngineHost.SetTouch(end, TouchPhase.Moved);
+        EngineHost.RunFrame();
+        EngineHost.SetTouch(end, TouchPhase.Stationary);
+        EngineHost.RunSeconds(seconds);
+        EngineHost.SetTouch(end, TouchPhase.Ended);
+        EngineHost.RunFrame();
+        EngineHost.ClearTouch();
+        EngineHost.RunFrame();
+        return "dragged " + dx + " " + dy + " for " + seconds + " s";
+    }
+
+    /// <summary>Prints each active layer with its active texts and controls, then the world line.</summary>
+    private static void Show()
+    {
+        foreach (var layer in Walk().Where(g => g.activeInHierarchy && g.GetComponent<LayerBase>() != null))
+        {
+            Console.WriteLine("[" + layer.GetComponent<LayerBase>().GetType().Name + "]");
+            foreach (var go in Walk(layer.transform).Where(g => g.activeInHierarchy && Owner(g) == layer))
+            {
+                var text = go.GetComponent<Text>();
+                if (text != null && text.enabled)
+                {
+                    Console.WriteLine("  " + go.name + ": " + text.text);
+                }
+                var button = go.GetComponent<Button>();
+                if (button != null)
+                {
+                    var sprite = go.GetComponent<Image>()?.sprite;
+                    Console.WriteLine("  " + go.name + " (button" + (sprite != null ? " " + sprite.name : "") + (button.IsInteractable() ? "" : ", off") + ")");
+                }
+                var toggle = go.GetComponent<Toggle>();
+                if (toggle != null)
+                {
+                    Console.WriteLine("  " + go.name + " (toggle " + (toggle.isOn ? "on" : "off") + ")");
+                }
+                var slider = go.GetComponent<Slider>();
+                if (slider != null)
+                {
+                    Console.WriteLine("  " + go.name + " (slider " + slider.value.ToString("0.##", CultureInfo.InvariantCulture) + ")");
+                }
+            }
+        }
+        var player = Singleton<WorldMgr>.Instance.GetPlayer();
+        Console.WriteLine("world: " + SceneManager.GetActiveScene().name + ", block " + GameUtils.GetBlockIndex());
+        if (player == null)
+        {
+            return;
+        }
+        foreach (var mesh in Walk().Where(g => g.activeInHierarchy).Select(g => g.GetComponent<TextMesh>()).Where(m => m != null))
+        {
+            if (Vector3.Distance(mesh.transform.position, player.transform.position) < 12f)
+            {
+                Console.WriteLine("  " + mesh.transform.parent?.name + "/" + mesh.name + ": " + mesh.text);
+            }
+        }
+    }
+
+    /// <summary>The nearest layer object above (or at) a UI object.</summary>
+    private static GameObject Owner(GameObject go)
+    {
+        for (var t = go.transform; t != null; t = t.parent)
+        {
+            if (t.GetComponent<LayerBase>() != null)
+            {
+                return t.gameObject;
+            }
+        }
+        return null;
+    }
+
+    private static T FindActive<T>(string name) where T : Component
+    {
+        return Walk().Where(g => g.name == name && g.activeInHierarchy).Select(g => g.GetComponent<T>()).LastOrDefault(c => c != null);
+    }
+
+    /// <summary>Every live object, depth first, roots in creation order.</summary>
+    private static IEnumerable<GameObject> Walk()
+    {
+        return EngineHost.Roots.SelectMany(r => Walk(r.transform));
+    }
+
+    private static IEnumerable<GameObject> Walk(Transform t)
+    {
+        yield return t.gameObject;
+        for (int i = 0; i < t.childCount; i++)
+        {
+            foreach (var g in Walk(t.GetChild(i)))
+            {
+                yield return g;
+            }
+        }
+    }
+
+    private static void RegisterScenes()
+    {
+        EngineHost.RegisterScene(BootScene, () => EngineHost.CreateRoot("FirstScene FirstScene"));
+        EngineHost.RegisterScene("LoginScene", () =>
+        {
+            var canvas = EngineHost.CreateRoot(
+                "UICanvas UICanvas\n" +
+                "  LowerLayer\n" +
+                "    LoginView LoginView LayerBase.btnClose=none\n" +
+                "  NormalLayer\n" +
+                "  UpperLayer\n" +
+                "  PoolLayer\n" +
+                "  Block inactive");
+            var tdga = EngineHost.CreateRoot("TDGAScript TDGAScript");
+            EngineHost.CreateRoot("EventSystem EventSystem");
+            var starter = EngineHost.CreateRoot("Starter Starter Starter.uICanvas=none Starter.tDGAScript=none").GetComponent<Starter>();
+            starter.uICanvas = canvas.GetComponent<UICanvas>();
+            starter.tDGAScript = tdga.GetComponent<TDGAScript>();
+        });
+        EngineHost.RegisterScene("LoadingSence", () =>
+        {
+            var main = EngineHost.CreateRoot("Main Main Main.eventSystem=none Main.audioSystem=none").GetComponent<Main>();
+            main.eventSystem = EngineHost.CreateRoot("EventSystem EventSystem").GetComponent<EventSystem>();
+            main.audioSystem = EngineHost.CreateRoot("AudioSystem AudioSystem").GetComponent<AudioSystem>();
+        });
+        EngineHost.RegisterScene("MainScene", () =>
+        {
+            EngineHost.CreateRoot(
+                "SceneWorld SceneWorld\n" +
+                "  blockParent\n" +
+                "  biologyParent\n" +
+                "  Ornament");
+            EngineHost.CreateRoot("MainCamera Camera OrbitCamera tag=MainCamera OrbitCamera.camera=MainCamera");
+            EngineHost.CreateRoot("GameCamera Camera GameCamera Camera.enabled=false");
+        });
+        EngineHost.RegisterScene("FishScene", () => EngineHost.CreateRoot(File.ReadAllText(Path.Combine(Application.dataPath, "FishScene.txt"))));
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+/// <summary>
+/// One kind of fish a FishPoint spawns, and its weight in the random pick.
+/// </summary>
+[Serializable]
+public class FishPointInfo
+{
+    public int fishId;
+    public int weight;
+}

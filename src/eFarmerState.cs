@@ -1,0 +1,9 @@
+/// <summary>
+/// SceneFarmer's states; the state machine keys them by Enum.GetName, so the names matter.
+/// </summary>
+public enum eFarmerState
+{
+    Idle,
+    Move,
+    Work,
+}

@@ -1,0 +1,272 @@
+// Stand-in for DOTween: Tween, Tweener and Sequence on the frame clock, and their chained settings.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace DG.Tweening
+{
+    public abstract class Tween
+    {
+        internal object target, id;
+        internal float delay, duration;
+        internal int loops = 1;
+        internal LoopType loopType;
+        internal Ease ease = Ease.OutQuad;
+        internal bool relative, alive = true, nested, started, completed;
+        internal TweenCallback onComplete;
+        // Time since the tween began (delay included), as last rendered.
+        internal double pos;
+
+        // Autoplay: a new tween is live from the frame it is created in.
+        internal Tween() => DOTween.Add(this);
+
+        // Delay plus every loop; an endless tween counts one loop (inside a Sequence).
+        internal double Length => delay + (double)duration * Math.Max(loops, 1);
+
+        internal abstract void Startup();
+
+        // Renders loop k at fraction f of the loop (already mirrored for Yoyo).
+        internal abstract void Apply(int k, float f);
+
+        internal abstract bool TargetDead();
+
+        internal abstract void Rewind();
+
+        public void Kill(bool complete = false)
+        {
+            if (!alive || nested)
+                return;
+            if (complete && loops >= 0)
+                Goto(double.MaxValue);
+            alive = false;
+            DOTween.Remove(this);
+        }
+
+        internal void Advance(float dt)
+        {
+            if (TargetDead())
+            {
+                alive = false;
+                DOTween.Remove(this);
+            }
+            else if (Goto(pos + dt))
+            {
+                alive = false;
+                DOTween.Remove(this);
+            }
+        }
+
+        /// <summary>Renders the tween at time t since it began; true once every loop has played.</summary>
+        internal bool Goto(double t)
+        {
+            pos = t;
+            if (t < delay)
+                return false;
+            if (!started)
+            {
+                started = true;
+                Startup();
+            }
+            t -= delay;
+            bool done = duration <= 0f || (loops >= 0 && t >= (double)duration * Math.Max(loops, 1));
+            int k;
+            float f;
+            if (done)
+            {
+                k = Math.Max(loops, 1) - 1;
+                f = 1f;
+            }
+            else
+            {
+                k = (int)(t / duration);
+                f = (float)(t / duration - k);
+            }
+            if (loopType == LoopType.Yoyo && k % 2 == 1)
+                f = 1f - f;
+            Apply(k, f);
+            if (done && !completed)
+            {
+                completed = true;
+                try
+                {
+                    onComplete?.Invoke();
+                }
+                catch (Exception e)
+                {
+                    // As DOTween's safe mode: the error is reported and the tween goes on.
+                    EngineLoop.Report(e);
+                }
+            }
+            return done;
+        }
+
+        internal static float Eval(Ease e, float t)
+        {
+            if (t <= 0f || t >= 1f)
+                return t <= 0f ? 0f : 1f;
+            switch (e)
+            {
+                case Ease.OutQuad: return t * (2f - t);
+                case Ease.OutSine: return Mathf.Sin(t * Mathf.PI / 2f);
+                case Ease.InOutSine: return (1f - Mathf.Cos(Mathf.PI * t)) / 2f;
+                case Ease.InCirc: return 1f - Mathf.Sqrt(1f - t * t);
+                case Ease.OutCirc: return Mathf.Sqrt(1f - (t - 1f) * (t - 1f));
+                default: return t;
+            }
+        }
+    }
+
+    /// <summary>
+    /// One value tween. Its startup reads the start value (when the delay is over), is told whether the tween is
+    /// relative, and returns the setter of a progress value: 0 is the start, 1 the end, k + p in loop k of Incremental.
+    /// </summary>
+    public class Tweener : Tween
+    {
+        readonly Func<bool, Action<float>> startup;
+        Action<float> set;
+
+        internal Tweener(object target, float duration, Func<bool, Action<float>> startup)
+        {
+            this.target = target;
+            this.duration = duration;
+            this.startup = startup;
+        }
+
+        internal override void Startup() => set = startup(relative);
+
+        internal override void Apply(int k, float f) =>
+            set(Eval(ease, f) + (loopType == LoopType.Incremental ? k : 0));
+
+        internal override bool TargetDead() => target is UnityEngine.Object o && o == null;
+
+        internal override void Rewind()
+        {
+            if (started)
+                set(0f);
+            completed = false;
+            pos = 0;
+        }
+    }
+
+    /// <summary>Plays its nested tweens and callbacks on its own timeline.</summary>
+    public sealed class Sequence : Tween
+    {
+        readonly List<(float at, Tween tween)> items = new List<(float at, Tween tween)>();
+        int loop = -1;
+        float last;
+
+        internal Sequence()
+        {
+            ease = Ease.Linear;
+        }
+
+        public Sequence Append(Tween t) => Insert(duration, t);
+
+        public Sequence Insert(float atPosition, Tween t)
+        {
+            DOTween.Remove(t);
+            t.nested = true;
+            items.Add((atPosition, t));
+            duration = Math.Max(duration, atPosition + (float)t.Length);
+            return this;
+        }
+
+        // A callback is a nested tween of no duration whose OnComplete is the callback.
+        public Sequence AppendCallback(TweenCallback callback) =>
+            Insert(duration, new Tweener(null, 0f, r => p => { }) { onComplete = callback });
+
+        internal override void Startup()
+        {
+        }
+
+        internal override bool TargetDead() => items.Exists(i => i.tween.TargetDead());
+
+        // Sets the items back to their start, last first, so that the first item's start value stands.
+        void RewindItems()
+        {
+            for (int i = items.Count - 1; i >= 0; i--)
+                items[i].tween.Rewind();
+            last = 0f;
+        }
+
+        internal override void Rewind()
+        {
+            RewindItems();
+            completed = false;
+            pos = 0;
+            loop = -1;
+        }
+
+        // Forward, the items render in order and those not yet reached wait; backward (Yoyo), in reverse order,
+        // and an item the timeline has gone back past is set to its start.
+        internal override void Apply(int k, float f)
+        {
+            if (k != loop)
+            {
+                if (loop >= 0 && loopType != LoopType.Yoyo)
+                    RewindItems();
+                loop = k;
+            }
+            float s = Eval(ease, f) * duration;
+            bool back = s < last;
+            last = s;
+            for (int n = 0; n < items.Count; n++)
+            {
+                var (at, t) = items[back ? items.Count - 1 - n : n];
+                double local = Math.Min(s - at, t.Length);
+                if (local < 0 && !(back && t.pos > 0))
+                    continue;
+                if (t.completed && t.pos >= t.Length)
+                    continue;
+                t.Goto(Math.Max(local, 0));
+            }
+        }
+    }
+
+    public static class TweenSettingsExtensions
+    {
+        public static T SetEase<T>(this T t, Ease ease) where T : Tween
+        {
+            t.ease = ease;
+            return t;
+        }
+
+        public static T SetLoops<T>(this T t, int loops) where T : Tween
+        {
+            t.loops = loops == 0 ? 1 : loops;
+            return t;
+        }
+
+        public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween
+        {
+            t.loopType = loopType;
+            return t.SetLoops(loops);
+        }
+
+        public static T SetDelay<T>(this T t, float delay) where T : Tween
+        {
+            t.delay = delay;
+            return t;
+        }
+
+        public static T SetRelative<T>(this T t, bool isRelative = true) where T : Tween
+        {
+            t.relative = isRelative;
+            return t;
+        }
+
+        public static T SetId<T>(this T t, object id) where T : Tween
+        {
+            t.id = id;
+            return t;
+        }
+
+        public static T SetUpdate<T>(this T t, UpdateType updateType, bool isIndependentUpdate = false) where T : Tween => t;
+
+        public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween
+        {
+            t.onComplete = action;
+            return t;
+        }
+    }
+}

@@ -1,0 +1,42 @@
+// Stand-in for FSG MeshAnimator: records the animations played; every clip lasts one second and loops.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace FSG.MeshAnimator
+{
+    public class MeshAnimator : MonoBehaviour
+    {
+        const float ClipLength = 1f;
+
+        /// <summary>The clip that Play() starts (a name here; an animation asset in the real component).</summary>
+        public string defaultAnimation;
+
+        /// <summary>Raised with the clip's name each time the playing clip reaches its end.</summary>
+        public event Action<string> OnAnimationFinished;
+
+        // Every clip played, in order; the last one is playing.
+        internal readonly List<string> played = new List<string>();
+        double time;
+
+        public void Play() => Play(defaultAnimation);
+
+        public void Play(string animationName)
+        {
+            played.Add(animationName);
+            time = 0;
+        }
+
+        void Update()
+        {
+            if (played.Count == 0 || played[played.Count - 1] == null)
+                return;
+            time += Time.deltaTime;
+            if (time >= ClipLength)
+            {
+                time -= ClipLength;
+                OnAnimationFinished?.Invoke(played[played.Count - 1]);
+            }
+        }
+    }
+}

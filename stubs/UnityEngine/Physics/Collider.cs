@@ -1,0 +1,50 @@
+// Stand-in for Unity's colliders: Collider, BoxCollider and CharacterController as world-space boxes for PhysicsWorld.
+namespace UnityEngine
+{
+    public class Collider : Component
+    {
+        public bool enabled = true;
+        public bool isTrigger;
+        internal readonly int id;
+
+        public Collider()
+        {
+            id = PhysicsWorld.Add(this);
+        }
+
+        /// <summary>The Rigidbody on this object or its nearest ancestor, as in Unity.</summary>
+        public Rigidbody attachedRigidbody => PhysicsWorld.InSelfOrParents<Rigidbody>(transform);
+
+        /// <summary>Half size in the collider's own space, before scale; null when it has no shape.</summary>
+        internal virtual Vector3? LocalHalfSize => null;
+
+        internal virtual Vector3 LocalCenter => Vector3.zero;
+    }
+
+    public class BoxCollider : Collider
+    {
+        public Vector3 center;
+        public Vector3 size = Vector3.one;
+
+        internal override Vector3? LocalHalfSize => size * 0.5f;
+        internal override Vector3 LocalCenter => center;
+    }
+
+    /// <summary>An upright box of its radius and height. It moves its transform with no gravity and nothing blocks it.</summary>
+    public class CharacterController : Collider
+    {
+        public float radius = 0.5f;
+        public float height = 2f;
+        public Vector3 center;
+
+        internal override Vector3? LocalHalfSize => new Vector3(radius, Mathf.Max(height * 0.5f, radius), radius);
+        internal override Vector3 LocalCenter => center;
+
+        /// <summary>Moves by speed * Time.deltaTime and reports grounded (the world here is flat).</summary>
+        public bool SimpleMove(Vector3 speed)
+        {
+            transform.position += speed * Time.deltaTime;
+            return true;
+        }
+    }
+}
