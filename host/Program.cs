@@ -164,8 +164,8 @@ public static class Program
                 {
                     Console.WriteLine("  " + go.name + ": " + text.text);
                 }
-                var button = go.GetComponent<Button>();
-                if (button != null)
+                var button = go.GetComponent<Selectable>();
+                if (button != null && !(button is Toggle) && !(button is Slider))
                 {
                     var sprite = go.GetComponent<Image>()?.sprite;
                     Console.WriteLine("  " + go.name + " (button" + (sprite != null ? " " + sprite.name : "") + (button.IsInteractable() ? "" : ", off") + ")");

@@ -37,6 +37,11 @@ public class LayerBase : MonoBehaviour
     /// </summary>
     public int AddOrder { get; private set; }
 
+    /// <summary>
+    /// Set once Close has begun; UICanvas then leaves the unregistering to Close.
+    /// </summary>
+    internal bool Closing { get; private set; }
+
     protected virtual void Awake()
     {
         // Bound here rather than in InitEvent, which many subclasses override without calling base.
@@ -107,6 +112,7 @@ public class LayerBase : MonoBehaviour
     /// </summary>
     public virtual void Close(LayerReturnData data = null)
     {
+        Closing = true;
         OnClose();
         var callback = _callbackClose;
         _callbackClose = null;

@@ -16,12 +16,9 @@ public class Pool
         _prefab = prefab;
     }
 
-    /// <summary>
-    /// False once the prefab is gone (its bundle unloaded).
-    /// </summary>
-    public bool HasPrefab
+    internal GameObject Prefab
     {
-        get { return _prefab != null; }
+        get { return _prefab; }
     }
 
     /// <summary>

@@ -9,22 +9,22 @@ public class PoolMgr : Singleton<PoolMgr>
     private readonly Dictionary<AutoConfig.ePoolName, Pool> _pools = new Dictionary<AutoConfig.ePoolName, Pool>();
 
     /// <summary>
-    /// Builds the pools. Run again (LogicManager.OnStart after a fish trip), it keeps each live pool
-    /// with its parked instances and only builds the missing ones. A row whose prefab cannot be
-    /// loaded gets no pool.
+    /// Builds the pools. Run again (LogicManager.OnStart after a fish trip), it keeps each pool whose
+    /// prefab is still the one its row loads, with the instances parked in it. A row whose prefab
+    /// cannot be loaded gets no new pool.
     /// </summary>
     public void OnStart()
     {
         foreach (var config in Singleton<AutoConfig>.Instance.o_config_pool_map.Values)
         {
-            if (_pools.TryGetValue(config.name, out var pool) && pool.HasPrefab)
-            {
-                continue;
-            }
             var prefab = AssetBundleMgr.LoadRes<GameObject>(config.resBundle, config.resName);
             if (prefab == null)
             {
                 Debug.LogErrorFormat("[PoolMgr:OnStart] no prefab {0} in {1}", config.resName, config.resBundle);
+                continue;
+            }
+            if (_pools.TryGetValue(config.name, out var pool) && pool.Prefab == prefab)
+            {
                 continue;
             }
             _pools[config.name] = new Pool(prefab);

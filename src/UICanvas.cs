@@ -44,7 +44,8 @@ public class UICanvas : MonoBehaviour
 
     /// <summary>
     /// Destroys every child. A layer UIManager has registered goes through UIManager.CloseLayer, so
-    /// that it is not left registered once destroyed and a later ShowLayer makes a new one.
+    /// that it is not left registered once destroyed and a later ShowLayer makes a new one; a layer
+    /// whose own Close got here (FishView.OnClose) is unregistered by that Close.
     /// </summary>
     private static void CloseChildren(Transform layer)
     {
@@ -53,7 +54,7 @@ public class UICanvas : MonoBehaviour
         {
             var child = layer.GetChild(i).gameObject;
             var ui = child.GetComponent<LayerBase>();
-            if (ui != null && uiManager.GetSingletonUi(ui.UiType, out LayerBase registered) && registered == ui)
+            if (ui != null && !ui.Closing && uiManager.GetSingletonUi(ui.UiType, out LayerBase registered) && registered == ui)
             {
                 uiManager.CloseLayer(ui);
             }

@@ -11,7 +11,7 @@ namespace UnityEngine
     /// <summary>
     /// One line per GameObject, two spaces of indent per child level, # starts a comment line:
     /// <c>Name Component ... [tag=X] [inactive] [Component.member=value ...]</c>. A value is a number, bool, enum name,
-    /// string ("quoted" when it holds spaces), <c>x,y[,z[,w]]</c> for Vector2/3/4, Color and Quaternion, the name of an
+    /// string ("quoted" when it holds spaces), <c>x,y[,z[,w]]</c> for Vector2/3/4, Color, Quaternion and structs of floats, the name of an
     /// object in the tree for an object reference, or <c>none</c> (the field stays unset and gets no placeholder).
     /// </summary>
     internal static class Prefab
@@ -267,6 +267,17 @@ namespace UnityEngine
                 if (make != null)
                 {
                     return make.Invoke(parts.Cast<object>().ToArray());
+                }
+                // A struct of float fields (such as the game's own ranges) takes them in declaration order.
+                FieldInfo[] fields = type.GetFields(BindingFlags.Instance | BindingFlags.Public);
+                if (type.IsValueType && fields.Length == parts.Length && fields.All(f => f.FieldType == typeof(float)))
+                {
+                    object made = Activator.CreateInstance(type);
+                    for (int i = 0; i < parts.Length; i++)
+                    {
+                        fields[i].SetValue(made, parts[i]);
+                    }
+                    return made;
                 }
             }
             catch (Exception)
