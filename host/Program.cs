@@ -100,11 +100,13 @@ public static class Program
         }
     }
 
-    /// <summary>Clicks the active object of that name as the EventSystem would: pointer down, up and click go to the
-    /// first object from it upwards that handles each.</summary>
+    /// <summary>Clicks the active object of that name (NAME#k: the k-th, depth first; else the last) as the EventSystem
+    /// would: pointer down, up and click go to the first object from it upwards that handles each.</summary>
     private static string Tap(string name)
     {
-        var target = Walk().LastOrDefault(g => g.name == name && g.activeInHierarchy);
+        var parts = name.Split('#');
+        var found = Walk().Where(g => g.name == parts[0] && g.activeInHierarchy).ToList();
+        var target = parts.Length < 2 ? found.LastOrDefault() : int.TryParse(parts[1], out var k) ? found.ElementAtOrDefault(k - 1) : null;
         if (target == null)
         {
             return "no such active object: " + name;
@@ -168,7 +170,7 @@ public static class Program
                 if (button != null && !(button is Toggle) && !(button is Slider))
                 {
                     var sprite = go.GetComponent<Image>()?.sprite;
-                    Console.WriteLine("  " + go.name + " (button" + (sprite != null ? " " + sprite.name : "") + (button.IsInteractable() ? "" : ", off") + ")");
+                    Console.WriteLine("  " + go.name + " (button" + (sprite != null ? " " + sprite.name : "") + (button.enabled && button.IsInteractable() ? "" : ", off") + ")");
                 }
                 var toggle = go.GetComponent<Toggle>();
                 if (toggle != null)
@@ -182,8 +184,24 @@ public static class Program
                 }
             }
         }
+        // Texts on the canvas outside every layer: tips, and labels the game puts over the world.
+        foreach (var go in Walk().Where(g => g.activeInHierarchy && Owner(g) == null && g.GetComponentInParent<UICanvas>() != null))
+        {
+            var text = go.GetComponent<Text>();
+            if (text != null && text.enabled)
+            {
+                Console.WriteLine("  " + go.transform.parent.name + "/" + go.name + ": " + text.text);
+            }
+        }
+        var audio = Walk().Select(g => g.GetComponent<AudioSystem>()).FirstOrDefault(a => a != null);
+        if (audio != null)
+        {
+            Console.WriteLine("audio: music " + (audio.Bgm.isPlaying ? "playing" : "stopped") + " at volume " + audio.Bgm.volume + ", sound at volume " + audio.Sound.volume);
+        }
         var player = Singleton<WorldMgr>.Instance.GetPlayer();
-        Console.WriteLine("world: " + SceneManager.GetActiveScene().name + ", block " + GameUtils.GetBlockIndex());
+        // At sea the player is the boat: its position stands for the block index.
+        var boat = FishWorld.Instance != null ? FishWorld.Instance.GetFishingBoat() : null;
+        Console.WriteLine("world: " + SceneManager.GetActiveScene().name + (boat != null ? ", boat at " + boat.position : ", block " + GameUtils.GetBlockIndex()));
         if (player == null)
         {
             return;
@@ -266,8 +284,33 @@ public static class Program
                 "  biologyParent\n" +
                 "  Ornament");
             EngineHost.CreateRoot("MainCamera Camera OrbitCamera tag=MainCamera OrbitCamera.camera=MainCamera");
-            EngineHost.CreateRoot("GameCamera Camera GameCamera Camera.enabled=false");
+            // Tagged too: while a tree is shaken it is the enabled one, so Camera.main is this camera.
+            EngineHost.CreateRoot("GameCamera Camera GameCamera tag=MainCamera Camera.enabled=false");
         });
-        EngineHost.RegisterScene("FishScene", () => EngineHost.CreateRoot(File.ReadAllText(Path.Combine(Application.dataPath, "FishScene.txt"))));
+        EngineHost.RegisterScene("FishScene", () =>
+        {
+            // The boat starts at (15, 0, -35): the store lies south, a fish point north, and east and west a bridge
+            // (levels 10 and 12) with a fish point behind it.
+            EngineHost.CreateRoot(
+                "FishWorld FishWorld\n" +
+                "  FishCamera Camera FishCamera tag=MainCamera Transform.localEulerAngles=60,0,0\n" +
+                "  BoatLines\n" +
+                "    BoatLine0 BoatLine LineRenderer inactive BoatLine.Line=BoatLine0\n" +
+                "    BoatLine1 BoatLine LineRenderer inactive BoatLine.Line=BoatLine1\n" +
+                "    BoatLine2 BoatLine LineRenderer inactive BoatLine.Line=BoatLine2\n" +
+                "  FishStore FishStore BoxCollider BoxCollider.isTrigger=true BoxCollider.size=4,4,4 Transform.localPosition=15,0,-50");
+            EngineHost.CreateRoot(
+                "FishBridges FishBridges\n" +
+                "  Bridges\n" +
+                "    Bridge0 FishBridge BoxCollider FishBridge.LimitLevel=10 BoxCollider.isTrigger=true BoxCollider.size=2,2,10 Transform.localPosition=30,0,-35\n" +
+                "    Bridge1 FishBridge BoxCollider FishBridge.LimitLevel=12 BoxCollider.isTrigger=true BoxCollider.size=2,2,10 Transform.localPosition=0,0,-35");
+            var infos = typeof(FishPoint).GetField("FishPointInfos", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            // Each fish point with its (fish id, weight) pairs: small fish to the north, bigger ones behind the bridges.
+            foreach (var (position, fish) in new[] { ("15,0,-15", new[] { (1, 3), (3, 1) }), ("45,0,-35", new[] { (2, 1), (3, 1) }), ("-15,0,-35", new[] { (2, 1) }) })
+            {
+                var point = EngineHost.CreateRoot("FishPoint FishPoint FishPoint.Range=3 FishPoint.CreateTime=3 FishPoint.MaxFishCount=5 Transform.localPosition=" + position);
+                infos.SetValue(point.GetComponent<FishPoint>(), fish.Select(f => new FishPointInfo { fishId = f.Item1, weight = f.Item2 }).ToArray());
+            }
+        });
     }
 }

@@ -54,6 +54,8 @@ public class ShopView : LayerBase
         for (int i = 0; i < this.toggleGroup.transform.childCount; i++)
         {
             var toggle = this.toggleGroup.transform.GetChild(i).GetComponent<Toggle>();
+            int index = i;
+            toggle.onValueChanged.AddListener(ret => OnToggleValueChange(index, ret));
         }
     }
     /// <summary>

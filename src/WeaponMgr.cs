@@ -67,10 +67,9 @@ public class WeaponMgr : Singleton<WeaponMgr>
             _weaponIdList.Add(id);
         }
 
-        // When the current id is still 0, the first weapon unlocked becomes current, with no
-        // select event.
+        // When the current id is still 0, the first weapon unlocked is selected.
         if (_currentId == 0)
-            _currentId = id;
+            SelectWeapon(id);
 
         // 数据存储
         Singleton<StorageMgr>.Instance.DataChange();

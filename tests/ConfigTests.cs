@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 using static AutoConfig;
@@ -16,25 +15,9 @@ public class ConfigTests : IDisposable
 
     public ConfigTests()
     {
-        Application.dataPath = FindAssets();
+        Application.dataPath = HostSession.Assets;
         CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         _cfg.InitConfig();
-    }
-
-    /// <summary>The repo's assets folder: up from the test's base directory, else (a build with --artifacts-path) from this source file.</summary>
-    private static string FindAssets([CallerFilePath] string source = "")
-    {
-        foreach (string start in new[] { AppContext.BaseDirectory, Path.GetDirectoryName(source) })
-        {
-            for (string dir = start; dir != null; dir = Path.GetDirectoryName(dir))
-            {
-                if (Directory.Exists(Path.Combine(dir, "assets", "xml_config")))
-                {
-                    return Path.Combine(dir, "assets");
-                }
-            }
-        }
-        throw new DirectoryNotFoundException("assets/xml_config");
     }
 
     public void Dispose()

@@ -129,13 +129,16 @@ public class LoginJobTests
             var off = session.Run("wait 1", "tap BtnSet", "show", "tap toggleBgm", "tap toggleSound", "show");
             Assert.Contains("toggleSound (toggle on)\n  toggleBgm (toggle on)", Shows(off)[0]);
             Assert.Contains("toggleSound (toggle off)\n  toggleBgm (toggle off)", Shows(off)[1]);
+            Assert.Contains("audio: music playing at volume 0, sound at volume 0", Shows(off)[1]);
             var prefs = session.Prefs();
             Assert.Equal(1, prefs["bgm"].GetInt32());
             Assert.Equal(1, prefs["sound"].GetInt32());
 
             var on = Shows(session.Run("wait 1", "tap BtnSet", "show", "tap toggleBgm", "tap toggleSound", "show"));
             Assert.Contains("toggleSound (toggle off)\n  toggleBgm (toggle off)", on[0]);
+            Assert.Contains("audio: music stopped", on[0]);
             Assert.Contains("toggleSound (toggle on)\n  toggleBgm (toggle on)", on[1]);
+            Assert.Contains("audio: music playing at volume 1, sound at volume 1", on[1]);
             prefs = session.Prefs();
             Assert.Equal(0, prefs["bgm"].GetInt32());
             Assert.Equal(0, prefs["sound"].GetInt32());

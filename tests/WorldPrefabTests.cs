@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using FSG.MeshAnimator;
 using UnityEngine;
 using UnityEngine.AI;
@@ -18,7 +17,7 @@ public class WorldPrefabTests : IDisposable
 
     public WorldPrefabTests()
     {
-        Application.dataPath = FindAssets();
+        Application.dataPath = HostSession.Assets;
         CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
     }
 
@@ -26,21 +25,6 @@ public class WorldPrefabTests : IDisposable
     {
         Application.dataPath = _oldDataPath;
         CultureInfo.CurrentCulture = _oldCulture;
-    }
-
-    private static string FindAssets([CallerFilePath] string source = "")
-    {
-        foreach (string start in new[] { AppContext.BaseDirectory, Path.GetDirectoryName(source) })
-        {
-            for (string dir = start; dir != null; dir = Path.GetDirectoryName(dir))
-            {
-                if (Directory.Exists(Path.Combine(dir, "assets", "Resources", "Block")))
-                {
-                    return Path.Combine(dir, "assets");
-                }
-            }
-        }
-        throw new DirectoryNotFoundException("assets/Resources/Block");
     }
 
     /// <summary>A prefab as the game loads it: Resources Block/ through LoadHelper, else the bundle read afresh.</summary>

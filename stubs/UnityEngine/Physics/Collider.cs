@@ -30,7 +30,7 @@ namespace UnityEngine
         internal override Vector3 LocalCenter => center;
     }
 
-    /// <summary>An upright box of its radius and height. It moves its transform with no gravity and nothing blocks it.</summary>
+    /// <summary>An upright box of its radius and height. It moves its transform with no gravity; solid colliders block it.</summary>
     public class CharacterController : Collider
     {
         public float radius = 0.5f;
@@ -40,10 +40,13 @@ namespace UnityEngine
         internal override Vector3? LocalHalfSize => new Vector3(radius, Mathf.Max(height * 0.5f, radius), radius);
         internal override Vector3 LocalCenter => center;
 
-        /// <summary>Moves by speed * Time.deltaTime and reports grounded (the world here is flat).</summary>
+        /// <summary>Moves by speed * Time.deltaTime, along x then z, so that it slides along a solid collider that stops it
+        /// (PhysicsWorld.Move), and reports grounded (the world here is flat).</summary>
         public bool SimpleMove(Vector3 speed)
         {
-            transform.position += speed * Time.deltaTime;
+            Vector3 step = speed * Time.deltaTime;
+            PhysicsWorld.Move(this, new Vector3(step.x, 0, 0), Vector3.right);
+            PhysicsWorld.Move(this, new Vector3(0, step.y, step.z), Vector3.forward);
             return true;
         }
     }

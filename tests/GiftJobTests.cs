@@ -1,0 +1,352 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// The gift jobs (issue 16): daily sign-in, piggy bank, magic gift, blind boxes, the one-click ad helpers, offline earnings
+// and the ads' side effects, each through the host's built program from a saved game; then the rules the code checks.
+// The player spawns at (4, 48); cell (col, row) spans col*5 ± 2.5, row*5 ± 2.5; a dialog that opens stops the walk.
+public class GiftJobTests : IDisposable
+{
+    private const string Alert = "今天已经签到过了,记得明天再来哦！";
+
+    /// <summary>What each `show` printed, in order.</summary>
+    private static string[] Shows(string output)
+    {
+        return output.Split("shown\n").SkipLast(1).Select(s => s.Substring(s.IndexOf('[') < 0 ? 0 : s.IndexOf('['))).ToArray();
+    }
+
+    /// <summary>The texts of the objects of that name in one show, in order.</summary>
+    private static string[] Texts(string show, string name)
+    {
+        return Regex.Matches(show, "^  " + name + ": (.*)$", RegexOptions.Multiline).Select(m => m.Groups[1].Value).ToArray();
+    }
+
+    /// <summary>The number of a reward dialog's "TextNum: X{n}".</summary>
+    private static int Reward(string show)
+    {
+        return int.Parse(Regex.Match(show, @"TextNum: X(\d+)\n").Groups[1].Value);
+    }
+
+    private static HostSession Played(StorageData data)
+    {
+        var session = new HostSession();
+        session.Save(data, StorageMgr.STORYPLAYEND, StorageMgr.FIRST_COMPLETE);
+        return session;
+    }
+
+    /// <summary>Changes the saved PlayerPrefs ({"ints":{...},"strings":{...}}) between runs.</summary>
+    private static void EditPrefs(HostSession session, Action<JsonObject, JsonObject> edit)
+    {
+        var root = JsonNode.Parse(File.ReadAllText(session.PrefsPath)).AsObject();
+        edit(root["ints"].AsObject(), root["strings"].AsObject());
+        File.WriteAllText(session.PrefsPath, root.ToJsonString());
+    }
+
+    /// <summary>Moves the last sign-in to yesterday, as a game signed yesterday has it (the game writes DateTime.Now.ToString()).</summary>
+    private static void SignedYesterday(HostSession session)
+    {
+        EditPrefs(session, (ints, strings) =>
+            strings[DailySignMgr.CURRENT_DAY_SIGN] = DateTime.Now.AddDays(-1).ToString(CultureInfo.InvariantCulture));
+    }
+
+    /// <summary>The saved amount of a sign-in day.</summary>
+    private static int DayNum(HostSession session, int day)
+    {
+        return JsonNode.Parse(session.Prefs()[DailySignMgr.DAILY_SIGN].GetString())[day.ToString()]["num"].GetValue<int>();
+    }
+
+    private static int[] AdPlacements(GameServer.Server server)
+    {
+        return server.AdRewards.Select(b => JsonDocument.Parse(b).RootElement.GetProperty("adPos").GetInt32()).ToArray();
+    }
+
+    [Fact]
+    public void DailySign_AdPaysTwiceFreeOnce_DaysThreeAndSevenGiveWhatIsNotOwnedElseGold_NextDayOffersTheNext()
+    {
+        var data = HostSession.PastTutorial(0, HostSession.Cheapest(49));
+        data.SkinIdList = new List<int> { 0, 1 };
+        data.VehicleIdList = new List<int> { 1, 2 };
+        using (var session = Played(data))
+        {
+            // Day 1: today's gold shows, later days are hidden; the ad pays twice the day's amount; then only "claimed".
+            var shows = Shows(session.Run("wait 0.5", "tap BtnSign", "show", "tap BtnDoubleReward", "wait 0.2", "show",
+                "tap btnClose", "wait 3", "tap BtnSign", "wait 3.5", "show"));
+            var days = Texts(shows[0], "textNum");
+            Assert.Matches(@"^金币X[\d.]+K?$", days[0]);
+            Assert.Equal(new[] { "金币X???", "皮肤", "钻石X???", "金币X???", "钻石X???", "盲盒X???" }, days.Skip(1));
+            int first = Reward(shows[1]);
+            Assert.Equal(2 * DayNum(session, 1), first);
+            Assert.Contains("HasReward (button, off)", shows[2]);
+            Assert.DoesNotContain("BtnDoubleReward", shows[2]);
+            Assert.DoesNotContain("BtnNormalReward", shows[2]);
+            Assert.Equal(first / 10 * 10, session.Saved().GoldNum);
+
+            // Day 2: offered the day after; the free button (after 3 s) pays the amount once.
+            SignedYesterday(session);
+            shows = Shows(session.Run("wait 0.5", "tap BtnSign", "wait 3.5", "show", "tap BtnNormalReward", "wait 0.2", "show",
+                "tap btnClose", "wait 3"));
+            Assert.Matches(@"^最低X", Texts(shows[0], "textNum")[0]);
+            Assert.Contains("BtnDoubleReward (button)", shows[0]);
+            int second = Reward(shows[1]);
+            Assert.Equal(DayNum(session, 2), second);
+            Assert.Equal(first / 10 * 10 + second / 10 * 10, session.Saved().GoldNum);
+
+            // Day 3: only the ad button; it gives the first skin not owned.
+            SignedYesterday(session);
+            shows = Shows(session.Run("wait 0.5", "tap BtnSign", "wait 3.5", "show", "tap QuickReward", "wait 0.2", "show", "tap btnClose"));
+            Assert.Contains("QuickReward (button)", shows[0]);
+            Assert.DoesNotContain("BtnNormalReward", shows[0]);
+            Assert.Equal(1, Reward(shows[1]));
+            Assert.Equal(new[] { 0, 1, 2 }, session.Saved().SkinIdList);
+
+            // Day 7 (days 4 to 6 taken): every vehicle is owned, so it pays its gold instead.
+            EditPrefs(session, (ints, strings) =>
+            {
+                var signs = JsonNode.Parse(strings[DailySignMgr.DAILY_SIGN].GetValue<string>());
+                foreach (var day in new[] { "4", "5", "6" })
+                {
+                    signs[day]["sign"] = true;
+                }
+                strings[DailySignMgr.DAILY_SIGN] = signs.ToJsonString();
+            });
+            SignedYesterday(session);
+            float gold = session.Saved().GoldNum;
+            shows = Shows(session.Run("wait 0.5", "tap BtnSign", "show", "tap QuickReward", "wait 0.2", "show", "tap btnClose", "wait 3"));
+            Assert.Matches(@"^盲盒X", Texts(shows[0], "textNum").Last());
+            int seventh = Reward(shows[1]);
+            Assert.Equal(DayNum(session, 7), seventh);
+            Assert.Equal(gold + seventh / 10 * 10, session.Saved().GoldNum);
+            Assert.Equal(new[] { 1, 2 }, session.Saved().VehicleIdList);
+        }
+    }
+
+    [Fact]
+    public void PiggyBank_AdGivesTenDiamondsThroughTheRewardDialog_ThenTheCooldownCounts()
+    {
+        using (var session = Played(HostSession.PastTutorial(0, HostSession.Cheapest(33))))
+        {
+            var shows = Shows(session.Run("wait 0.5", "tap BtnPiggyBank", "show", "tap btnBuy", "wait 0.2", "show", "tap btnClose", "wait 2", "show"));
+            Assert.Contains("[PiggyBankDialog]", shows[0]);
+            Assert.DoesNotContain("TextPiggyBankCD", shows[0]);
+            Assert.Contains("[CommonRewardDialog]", shows[1]);
+            Assert.Equal(10, Reward(shows[1]));
+            Assert.Contains("TextDiamond: 10\n", shows[1]);
+            Assert.Contains("TextPiggyBankCD: 02:00", shows[1]);
+            Assert.Contains("TextPiggyBankCD: 01:58", shows[2]);
+            Assert.Equal(10f, session.Saved().DiamondNum);
+        }
+    }
+
+    [Fact]
+    public void MagicGift_AdGivesTheGoldShown_ThenTheButtonIsOffWhileTheCooldownCounts()
+    {
+        using (var session = Played(HostSession.PastTutorial(0, HostSession.Cheapest(31))))
+        {
+            var shows = Shows(session.Run("wait 0.5", "tap BtnMagicGift", "show", "tap BtnAD", "wait 0.2", "show", "tap btnClose", "wait 2",
+                "tap BtnMagicGift", "wait 1", "show", "tap BtnAD", "wait 0.2", "show", "wait 120", "show"));
+            int gold = Reward(shows[1]);
+            Assert.Contains("  TextNum: X" + MathUtils.GetShowNum(gold) + "\n", shows[0]);
+            Assert.Contains("BtnAD (button)", shows[0]);
+            Assert.Contains("[MagicGiftDialog]", shows[2]);
+            Assert.Contains("BtnAD (button, off)", shows[2]);
+            Assert.Matches(@"\[MagicGiftDialog\](.|\n)*TextGiftCD: 01:5\d", shows[2]);
+            Assert.DoesNotContain("[CommonRewardDialog]", shows[3]);
+            Assert.Contains("TextGiftCD: 领取奖励", shows[4]);
+            Assert.Contains("BtnAD (button)", shows[4]);
+            Assert.Equal(gold / 10 * 10, session.Saved().GoldNum);
+        }
+    }
+
+    [Fact]
+    public void BlindBoxes_OpenWhenWalkedInto_AndGiveWhatTheyShow()
+    {
+        // Boxes: gold 463, vehicle 369, weapon 323, strength 372, plant 329, skin 376; walls stop the player at the
+        // cells not bought, so the way between them is bought.
+        using (var session = Played(HostSession.PastTutorial(0, 463, 415, 369, 323, 370, 371, 372, 326, 327, 328, 329, 330, 376)))
+        {
+            var shows = Shows(session.Run("wait 0.5",
+                "drag 100 0 2", "show", "tap BtnMultiReward", "wait 3",
+                "drag -100 0 1", "drag 0 -100 2", "show", "tap BtnRward", "wait 0.5",
+                "drag 0 -100 1", "show", "tap BtnRward", "wait 0.5",
+                "drag 0 100 0.21", "drag 100 0 2", "show", "tap BtnRward", "wait 3", "show",
+                "drag 100 0 0.25", "drag 0 -100 0.5", "drag 100 0 2", "wait 2", "show", "tap BtnCommonReward", "wait 1",
+                "drag 100 0 0.73", "drag 0 100 1", "show", "tap BtnRward", "wait 1"));
+            foreach (var (show, button, num) in new[] { (0, "BtnMultiReward", 300), (1, "BtnRward", 1), (2, "BtnRward", 1),
+                         (3, "BtnRward", 1), (5, "BtnMultiReward", 5), (6, "BtnRward", 1) })
+            {
+                Assert.Contains("[BlinkBoxRewardDialog]\n  " + button + " (button)", shows[show]);
+                Assert.Equal(num, Reward(shows[show]));
+            }
+            Assert.Contains("TextGold: 600\n", shows[1]);
+            Assert.Contains("TextEnhanceTime: 02:5", shows[4]);
+            Assert.Contains("BtnCommonReward (button)", shows[5]);
+            var saved = session.Saved();
+            Assert.Equal(new[] { 1 }, saved.VehicleIdList);
+            Assert.Equal(1, saved.VehicleId);
+            Assert.Equal(1, saved.WeaponId);
+            Assert.Equal(1, saved.SkinId);
+            Assert.Equal(5, saved.BackpackItemMap[10001]);
+            Assert.Equal(600f, saved.GoldNum);
+            Assert.Equal(new[] { 3, 17, 19, 20, 21, 23 }, saved.BlinkBoxReward.Keys.OrderBy(k => k));
+        }
+    }
+
+    [Fact]
+    public void BlindBox_AlreadyOpenedOnItsBlockOrItsRewardOwned_OpensNothing()
+    {
+        var data = HostSession.PastTutorial(0, 415, 369, 463);
+        data.BlinkBoxReward[3] = 1;
+        data.VehicleIdList.Add(1);
+        using (var session = Played(data))
+        {
+            var shows = Shows(session.Run("wait 0.5", "drag 0 -100 1.13", "show", "drag 0 100 1.13", "drag 100 0 1.55", "show"));
+            Assert.Contains("world: MainScene, block 369", shows[0]);
+            Assert.Contains("world: MainScene, block 463", shows[1]);
+            Assert.DoesNotContain("[BlinkBoxRewardDialog]", shows[0] + shows[1]);
+            // The owned vehicle's box is still counted as met on its block.
+            Assert.Equal(new Dictionary<int, int> { [3] = 1, [17] = 3 }, session.Saved().BlinkBoxReward);
+        }
+    }
+
+    [Fact]
+    public void OneClickHelpers_AdHarvestsFieldsCollectsWarehousesShakesTreesAndSells_CommonDeclines()
+    {
+        // AD blocks: fields 418, warehouses 419, trees 374 (the apple tree 325), sell 468; the way between them is bought.
+        var data = HostSession.PastTutorial(0, 416, 417, 418, 419, 420, 421, 422, 374, 468, 325);
+        data.WarehouseMap[466] = new WarehouseInfo { _index = 466, _itemInfoMap = { [10002] = new ItemInfo(10002, 7) } };
+        using (var session = Played(data))
+        {
+            var shows = Shows(session.Run("wait 0.5",
+                // grow the corn of 462: sow, water, water, standing at its centre
+                "drag 100 0 0.83", "drag 0 100 0.27", "tap BtnPlant", "wait 6", "tap BtnPlant", "wait 6", "tap BtnPlant", "wait 6",
+                "drag 0 -100 0.7", "drag 100 0 2", "show", "tap BtnSell", "wait 0.5", "show",
+                "drag 100 0 2", "wait 4", "tap BtnCommon", "show", "drag -100 0 0.1", "drag 100 0 1", "tap BtnSell", "wait 0.5", "show",
+                "drag 100 0 1.1", "drag 0 -100 1", "tap BtnSell", "wait 0.5", "show",
+                "drag 0 100 0.3", "drag 100 0 1.41", "drag 0 100 2", "show", "tap BtnSell", "wait 3"));
+            Assert.Contains("[OneClickSellDialog]\n  BtnSell (button)", shows[0]);
+            int corn = int.Parse(Assert.Single(Texts(shows[1], "text")));
+            Assert.InRange(corn, 16, 48);
+            Assert.DoesNotContain("[OneClickSellDialog]", shows[2]);
+            Assert.Equal(new[] { corn.ToString() }, Texts(shows[2], "text"));
+            Assert.Equal(new[] { corn.ToString(), "7" }, Texts(shows[3], "text"));
+            Assert.Equal(new[] { corn.ToString(), "7", "5" }, Texts(shows[4], "text"));
+            Assert.Contains("[OneClickSellDialog]", shows[5]);
+            var saved = session.Saved();
+            Assert.Empty(saved.BackpackItemMap);
+            Assert.Equal(0, saved.WarehouseMap[466]._itemInfoMap[10002]._itemNum);
+            // MainView pays the sale in 10 to 19 coins of equal floor shares.
+            int total = corn * 10 + 7 * 15 + 5 * 20;
+            Assert.Contains(Enumerable.Range(10, 10), k => saved.GoldNum == total / k * k);
+        }
+    }
+
+    [Fact]
+    public void SellHelper_WithAnEmptyBackpack_OpensNothing()
+    {
+        var data = HostSession.PastTutorial(0, 463, 464, 465, 466, 467, 468);
+        data.BlinkBoxReward[3] = 1;
+        using (var session = Played(data))
+        {
+            var shows = Shows(session.Run("wait 0.5", "drag 100 0 5.1", "show"));
+            Assert.Contains("world: MainScene, block 468", shows[0]);
+            Assert.DoesNotContain("[OneClickSellDialog]", shows[0]);
+        }
+    }
+
+    [Fact]
+    public void OfflineEarnings_PayEachWorkersWarehouseWhatTheCodesRatioGives()
+    {
+        var data = HostSession.PastTutorial(0, 466);
+        data.FarmerMap[0] = new sFarmerInfo { _id = 0, _warehouseId = 466, _blockIndex = 462 };
+        data.WarehouseMap[466] = new WarehouseInfo { _index = 466, _itemInfoMap = { [10001] = new ItemInfo(10001, 3) } };
+        data.LastOfflineTime = TimeUtils.Now - 3600 * 1000;
+        using (var session = Played(data))
+        {
+            long start = TimeUtils.Now;
+            session.Run("wait 0.5");
+            var saved = session.Saved();
+            // An hour away at OfflineMgr's ratio (never set, so 0): floor(3600 x 0) = 0 more corn.
+            Assert.Equal(3, saved.WarehouseMap[466]._itemInfoMap[10001]._itemNum);
+            Assert.Single(saved.FarmerMap);
+            Assert.InRange(saved.LastOfflineTime, start, TimeUtils.Now);
+        }
+    }
+
+    [Fact]
+    public void Ads_ReportTheirPlacementToTheServer_AndAnIntersAdRewardShowsAnInterstitialWhenItCloses()
+    {
+        using (var server = new GameServer.Server())
+        using (var session = Played(HostSession.PastTutorial(0, HostSession.Cheapest(49))))
+        {
+            session.Env["FARM_SERVER_URL"] = server.Start();
+            // The piggy bank's reward dialog carries no flag; the sign-in's does, and is left open.
+            session.Run("wait 0.5", "tap BtnPiggyBank", "tap btnBuy", "wait 0.2", "tap btnClose", "wait 1",
+                "tap BtnSign", "tap BtnDoubleReward", "wait 0.5");
+            Assert.DoesNotContain("Ads: interstitial shown", session.Log);
+            Assert.Equal(new[] { 1004, 1015 }, AdPlacements(server));
+
+            SignedYesterday(session);
+            session.Run("wait 0.5", "tap BtnSign", "tap BtnDoubleReward", "wait 0.2", "tap btnClose", "wait 0.5");
+            Assert.Single(Regex.Matches(session.Log, "Ads: interstitial shown"));
+            Assert.Equal(new[] { 1004, 1015, 1015 }, AdPlacements(server));
+        }
+    }
+
+    // ---- in process: the sign-in dialog's own check ----
+
+    private readonly string _prefs = Path.Combine(Path.GetTempPath(), "farm-gift-" + Guid.NewGuid().ToString("N") + ".json");
+    private readonly string _dataPath = Application.dataPath;
+
+    public void Dispose()
+    {
+        Singleton<UIManager>.Instance.CloseAllLayer();
+        EngineHost.Reset();
+        Application.dataPath = _dataPath;
+        File.Delete(_prefs);
+    }
+
+    [Fact]
+    public void SigningTwiceTheSameDay_ShowsTheAlertAndGivesNothing()
+    {
+        EngineHost.Reset();
+        Application.dataPath = HostSession.Assets;
+        PlayerPrefs.FilePath = _prefs;
+        Singleton<AutoConfig>.Instance.InitConfig();
+        EngineHost.CreateRoot("UICanvas UICanvas");
+        var rewards = new List<object[]>();
+        var bound = Singleton<MEvent.EventSystem>.Instance.Bind(eEventType.ShowRewardDialog, a => rewards.Add(a));
+        try
+        {
+            var signs = Singleton<DailySignMgr>.Instance;
+            signs.InitData();
+            Assert.Equal(1, signs.SignDay().day);
+            var dialog = Singleton<UIManager>.Instance.ShowLayer<DailySignDialog>(eUIType.DailySignDialog);
+            EngineHost.RunFrame();
+            foreach (var name in new[] { "BtnNormalReward", "BtnDoubleReward" })
+            {
+                dialog.transform.Find(name).GetComponent<Button>().onClick.Invoke();
+                EngineHost.RunFrame();
+                Assert.True(Singleton<UIManager>.Instance.GetSingletonUi(eUIType.CommonAlertDialog, out CommonAlertDialog alert));
+                Assert.Contains(alert.GetComponentsInChildren<Text>(), t => t.text == Alert);
+                alert.Close();
+                EngineHost.RunFrame();
+            }
+            Assert.Equal(1, signs.GetCurrentDay());
+            Assert.False(signs.getDaliySigns()[2].sign);
+            Assert.Empty(rewards);
+            Assert.Equal(0, Ads.AdNetwork.VideosShown);
+        }
+        finally
+        {
+            Singleton<MEvent.EventSystem>.Instance.UnBind(bound);
+        }
+    }
+}
