@@ -303,7 +303,9 @@ public static class Program
                 "FishBridges FishBridges\n" +
                 "  Bridges\n" +
                 "    Bridge0 FishBridge BoxCollider FishBridge.LimitLevel=10 BoxCollider.isTrigger=true BoxCollider.size=2,2,10 Transform.localPosition=30,0,-35\n" +
-                "    Bridge1 FishBridge BoxCollider FishBridge.LimitLevel=12 BoxCollider.isTrigger=true BoxCollider.size=2,2,10 Transform.localPosition=0,0,-35");
+                "      Deck BoxCollider BoxCollider.size=2,2,10\n" +
+                "    Bridge1 FishBridge BoxCollider FishBridge.LimitLevel=12 BoxCollider.isTrigger=true BoxCollider.size=2,2,10 Transform.localPosition=0,0,-35\n" +
+                "      Deck BoxCollider BoxCollider.size=2,2,10");
             var infos = typeof(FishPoint).GetField("FishPointInfos", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
             // Each fish point with its (fish id, weight) pairs: small fish to the north, bigger ones behind the bridges.
             foreach (var (position, fish) in new[] { ("15,0,-15", new[] { (1, 3), (3, 1) }), ("45,0,-35", new[] { (2, 1), (3, 1) }), ("-15,0,-35", new[] { (2, 1) }) })

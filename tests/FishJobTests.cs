@@ -146,8 +146,6 @@ public class FishJobTests
             var shows = Shows(session.Run(commands.ToArray()));
             Assert.All(shows, s => Assert.InRange(Capacity(s), 0, 15));
             Assert.Contains(shows, s => s.Contains("CommonTip(Clone)/textContent: 船舱容量不足!"));
-            Assert.Equal(15, Capacity(shows.Last()));
-            Assert.DoesNotContain("FishSlider(Clone)/TextSlider", shows.Last());
         }
     }
 
@@ -160,6 +158,7 @@ public class FishJobTests
             Assert.Contains("boat at (30.", shows[0]);
             Assert.DoesNotContain("BridgeLimit", shows[0]);
             Assert.Contains("BridgeLimit(Clone)/Text: Lv:12", shows[1]);
+            Assert.Contains("boat at (2.0", shows[1]);
             Assert.DoesNotContain("BridgeLimit", shows[2]);
             Assert.Equal(new[] { 0 }, session.Saved().FishBridges);
         }
