@@ -169,7 +169,8 @@ public static class Program
                 var button = go.GetComponent<Selectable>();
                 if (button != null && !(button is Toggle) && !(button is Slider))
                 {
-                    var sprite = go.GetComponent<Image>()?.sprite;
+                    // Its icon: its own Image's sprite, else the first child Image's (as BtnPlant's ImgPlant).
+                    var sprite = go.GetComponent<Image>()?.sprite ?? go.GetComponentsInChildren<Image>().Select(i => i.sprite).FirstOrDefault(i => i != null);
                     Console.WriteLine("  " + go.name + " (button" + (sprite != null ? " " + sprite.name : "") + (button.enabled && button.IsInteractable() ? "" : ", off") + ")");
                 }
                 var toggle = go.GetComponent<Toggle>();

@@ -29,6 +29,9 @@ public class FarmerMgr : Singleton<FarmerMgr>
     public void InitData()
     {
         StorageData storageData = Singleton<StorageMgr>.Instance.sData;
+        // A reload (after a fishing trip, when OnEnd has cleared the id map) rebuilds the records from the save.
+        _farmerMap.Clear();
+        _id = 0;
         if (storageData.FarmerMap != null && storageData.FarmerMap.Count > 0)
         {
             foreach (var item in storageData.FarmerMap)

@@ -39,14 +39,6 @@ public class Farm2JobTests
         };
     }
 
-    /// <summary>What each `show` printed, in order: the lines after the last command's own line.</summary>
-    private static string[] Shows(string output)
-    {
-        var echo = new Regex(@"^(waited|dragged|tapped|typed|no such active object|unknown command) ");
-        return output.Split("\nshown").SkipLast(1).Select(part => string.Join("\n", part.Split('\n').Reverse()
-            .TakeWhile(line => !echo.IsMatch(line)).Reverse())).ToArray();
-    }
-
     private static string Block(string shown)
     {
         return Regex.Match(shown, @"world: MainScene, block (-?\d+)").Groups[1].Value;
@@ -59,7 +51,7 @@ public class Farm2JobTests
     {
         using (var s = Session(0, new[] { 415, 416, 463, 464, 465, House }, Stock(0, 20, 5)))
         {
-            var shows = Shows(s.Run("wait 3", "drag 100 0 2.6", "show", "drag 100 0 1.2", "wait 2", "show"));
+            var shows = HostSession.Shows(s.Run("wait 3", "drag 100 0 2.6", "show", "drag 100 0 1.2", "wait 2", "show"));
 
             Assert.Contains("textNum1: 20/100\n  slider2 (slider 0.05)\n  textNum2: 5/100", shows[0]);
             Assert.DoesNotContain("text: ", shows[0]);
@@ -79,7 +71,7 @@ public class Farm2JobTests
     {
         using (var s = Session(7000, new[] { 415, 416, 463, 464, 465, House }, Stock(1, 20, 5)))
         {
-            var shows = Shows(s.Run("wait 3", "tap BtnWarehouse", "show", "tap btn", "show", "tap btn", "show",
+            var shows = HostSession.Shows(s.Run("wait 3", "tap BtnWarehouse", "show", "tap btn", "show", "tap btn", "show",
                 "tap BtnReward", "wait 1", "show"));
 
             Assert.Contains("textLevel: level:1", shows[0]);
@@ -107,7 +99,7 @@ public class Farm2JobTests
     {
         using (var s = Session(3000, new[] { 415, 416, 463, 464, 465, House }, Stock(1, 0, 0)))
         {
-            var shows = Shows(s.Run("wait 3", "tap BtnWarehouse", "tap btn", "show", "tap btn", "show"));
+            var shows = HostSession.Shows(s.Run("wait 3", "tap BtnWarehouse", "tap btn", "show", "tap btn", "show"));
 
             Assert.All(shows, shown => Assert.Contains("btn (button btn0)", shown));
             Assert.All(shows, shown => Assert.Contains("textLevel: level:2", shown));
@@ -124,7 +116,7 @@ public class Farm2JobTests
     {
         using (var s = Session(5000, new[] { 421, 425, 463, 464, 465, House }))
         {
-            var shows = Shows(s.Run("wait 3", "tap BtnWorker", "show", "tap btn", "show", "tap btn", "show",
+            var shows = HostSession.Shows(s.Run("wait 3", "tap BtnWorker", "show", "tap btn", "show", "tap btn", "show",
                 "tap btnClose", "wait 27", "show"));
 
             Assert.Equal(new[] { "500", "1K", "1.5K" }, Regex.Matches(shows[0], @"textState: 解锁\n.*\n  textNum: (.*)")
@@ -151,7 +143,7 @@ public class Farm2JobTests
             d.FarmerMap[0] = farmer;
         }))
         {
-            var shows = Shows(s.Run("wait 3", "drag 100 0 2.7", "wait 85", "show", "wait 25", "show"));
+            var shows = HostSession.Shows(s.Run("wait 3", "drag 100 0 2.7", "wait 85", "show", "wait 25", "show"));
 
             Assert.Contains("textNum1: 90/100", shows[0]);
             Assert.Contains("textNum1: 仓库已满", shows[1]);
@@ -168,7 +160,7 @@ public class Farm2JobTests
         using (var s = Session(0, new[] { 324, 325, 370, 416, 463, 464 }))
         {
             const string swipe = "drag 600 0 0.1";
-            var shows = Shows(s.Run("wait 3", "drag 100 0 0.84", "drag 0 -100 1.8", "drag 100 0 0.7", "show",
+            var shows = HostSession.Shows(s.Run("wait 3", "drag 100 0 0.84", "drag 0 -100 1.8", "drag 100 0 0.7", "show",
                 "tap BtnAppleTree", "show", swipe, swipe, "show", swipe, swipe, swipe, "wait 2", "show",
                 "drag -100 0 0.9", "drag 100 0 0.9", "show", "wait 60", "drag -100 0 0.9", "drag 100 0 0.9", "show"));
 
@@ -193,7 +185,7 @@ public class Farm2JobTests
     {
         using (var s = Session(0, new[] { 416, 463, 464, 465, House, 467 }))
         {
-            var shows = Shows(s.Run("wait 22", "drag -100 50 0.6", "show", "tap BtnAD", "wait 1", "tap btnClose",
+            var shows = HostSession.Shows(s.Run("wait 22", "drag -100 50 0.6", "show", "tap BtnAD", "wait 1", "tap btnClose",
                 "wait 2", "drag 100 0 0.6", "drag -100 0 0.8", "show", "drag 100 5 2.7", "wait 245", "drag 100 0 1",
                 "show", "wait 30", "drag 100 0 1", "show"));
 
@@ -220,7 +212,7 @@ public class Farm2JobTests
             d.VehicleId = 1;
         }))
         {
-            var shows = Shows(s.Run("wait 3", "show", "drag 100 0 1", "drag -100 0 1", "tap BtnMount", "drag 100 0 1",
+            var shows = HostSession.Shows(s.Run("wait 3", "show", "drag 100 0 1", "drag -100 0 1", "tap BtnMount", "drag 100 0 1",
                 "show", "drag -100 0 1", "tap BtnMount", "drag 100 0 1", "show"));
 
             Assert.Contains("BtnMount (button)", shows[0]);
@@ -235,7 +227,7 @@ public class Farm2JobTests
     {
         using (var s = Session(0, HostSession.Cheapest(28).Concat(new[] { 240, 286 }).ToArray()))
         {
-            var shows = Shows(s.Run("wait 3", "tap BtnMap", "show", "tap BtnTransmit1", "show", "tap BtnMap",
+            var shows = HostSession.Shows(s.Run("wait 3", "tap BtnMap", "show", "tap BtnTransmit1", "show", "tap BtnMap",
                 "tap BtnTransmit0", "show", "drag 0 -100 0.45", "show"));
 
             Assert.Contains("[MapView]\n  BtnTransmit0 (button)\n  BtnTransmit1 (button)", shows[0]);
@@ -252,7 +244,7 @@ public class Farm2JobTests
     {
         using (var s = Session(5000, new[] { 463 }))
         {
-            var shows = Shows(s.Run("wait 3", "drag 100 0 3", "show", "wait 1", "show", "wait 3", "show"));
+            var shows = HostSession.Shows(s.Run("wait 3", "drag 100 0 3", "show", "wait 1", "show", "wait 3", "show"));
 
             const string saying = "集市开张啦，去卖菜吧！";
             var typed = shows.Take(2).Select(x => Regex.Match(x, @"\[ToastDialog\]\n  text: (.*)").Groups[1].Value)

@@ -25,14 +25,6 @@ public class FarmJobTests
         return s;
     }
 
-    /// <summary>What each `show` printed, in order: the lines after the command line before it.</summary>
-    private static string[] Shows(string output)
-    {
-        var commands = new[] { "waited ", "tapped ", "dragged ", "no such active object" };
-        return output.Split("\nshown").SkipLast(1).Select(part => string.Join("\n", part.Split('\n').Reverse()
-            .TakeWhile(line => !commands.Any(line.StartsWith)).Reverse())).ToArray();
-    }
-
     private static string Block(string shown)
     {
         return Regex.Match(shown, @"world: MainScene, block (-?\d+)").Groups[1].Value;
@@ -44,7 +36,7 @@ public class FarmJobTests
     {
         using (var s = Session(0, new int[0]))
         {
-            var shows = Shows(s.Run("wait 3", "show", "drag 300 100 0.88", "show", "tap BtnSet", "drag -100 0 1.4", "show",
+            var shows = HostSession.Shows(s.Run("wait 3", "show", "drag 300 100 0.88", "show", "tap BtnSet", "drag -100 0 1.4", "show",
                 "tap btnClose", "wait 0.5", "drag -100 0 1.4", "show"));
 
             Assert.Equal(new[] { "461", "462", "462", "460" }, shows.Select(Block));
@@ -52,20 +44,22 @@ public class FarmJobTests
         }
     }
 
-    // 8: corn grows 5 s a stage. Sowing hides BtnPlant and shows the countdown; the button is back after each stage; the
-    // harvest puts 1 to 3 corn a dirt (16 dirts) into the produce list and the backpack.
+    // 8: corn grows 5 s a stage. Sowing hides BtnPlant and shows the countdown; the button is back after each stage with
+    // the next action (water, water, harvest); the harvest puts 1 to 3 corn a dirt (16 dirts) into the produce list and the backpack.
     [Fact]
     public void CropCycle_SowsWatersTwiceAndHarvests_IntoTheProduceList()
     {
         using (var s = Session(0, new int[0]))
         {
-            var shows = Shows(s.Run("wait 3", "drag 300 100 0.88", "show", "tap BtnPlant", "wait 1", "show", "wait 4.5", "show",
+            var shows = HostSession.Shows(s.Run("wait 3", "drag 300 100 0.88", "show", "tap BtnPlant", "wait 1", "show", "wait 4.5", "show",
                 "tap BtnPlant", "wait 5.5", "show", "tap BtnPlant", "wait 5.5", "show", "tap BtnPlant", "wait 1", "show"));
 
-            Assert.Contains("BtnPlant (button)", shows[0]);
+            Assert.Contains("BtnPlant (button sow)", shows[0]);
             Assert.DoesNotContain("BtnPlant", shows[1]);
             Assert.Contains("text: 00:05", shows[1]);
-            Assert.All(shows.Skip(2), shown => Assert.Contains("BtnPlant (button)", shown));
+            Assert.Contains("BtnPlant (button water)", shows[2]);
+            Assert.Contains("BtnPlant (button water)", shows[3]);
+            Assert.Contains("BtnPlant (button harvest)", shows[4]);
             int corn = s.Saved().BackpackItemMap[Corn];
             Assert.InRange(corn, 16, 48);
             Assert.Contains("text: " + corn + "\n", shows[5]);
@@ -80,13 +74,13 @@ public class FarmJobTests
     {
         using (var s = Session(0, new int[0]))
         {
-            var shows = Shows(s.Run("wait 3", "tap BtnEnhance", "wait 2.5", "drag 300 100 0.88", "show", "wait 178", "show"));
+            var shows = HostSession.Shows(s.Run("wait 3", "tap BtnEnhance", "wait 2.5", "drag 300 100 0.88", "show", "wait 178", "show"));
 
             Assert.Contains("TextEnhanceTime: 02:57", shows[0]);
-            Assert.Contains("BtnPlantEnhance (button)", shows[0]);
+            Assert.Contains("BtnPlantEnhance (button sowSuper)", shows[0]);
             Assert.DoesNotContain("BtnPlant ", shows[0]);
             Assert.DoesNotContain("TextEnhanceTime", shows[1]);
-            Assert.Contains("BtnPlant (button)\n  BtnPlantEnhance (button)", shows[1]);
+            Assert.Contains("BtnPlant (button sow)\n  BtnPlantEnhance (button sowSuper)", shows[1]);
         }
     }
 
@@ -97,7 +91,7 @@ public class FarmJobTests
     {
         using (var s = Session(1000, new int[0]))
         {
-            var shows = Shows(s.Run("wait 3", "drag 100 0 1.25", "show", "wait 1", "show"));
+            var shows = HostSession.Shows(s.Run("wait 3", "drag 100 0 1.25", "show", "wait 1", "show"));
 
             Assert.Contains("TextGold: 980", shows[0]);
             Assert.Contains("/textNum: 80", shows[0]);
@@ -118,7 +112,7 @@ public class FarmJobTests
         using (var s = Session(0, new[] { 463, 464 }, (Corn, 20), (Tomato, 5)))
         {
             s.Env["FARM_SEED"] = "2";
-            var shows = Shows(s.Run("wait 3", "show", "drag 100 5 2.2", "show", "wait 3", "show"));
+            var shows = HostSession.Shows(s.Run("wait 3", "show", "drag 100 5 2.2", "show", "wait 3", "show"));
 
             Assert.Contains("text: 20\n  text: 5\n", shows[0]);
             Assert.DoesNotContain("[SellDialog]", shows[1]);
@@ -138,7 +132,7 @@ public class FarmJobTests
         {
             using (var s = Session(0, new[] { 463, 464 }, (Corn, 20), (Tomato, 5)))
             {
-                var shows = Shows(s.Run("wait 3", "drag 100 5 2.2", "show", "wait 4", answer, "wait 3", "show"));
+                var shows = HostSession.Shows(s.Run("wait 3", "drag 100 5 2.2", "show", "wait 4", answer, "wait 3", "show"));
 
                 Assert.Contains("[SellDialog]", shows[0]);
                 Assert.Contains("TextMulti: X4", shows[0]);
@@ -154,7 +148,7 @@ public class FarmJobTests
     {
         using (var s = Session(50, new int[0]))
         {
-            var shown = Shows(s.Run("wait 3", "drag 100 0 2", "show"))[0];
+            var shown = HostSession.Shows(s.Run("wait 3", "drag 100 0 2", "show"))[0];
 
             Assert.Contains("TextGold: 2", shown);
             Assert.Contains("/textNum: 52", shown);
@@ -169,7 +163,7 @@ public class FarmJobTests
     {
         using (var s = Session(1000, new[] { 463, 464, 465, 466, 467, 468, 469 }))
         {
-            var shown = Shows(s.Run("wait 3", "drag 100 3 7", "show"))[0];
+            var shown = HostSession.Shows(s.Run("wait 3", "drag 100 3 7", "show"))[0];
 
             Assert.Contains("/textNum: lv:5", shown);
             Assert.Equal("469", Block(shown));
@@ -184,7 +178,7 @@ public class FarmJobTests
     {
         using (var s = Session(0, new[] { 463, 464 }))
         {
-            var shown = Shows(s.Run("wait 3", "drag 100 5 2.2", "wait 1", "show"))[0];
+            var shown = HostSession.Shows(s.Run("wait 3", "drag 100 5 2.2", "wait 1", "show"))[0];
 
             Assert.Equal("464", Block(shown));
             Assert.DoesNotContain("[SellDialog]", shown);

@@ -25,19 +25,13 @@ public class FishJobTests
         return session;
     }
 
-    /// <summary>What each `show` printed, in order.</summary>
-    private static string[] Shows(string output)
-    {
-        return output.Split("shown\n").SkipLast(1).ToArray();
-    }
-
     private static int Capacity(string show)
     {
         return int.Parse(Regex.Match(show, @"船舱容量:(\d+)/").Groups[1].Value);
     }
 
     [Fact]
-    public void FishButtonTakesALevelTenPlayerToSeaAndClosingComesBackWithGoldAndBackpack()
+    public void FishButtonTakesALevelTenPlayerToSeaAndClosingComesBackToTheFarmAsItWas()
     {
         using (var session = AtLevel(300, 900))
         {
@@ -45,9 +39,14 @@ public class FishJobTests
             Assert.Contains("Content: 全新海域场景将在10级开启哦！", below);
             Assert.Contains("world: MainScene", below);
         }
-        using (var session = AtLevel(LevelTen, 900, d => { d.DiamondNum = 7; d.BackpackItemMap[10001] = 5; }))
+        using (var session = AtLevel(LevelTen, 900, d =>
         {
-            var shows = Shows(session.Run(Sea, "show", "tap btnClose", "wait 5", "show"));
+            d.DiamondNum = 7;
+            d.BackpackItemMap[10001] = 5;
+            d.FarmerMap[0] = new sFarmerInfo { _id = 0, _warehouseId = 466, _index = 0, _level = 1, _blockIndex = 462 };
+        }))
+        {
+            var shows = HostSession.Shows(session.Run(Sea, "show", "tap btnClose", "wait 5", "show"));
             Assert.Contains("[FishView]", shows[0]);
             Assert.Contains("TextGold: 900\n  TextDiamond: 7\n", shows[0]);
             Assert.Contains("TextLevel: 等级:10", shows[0]);
@@ -59,6 +58,7 @@ public class FishJobTests
             var saved = session.Saved();
             Assert.Equal(900, saved.GoldNum);
             Assert.Equal(5, saved.BackpackItemMap[10001]);
+            Assert.Single(saved.FarmerMap);
         }
     }
 
@@ -67,7 +67,7 @@ public class FishJobTests
     {
         using (var session = AtLevel(LevelTen, 0))
         {
-            var shows = Shows(session.Run(Sea, "drag 0 100 1", "show", "drag -100 -100 1", "show"));
+            var shows = HostSession.Shows(session.Run(Sea, "drag 0 100 1", "show", "drag -100 -100 1", "show"));
             Assert.Contains("boat at (15.0, 0.0, -24.8)", shows[0]);
             Assert.Contains("boat at (7.8, 0.0, -32.0)", shows[1]);
         }
@@ -78,7 +78,7 @@ public class FishJobTests
     {
         using (var session = AtLevel(LevelTen, 0))
         {
-            var shows = Shows(session.Run(Sea, "drag 0 100 2", "show", "drag 0 -100 1", "wait 3", "show",
+            var shows = HostSession.Shows(session.Run(Sea, "drag 0 100 2", "show", "drag 0 -100 1", "wait 3", "show",
                 "drag 0 100 1", "wait 6", "show"));
             Assert.Contains("FishSlider(Clone)/TextSlider", shows[0]);
             Assert.Equal(0, Capacity(shows[0]));
@@ -94,7 +94,7 @@ public class FishJobTests
     {
         using (var session = AtLevel(LevelTen, 50))
         {
-            var shows = Shows(session.Run(Sea, "drag 0 100 2", "wait 6", "drag 0 -100 1", "show", "drag 0 -100 2.5", "show"));
+            var shows = HostSession.Shows(session.Run(Sea, "drag 0 100 2", "wait 6", "drag 0 -100 1", "show", "drag 0 -100 2.5", "show"));
             var price = int.Parse(Regex.Match(shows[0], @"TextPrice: (\d+)").Groups[1].Value);
             Assert.True(Capacity(shows[0]) > 0 && price > 0);
             Assert.Contains("TextGold: " + (50 + price) + "\n", shows[1]);
@@ -109,7 +109,7 @@ public class FishJobTests
     {
         using (var session = AtLevel(LevelTen, 1000))
         {
-            var shows = Shows(session.Run(Sea, "tap BtnBoat", "show", "tap BtnUpgrade3002", "tap BtnUpgrade3003", "tap BtnUpgrade3004",
+            var shows = HostSession.Shows(session.Run(Sea, "tap BtnBoat", "show", "tap BtnUpgrade3002", "tap BtnUpgrade3003", "tap BtnUpgrade3004",
                 "tap BtnUpgrade3002", "wait 1", "show", "tap btnClose", "drag 0 100 1", "show", "drag 0 100 0.6", "wait 1", "show"));
             Assert.Contains("TextName: 船舱\n  TextValue: <color=cyan>15</color> <color=#117799>>></color><color=red>20</color>", shows[0]);
             Assert.Contains("TextGold: 0\n", shows[1]);
@@ -143,7 +143,7 @@ public class FishJobTests
         using (var session = AtLevel(LevelTen, 0, d => d.BoatLevel[3003] = 2))
         {
             var commands = new[] { Sea, "drag 100 0 3" }.Concat(Enumerable.Repeat("wait 0.5\nshow", 60));
-            var shows = Shows(session.Run(commands.ToArray()));
+            var shows = HostSession.Shows(session.Run(commands.ToArray()));
             Assert.All(shows, s => Assert.InRange(Capacity(s), 0, 15));
             Assert.Contains(shows, s => s.Contains("CommonTip(Clone)/textContent: 船舱容量不足!"));
         }
@@ -154,7 +154,7 @@ public class FishJobTests
     {
         using (var session = AtLevel(LevelTen, 0))
         {
-            var shows = Shows(session.Run(Sea, "drag 100 0 1.5", "show", "drag -100 0 3", "show", "drag 100 0 1", "show"));
+            var shows = HostSession.Shows(session.Run(Sea, "drag 100 0 1.5", "show", "drag -100 0 3", "show", "drag 100 0 1", "show"));
             Assert.Contains("boat at (30.", shows[0]);
             Assert.DoesNotContain("BridgeLimit", shows[0]);
             Assert.Contains("BridgeLimit(Clone)/Text: Lv:12", shows[1]);

@@ -17,12 +17,6 @@ public class GiftJobTests : IDisposable
 {
     private const string Alert = "今天已经签到过了,记得明天再来哦！";
 
-    /// <summary>What each `show` printed, in order.</summary>
-    private static string[] Shows(string output)
-    {
-        return output.Split("shown\n").SkipLast(1).Select(s => s.Substring(s.IndexOf('[') < 0 ? 0 : s.IndexOf('['))).ToArray();
-    }
-
     /// <summary>The texts of the objects of that name in one show, in order.</summary>
     private static string[] Texts(string show, string name)
     {
@@ -77,7 +71,7 @@ public class GiftJobTests : IDisposable
         using (var session = Played(data))
         {
             // Day 1: today's gold shows, later days are hidden; the ad pays twice the day's amount; then only "claimed".
-            var shows = Shows(session.Run("wait 0.5", "tap BtnSign", "show", "tap BtnDoubleReward", "wait 0.2", "show",
+            var shows = HostSession.Shows(session.Run("wait 0.5", "tap BtnSign", "show", "tap BtnDoubleReward", "wait 0.2", "show",
                 "tap btnClose", "wait 3", "tap BtnSign", "wait 3.5", "show"));
             var days = Texts(shows[0], "textNum");
             Assert.Matches(@"^金币X[\d.]+K?$", days[0]);
@@ -91,7 +85,7 @@ public class GiftJobTests : IDisposable
 
             // Day 2: offered the day after; the free button (after 3 s) pays the amount once.
             SignedYesterday(session);
-            shows = Shows(session.Run("wait 0.5", "tap BtnSign", "wait 3.5", "show", "tap BtnNormalReward", "wait 0.2", "show",
+            shows = HostSession.Shows(session.Run("wait 0.5", "tap BtnSign", "wait 3.5", "show", "tap BtnNormalReward", "wait 0.2", "show",
                 "tap btnClose", "wait 3"));
             Assert.Matches(@"^最低X", Texts(shows[0], "textNum")[0]);
             Assert.Contains("BtnDoubleReward (button)", shows[0]);
@@ -101,7 +95,7 @@ public class GiftJobTests : IDisposable
 
             // Day 3: only the ad button; it gives the first skin not owned.
             SignedYesterday(session);
-            shows = Shows(session.Run("wait 0.5", "tap BtnSign", "wait 3.5", "show", "tap QuickReward", "wait 0.2", "show", "tap btnClose"));
+            shows = HostSession.Shows(session.Run("wait 0.5", "tap BtnSign", "wait 3.5", "show", "tap QuickReward", "wait 0.2", "show", "tap btnClose"));
             Assert.Contains("QuickReward (button)", shows[0]);
             Assert.DoesNotContain("BtnNormalReward", shows[0]);
             Assert.Equal(1, Reward(shows[1]));
@@ -119,7 +113,7 @@ public class GiftJobTests : IDisposable
             });
             SignedYesterday(session);
             float gold = session.Saved().GoldNum;
-            shows = Shows(session.Run("wait 0.5", "tap BtnSign", "show", "tap QuickReward", "wait 0.2", "show", "tap btnClose", "wait 3"));
+            shows = HostSession.Shows(session.Run("wait 0.5", "tap BtnSign", "show", "tap QuickReward", "wait 0.2", "show", "tap btnClose", "wait 3"));
             Assert.Matches(@"^盲盒X", Texts(shows[0], "textNum").Last());
             int seventh = Reward(shows[1]);
             Assert.Equal(DayNum(session, 7), seventh);
@@ -133,7 +127,7 @@ public class GiftJobTests : IDisposable
     {
         using (var session = Played(HostSession.PastTutorial(0, HostSession.Cheapest(33))))
         {
-            var shows = Shows(session.Run("wait 0.5", "tap BtnPiggyBank", "show", "tap btnBuy", "wait 0.2", "show", "tap btnClose", "wait 2", "show"));
+            var shows = HostSession.Shows(session.Run("wait 0.5", "tap BtnPiggyBank", "show", "tap btnBuy", "wait 0.2", "show", "tap btnClose", "wait 2", "show"));
             Assert.Contains("[PiggyBankDialog]", shows[0]);
             Assert.DoesNotContain("TextPiggyBankCD", shows[0]);
             Assert.Contains("[CommonRewardDialog]", shows[1]);
@@ -150,7 +144,7 @@ public class GiftJobTests : IDisposable
     {
         using (var session = Played(HostSession.PastTutorial(0, HostSession.Cheapest(31))))
         {
-            var shows = Shows(session.Run("wait 0.5", "tap BtnMagicGift", "show", "tap BtnAD", "wait 0.2", "show", "tap btnClose", "wait 2",
+            var shows = HostSession.Shows(session.Run("wait 0.5", "tap BtnMagicGift", "show", "tap BtnAD", "wait 0.2", "show", "tap btnClose", "wait 2",
                 "tap BtnMagicGift", "wait 1", "show", "tap BtnAD", "wait 0.2", "show", "wait 120", "show"));
             int gold = Reward(shows[1]);
             Assert.Contains("  TextNum: X" + MathUtils.GetShowNum(gold) + "\n", shows[0]);
@@ -172,7 +166,7 @@ public class GiftJobTests : IDisposable
         // cells not bought, so the way between them is bought.
         using (var session = Played(HostSession.PastTutorial(0, 463, 415, 369, 323, 370, 371, 372, 326, 327, 328, 329, 330, 376)))
         {
-            var shows = Shows(session.Run("wait 0.5",
+            var shows = HostSession.Shows(session.Run("wait 0.5",
                 "drag 100 0 2", "show", "tap BtnMultiReward", "wait 3",
                 "drag -100 0 1", "drag 0 -100 2", "show", "tap BtnRward", "wait 0.5",
                 "drag 0 -100 1", "show", "tap BtnRward", "wait 0.5",
@@ -207,7 +201,7 @@ public class GiftJobTests : IDisposable
         data.VehicleIdList.Add(1);
         using (var session = Played(data))
         {
-            var shows = Shows(session.Run("wait 0.5", "drag 0 -100 1.13", "show", "drag 0 100 1.13", "drag 100 0 1.55", "show"));
+            var shows = HostSession.Shows(session.Run("wait 0.5", "drag 0 -100 1.13", "show", "drag 0 100 1.13", "drag 100 0 1.55", "show"));
             Assert.Contains("world: MainScene, block 369", shows[0]);
             Assert.Contains("world: MainScene, block 463", shows[1]);
             Assert.DoesNotContain("[BlinkBoxRewardDialog]", shows[0] + shows[1]);
@@ -224,7 +218,7 @@ public class GiftJobTests : IDisposable
         data.WarehouseMap[466] = new WarehouseInfo { _index = 466, _itemInfoMap = { [10002] = new ItemInfo(10002, 7) } };
         using (var session = Played(data))
         {
-            var shows = Shows(session.Run("wait 0.5",
+            var shows = HostSession.Shows(session.Run("wait 0.5",
                 // grow the corn of 462: sow, water, water, standing at its centre
                 "drag 100 0 0.83", "drag 0 100 0.27", "tap BtnPlant", "wait 6", "tap BtnPlant", "wait 6", "tap BtnPlant", "wait 6",
                 "drag 0 -100 0.7", "drag 100 0 2", "show", "tap BtnSell", "wait 0.5", "show",
@@ -255,7 +249,7 @@ public class GiftJobTests : IDisposable
         data.BlinkBoxReward[3] = 1;
         using (var session = Played(data))
         {
-            var shows = Shows(session.Run("wait 0.5", "drag 100 0 5.1", "show"));
+            var shows = HostSession.Shows(session.Run("wait 0.5", "drag 100 0 5.1", "show"));
             Assert.Contains("world: MainScene, block 468", shows[0]);
             Assert.DoesNotContain("[OneClickSellDialog]", shows[0]);
         }

@@ -14,12 +14,6 @@ using Xunit;
 // a drag moves it 7 units a second, and an unbought plot's wall holds it while its price drains.
 public class GuideJobTests
 {
-    /// <summary>What each `show` printed, in order.</summary>
-    private static string[] Shows(string output)
-    {
-        return output.Split("shown\n").SkipLast(1).ToArray();
-    }
-
     /// <summary>A game in the tutorial at the given step, past the story, with the plots bought and their blind boxes seen.</summary>
     private static HostSession InTutorial(eGuideStep step, float gold, int exp, params int[] bought)
     {
@@ -37,7 +31,7 @@ public class GuideJobTests
         using (var session = new HostSession())
         {
             session.Save(new StorageData());
-            var shows = Shows(session.Run("wait 6", "show", "wait 3", "show", "wait 33", "show"));
+            var shows = HostSession.Shows(session.Run("wait 6", "show", "wait 3", "show", "wait 33", "show"));
             var dialogues = shows.Take(2).Select(s => int.Parse(Assert.Single(Regex.Matches(s, @"Dialogue(\d+):")).Groups[1].Value)).ToArray();
             Assert.Equal(dialogues[0] + 1, dialogues[1]);
             Assert.DoesNotContain("[StoryView]", shows[2]);
@@ -65,7 +59,7 @@ public class GuideJobTests
         // From the first step: into the corn field 462, its four actions, then the plot 463 (its box already seen).
         using (var session = InTutorial(eGuideStep.BaseOperate, 0, 0))
         {
-            var shows = Shows(session.Run("wait 6", "drag 100 0 0.85", "drag 0 100 0.3", "wait 1", "show",
+            var shows = HostSession.Shows(session.Run("wait 6", "drag 100 0 0.85", "drag 0 100 0.3", "wait 1", "show",
                 "tap BtnPlant", "wait 8", "show", "tap BtnPlant", "wait 8", "show", "tap BtnPlant", "wait 8", "show",
                 "tap BtnPlant", "wait 3", "show", "tap btnClose", "wait 2", "drag 100 0 1.2", "wait 1", "show"));
             Assert.Contains("Text: 点击按钮播种", shows[0]);
@@ -82,7 +76,7 @@ public class GuideJobTests
         // Past the strength tip, the apple tree plot 325 is reached over 463, 417 and the bridge 371.
         using (var session = InTutorial(eGuideStep.StrengthTip, 400, 110, 463, 464, 465, 466, 417, 371))
         {
-            var shows = Shows(session.Run("wait 6", "show", "drag 100 0 1.57", "drag 0 -100 3.5", "wait 1", "show"));
+            var shows = HostSession.Shows(session.Run("wait 6", "show", "drag 100 0 1.57", "drag 0 -100 3.5", "wait 1", "show"));
             Assert.DoesNotContain("BtnTask", shows[0]);
             Assert.DoesNotContain("BtnEnhance", shows[0]);
             Assert.Contains("world: MainScene, block 325", shows[1]);
@@ -107,7 +101,7 @@ public class GuideJobTests
             data.TaskParam = 14;
             // 14 plots open; the 15th is 415, south of the spawn.
             session.Save(data, StorageMgr.STORYPLAYEND, StorageMgr.FIRST_COMPLETE);
-            var shows = Shows(session.Run("wait 6", "show", "tap BtnTaskBg", "show", "tap btnClose",
+            var shows = HostSession.Shows(session.Run("wait 6", "show", "tap BtnTaskBg", "show", "tap btnClose",
                 "drag 0 -100 1.2", "wait 1", "show", "tap BtnTaskBg", "wait 1", "show", "tap btnClose", "wait 3", "show"));
             Assert.Contains("TextTask: 解锁15块土地\n  TextTaskInfo: 14/15", shows[0]);
             Assert.Contains("[TaskDialog]\n  TextGold: 500\n  TextTask: 解锁15块土地\n  SliderTask (slider 0.93)\n  TextProgress: 14/15\n  BtnDo (button)\n  Text: 前往", shows[1]);
@@ -130,7 +124,7 @@ public class GuideJobTests
             data.Exp = 355;
             // 5 exp below shown level 10; the grass plot 415, south of the spawn, gives 10.
             session.Save(data, StorageMgr.STORYPLAYEND, StorageMgr.FIRST_COMPLETE);
-            var shows = Shows(session.Run("wait 6", "show", "tap BtnFish", "show", "tap BtnConfirm", "drag 0 -100 1.2", "wait 1", "show",
+            var shows = HostSession.Shows(session.Run("wait 6", "show", "tap BtnFish", "show", "tap BtnConfirm", "drag 0 -100 1.2", "wait 1", "show",
                 "tap btnClose", "tap BtnFish", "wait 3", "show"));
             Assert.Contains("TextLevel: lv:9\n  SliderLevelProgress (slider 0.92)\n  TextLevelProgress: 55/60", shows[0]);
             Assert.Contains("Content: 全新海域场景将在10级开启哦！", shows[1]);
@@ -147,7 +141,7 @@ public class GuideJobTests
         // East along row 10 to the warehouse plot 466, then back into column 5 and south to the worker plot 419.
         using (var session = InTutorial(eGuideStep.WarehouseTip, 1000, 110, 463, 464, 465))
         {
-            var shows = Shows(session.Run("wait 6", "drag 100 0 5", "wait 1", "show", "tap btnClose", "wait 2", "show",
+            var shows = HostSession.Shows(session.Run("wait 6", "drag 100 0 5", "wait 1", "show", "tap btnClose", "wait 2", "show",
                 "drag -100 0 0.3", "drag 0 -100 3", "wait 1", "show", "tap btnClose", "wait 2", "show"));
             Assert.Contains("[NewFeatureDialog]\n  btnClose (button)\n  TextNum: 仓库", shows[0]);
             Assert.DoesNotContain("[NewFeatureDialog]", shows[1]);

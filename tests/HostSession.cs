@@ -62,6 +62,14 @@ public sealed class HostSession : IDisposable
         }
     }
 
+    /// <summary>What each `show` of a run printed, in order: the lines between the command before it and "shown".</summary>
+    public static string[] Shows(string output)
+    {
+        var echo = new System.Text.RegularExpressions.Regex(@"^(waited|dragged|tapped|typed|no such active object|unknown command) ");
+        return output.Split("\nshown").SkipLast(1).Select(part => string.Join("\n", part.Split('\n').Reverse()
+            .TakeWhile(line => !echo.IsMatch(line)).Reverse())).ToArray();
+    }
+
     /// <summary>The PlayerPrefs the last run left (ints and strings in one map).</summary>
     public Dictionary<string, JsonElement> Prefs()
     {

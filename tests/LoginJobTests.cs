@@ -8,12 +8,6 @@ public class LoginJobTests
 {
     private const string ValidId = "110101199003071234";
 
-    /// <summary>What each `show` printed, in order.</summary>
-    private static string[] Shows(string output)
-    {
-        return output.Split("shown\n").SkipLast(1).Select(s => s.Substring(s.IndexOf('[') < 0 ? 0 : s.IndexOf('['))).ToArray();
-    }
-
     private static HostSession PlayedGame()
     {
         var session = new HostSession();
@@ -28,7 +22,7 @@ public class LoginJobTests
         {
             var output = session.Run("wait 0.5", "tap BtnGameAgreement", "show", "tap btnClose", "tap BtnPrivacyAgreement", "show",
                 "tap btnClose", "show", "tap BtnReject", "show");
-            var shows = Shows(output);
+            var shows = HostSession.Shows(output);
             Assert.Equal(3, shows.Length);
             Assert.Contains("[GameAgreementDialog]", shows[0]);
             Assert.Contains("[PrivacyAgreementDialog]", shows[1]);
@@ -39,7 +33,7 @@ public class LoginJobTests
             Assert.False(session.Prefs().ContainsKey(StorageMgr.AGREEMENT));
 
             output = session.Run("wait 0.5", "show", "tap BtnClose", "show");
-            Assert.Contains("[LimitsOfAuthorityDialog]", Assert.Single(Shows(output)));
+            Assert.Contains("[LimitsOfAuthorityDialog]", Assert.Single(HostSession.Shows(output)));
             Assert.EndsWith("tapped BtnClose\nquit\n", output);
         }
     }
@@ -73,7 +67,7 @@ public class LoginJobTests
                 "type InputName 张三", "tap BtnOk", "show",
                 "type InputId 1101011990", "tap BtnOk", "wait 0.1", "show",
                 "type InputId " + ValidId, "tap BtnOk", "wait 1", "tap BtnCommonClosed", "tap BtnSet", "show");
-            var shows = Shows(output);
+            var shows = HostSession.Shows(output);
             Assert.Contains("[RealNameDialog]", shows[0]);
             Assert.Contains("world: LoginScene", shows[0]);
             Assert.Contains("MessageTips: 名字不得为空,请重新填写", shows[1]);
@@ -87,7 +81,7 @@ public class LoginJobTests
             Assert.Equal(1, prefs[StorageMgr.ID_CARD_CHECK].GetInt32());
             Assert.Equal(ValidId, prefs[StorageMgr.IDNUM].GetString());
 
-            var later = Assert.Single(Shows(session.Run("wait 1", "show")));
+            var later = Assert.Single(HostSession.Shows(session.Run("wait 1", "show")));
             Assert.DoesNotContain("[RealNameDialog]", later);
             Assert.Contains("world: MainScene", later);
         }
@@ -98,7 +92,7 @@ public class LoginJobTests
     {
         using (var session = new HostSession())
         {
-            var shows = Shows(session.Run("wait 0.5", "tap BtnAgeTip", "show", "tap btnClose", "show",
+            var shows = HostSession.Shows(session.Run("wait 0.5", "tap BtnAgeTip", "show", "tap btnClose", "show",
                 "tap BtnOk", "wait 0.1", "tap BtnAgeTip", "show", "tap btnClose", "show"));
             Assert.Contains("[LoginView]", shows[0]);
             Assert.Contains("[AgeTipDialog]", shows[0]);
@@ -127,14 +121,14 @@ public class LoginJobTests
         using (var session = PlayedGame())
         {
             var off = session.Run("wait 1", "tap BtnSet", "show", "tap toggleBgm", "tap toggleSound", "show");
-            Assert.Contains("toggleSound (toggle on)\n  toggleBgm (toggle on)", Shows(off)[0]);
-            Assert.Contains("toggleSound (toggle off)\n  toggleBgm (toggle off)", Shows(off)[1]);
-            Assert.Contains("audio: music playing at volume 0, sound at volume 0", Shows(off)[1]);
+            Assert.Contains("toggleSound (toggle on)\n  toggleBgm (toggle on)", HostSession.Shows(off)[0]);
+            Assert.Contains("toggleSound (toggle off)\n  toggleBgm (toggle off)", HostSession.Shows(off)[1]);
+            Assert.Contains("audio: music playing at volume 0, sound at volume 0", HostSession.Shows(off)[1]);
             var prefs = session.Prefs();
             Assert.Equal(1, prefs["bgm"].GetInt32());
             Assert.Equal(1, prefs["sound"].GetInt32());
 
-            var on = Shows(session.Run("wait 1", "tap BtnSet", "show", "tap toggleBgm", "tap toggleSound", "show"));
+            var on = HostSession.Shows(session.Run("wait 1", "tap BtnSet", "show", "tap toggleBgm", "tap toggleSound", "show"));
             Assert.Contains("toggleSound (toggle off)\n  toggleBgm (toggle off)", on[0]);
             Assert.Contains("audio: music stopped", on[0]);
             Assert.Contains("toggleSound (toggle on)\n  toggleBgm (toggle on)", on[1]);
