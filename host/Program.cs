@@ -41,7 +41,14 @@ public static class Program
             {
                 break;
             }
-            Console.WriteLine(Run(words[0], words.Length > 1 ? words[1] : ""));
+            try
+            {
+                Console.WriteLine(Run(words[0], words.Length > 1 ? words[1] : ""));
+            }
+            catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException)
+            {
+                Console.WriteLine("bad arguments: " + line.Trim());
+            }
         }
         EngineHost.Quit();
         Console.WriteLine("quit");

@@ -4,16 +4,16 @@ using Ads;
 
 /// <summary>
 /// Rewarded videos. The ad network may report the end of a video on another thread, so the
-/// report is posted back to the main thread's SynchronizationContext (captured at OnStart) and
+/// report is posted back to the SynchronizationContext of the (main) thread that showed it and
 /// runs in a frame.
 /// </summary>
 public class ADMgr : Singleton<ADMgr>
 {
-    private SynchronizationContext _context;
-
+    /// <summary>
+    /// Called by LogicManager; nothing to prepare.
+    /// </summary>
     public void OnStart()
     {
-        _context = SynchronizationContext.Current;
     }
 
     /// <summary>
@@ -22,11 +22,7 @@ public class ADMgr : Singleton<ADMgr>
     /// </summary>
     public void ShowVideoSimplicity(Action onReward)
     {
-        if (_context == null)
-        {
-            _context = SynchronizationContext.Current;
-        }
-        var context = _context;
+        var context = SynchronizationContext.Current;
         Singleton<UIManager>.Instance.ShowBlock();
         AdNetwork.ShowRewardedVideo(watched =>
         {

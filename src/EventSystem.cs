@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.ExceptionServices;
+using System.Threading;
 using UnityEngine;
 
 namespace MEvent
@@ -11,7 +13,7 @@ namespace MEvent
     /// that frame's destroys. Dispatch runs over a snapshot of the handlers: a handler bound during it
     /// is first called by the next event, one unbound during it is no longer called. A handler whose
     /// object has been destroyed (TreeView and WarehouseBillboard never unbind) is unbound instead of
-    /// called. An exception in a handler is logged and the other handlers still run.
+    /// called. An exception in a handler does not stop the others (see ThrowLater).
     /// </summary>
     public class EventSystem : Singleton<EventSystem>
     {
@@ -63,7 +65,6 @@ namespace MEvent
             {
                 return;
             }
-            args = args ?? Array.Empty<object>();
             foreach (var eo in list.ToArray())
             {
                 if (!eo.Bound)
@@ -81,9 +82,25 @@ namespace MEvent
                 }
                 catch (Exception e)
                 {
-                    Debug.LogError(e);
+                    ThrowLater(e);
                 }
             }
+        }
+
+        /// <summary>
+        /// Throws a handler's or timer callback's exception again, alone, in the next frame (posted to the
+        /// main thread's SynchronizationContext), where the engine reports it as uncaught (the host prints
+        /// those even with logging off); the other handlers and the caller go on. Else it is thrown at once.
+        /// </summary>
+        internal static void ThrowLater(Exception e)
+        {
+            var fault = ExceptionDispatchInfo.Capture(e);
+            var context = SynchronizationContext.Current;
+            if (context == null)
+            {
+                fault.Throw();
+            }
+            context.Post(_ => fault.Throw(), null);
         }
 
         public void FireNextFrame(eEventType type, params object[] args)

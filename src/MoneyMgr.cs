@@ -135,9 +135,9 @@ public class MoneyMgr : Singleton<MoneyMgr>
 
     /// <summary>
     /// Sells every backpack item that has a shop price and fires SellAllItem with the total, which
-    /// MainView pays out as coins; returns the total. For AssistantMgr.OneKeySell.
+    /// MainView pays out as coins. For AssistantMgr.OneKeySell.
     /// </summary>
-    public int SellAllItem()
+    public void SellAllItem()
     {
         int total = 0;
         foreach (int id in new List<int>(Data.BackpackItemMap.Keys))
@@ -153,7 +153,6 @@ public class MoneyMgr : Singleton<MoneyMgr>
         {
             Singleton<EventSystem>.Instance.Fire(eEventType.SellAllItem, total);
         }
-        return total;
     }
 
     /// <summary>

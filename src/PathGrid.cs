@@ -28,7 +28,7 @@ public class PathGrid
         _cost = new int[width * height];
         _from = new int[width * height];
         _closed = new bool[width * height];
-        foreach (var p in walkable ?? new List<Point2>())
+        foreach (var p in walkable)
         {
             if (Inside(p))
             {

@@ -51,8 +51,7 @@ public class StorageMgr : Singleton<StorageMgr>
     /// Loads sData and hands it to the managers (LogicManager runs this after the config and the
     /// timers). LoadingView runs it again after each fishing trip: the running game is then saved
     /// first, so nothing is lost and the offline time starts from now, and every manager reloads
-    /// from a fresh copy of what was written (none keeps a collection it shares with the new
-    /// sData). Then a timer writes the changes DataChange reports.
+    /// from a fresh copy of what was written. Then a timer writes the changes DataChange reports.
     /// </summary>
     public void OnStart()
     {
@@ -62,8 +61,7 @@ public class StorageMgr : Singleton<StorageMgr>
         }
         sData = Load();
         _loaded = true;
-        // Farmers and money before OfflineMgr, whose reward is paid into the warehouses; the world
-        // before DailySignMgr, whose gold reward reads the unbought blocks.
+        // The world before DailySignMgr, whose gold reward reads the unbought blocks.
         Singleton<WorldMgr>.Instance.InitData();
         Singleton<SkinMgr>.Instance.InitData();
         Singleton<VehicleMgr>.Instance.InitData();

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using UnityEngine;
 
 /// <summary>
 /// Timers counted in fixed steps: OnFixedUpdate (called once per FixedUpdate by LogicManager) is
@@ -42,14 +41,10 @@ public class TimerManager : Singleton<TimerManager>
     /// </summary>
     public void Launch(eTimerName name, int delay, int count, int interval, object owner, CommonFunc callback, params object[] args)
     {
-        if (callback == null)
-        {
-            return;
-        }
         _timers.Add(new Timer
         {
             Name = name, Owner = owner, Left = delay, Count = count == 0 ? 1 : count,
-            Interval = Math.Max(1, interval), Callback = callback, Args = args ?? Array.Empty<object>()
+            Interval = Math.Max(1, interval), Callback = callback, Args = args
         });
     }
 
@@ -71,7 +66,8 @@ public class TimerManager : Singleton<TimerManager>
 
     /// <summary>
     /// One step for the timers that exist when it starts, in launch order; timers launched by a
-    /// callback start counting at the next step. An exception in a callback is logged.
+    /// callback start counting at the next step. An exception in a callback does not stop the others
+    /// (EventSystem.ThrowLater).
     /// </summary>
     public void OnFixedUpdate()
     {
@@ -92,7 +88,7 @@ public class TimerManager : Singleton<TimerManager>
             }
             catch (Exception e)
             {
-                Debug.LogError(e);
+                MEvent.EventSystem.ThrowLater(e);
             }
         }
         _timers.RemoveAll(t => t.Dead);

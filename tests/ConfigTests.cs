@@ -1,29 +1,15 @@
-using System;
-using System.Globalization;
-using System.IO;
 using System.Linq;
-using UnityEngine;
 using Xunit;
 using static AutoConfig;
 
 // The 23 tables of bundle xml_config (assets/xml_config) as AutoConfig.InitConfig loads them, and the references between them.
-public class ConfigTests : IDisposable
+public class ConfigTests : OnRepoAssets
 {
-    private readonly string _oldDataPath = Application.dataPath;
-    private readonly CultureInfo _oldCulture = CultureInfo.CurrentCulture;
     private readonly AutoConfig _cfg = AutoConfig.Instance;
 
     public ConfigTests()
     {
-        Application.dataPath = HostSession.Assets;
-        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         _cfg.InitConfig();
-    }
-
-    public void Dispose()
-    {
-        Application.dataPath = _oldDataPath;
-        CultureInfo.CurrentCulture = _oldCulture;
     }
 
     private o_config_block BlockAt(int index) => _cfg.o_config_block_map[_cfg.o_config_farm[index]._blockId];

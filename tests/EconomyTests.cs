@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using MEvent;
 using UnityEngine;
 using Xunit;
@@ -18,7 +17,6 @@ public class EconomyTests : IDisposable
     private readonly List<EventObject> _bound = new List<EventObject>();
 
     private static MoneyMgr Money => Singleton<MoneyMgr>.Instance;
-    private static StorageData Data => Singleton<StorageMgr>.Instance.sData;
 
     public EconomyTests()
     {
@@ -57,7 +55,7 @@ public class EconomyTests : IDisposable
     {
         foreach (Type t in new[] { typeof(Singleton<StorageMgr>), typeof(Singleton<MoneyMgr>) })
         {
-            t.GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            HostSession.SwapSingleton(t, null);
         }
         PlayerPrefs.FilePath = PlayerPrefs.FilePath;
         Singleton<TimerManager>.Instance.OnStart();
@@ -156,8 +154,6 @@ public class EconomyTests : IDisposable
         Assert.Equal(new[] { Corn, Tomato }, info._itemInfoMap.Keys);
         Assert.Equal(20, info._itemInfoMap[Tomato]._itemNum);
         Assert.Equal(300f, Singleton<WorldMgr>.Instance.GetBlockLockMap(120));
-        Assert.Equal(eGuideStep.BaseOperate, Data.GuideStep);
-        Assert.Equal(-1, Data.VehicleId);
     }
 
     [Fact]

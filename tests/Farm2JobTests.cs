@@ -16,12 +16,10 @@ public class Farm2JobTests
 
     private static HostSession Session(float gold, int[] cells, Action<StorageData> setup = null)
     {
-        var s = new HostSession();
         var data = HostSession.PastTutorial(gold, cells);
         data.BlinkBoxReward[3] = 1;
         setup?.Invoke(data);
-        s.Save(data, StorageMgr.STORYPLAYEND, StorageMgr.FIRST_COMPLETE);
-        return s;
+        return HostSession.Played(data);
     }
 
     /// <summary>Warehouse 466 at a level, holding corn and tomatoes (sunflowers 0).</summary>
@@ -39,11 +37,6 @@ public class Farm2JobTests
         };
     }
 
-    private static string Block(string shown)
-    {
-        return Regex.Match(shown, @"world: MainScene, block (-?\d+)").Groups[1].Value;
-    }
-
     // 13: near the warehouse its billboard counts each crop against the capacity; walking in empties it into the
     // produce list.
     [Fact]
@@ -51,11 +44,11 @@ public class Farm2JobTests
     {
         using (var s = Session(0, new[] { 415, 416, 463, 464, 465, House }, Stock(0, 20, 5)))
         {
-            var shows = HostSession.Shows(s.Run("wait 3", "drag 100 0 2.6", "show", "drag 100 0 1.2", "wait 2", "show"));
+            var shows = HostSession.Shows(s.Run("wait 0.5", "drag 100 0 2.6", "show", "drag 100 0 1.2", "wait 2", "show"));
 
             Assert.Contains("textNum1: 20/100\n  slider2 (slider 0.05)\n  textNum2: 5/100", shows[0]);
             Assert.DoesNotContain("text: ", shows[0]);
-            Assert.Equal("466", Block(shows[1]));
+            Assert.Equal("466", HostSession.Block(shows[1]));
             Assert.Contains("textNum1: 0/100", shows[1]);
             Assert.Contains("text: 20\n  text: 5\n", shows[1]);
             var saved = s.Saved();
@@ -71,7 +64,7 @@ public class Farm2JobTests
     {
         using (var s = Session(7000, new[] { 415, 416, 463, 464, 465, House }, Stock(1, 20, 5)))
         {
-            var shows = HostSession.Shows(s.Run("wait 3", "tap BtnWarehouse", "show", "tap btn", "show", "tap btn", "show",
+            var shows = HostSession.Shows(s.Run("wait 0.5", "tap BtnWarehouse", "show", "tap btn", "show", "tap btn", "show",
                 "tap BtnReward", "wait 1", "show"));
 
             Assert.Contains("textLevel: level:1", shows[0]);
@@ -99,7 +92,7 @@ public class Farm2JobTests
     {
         using (var s = Session(3000, new[] { 415, 416, 463, 464, 465, House }, Stock(1, 0, 0)))
         {
-            var shows = HostSession.Shows(s.Run("wait 3", "tap BtnWarehouse", "tap btn", "show", "tap btn", "show"));
+            var shows = HostSession.Shows(s.Run("wait 0.5", "tap BtnWarehouse", "tap btn", "show", "tap btn", "show"));
 
             Assert.All(shows, shown => Assert.Contains("btn (button btn0)", shown));
             Assert.All(shows, shown => Assert.Contains("textLevel: level:2", shown));
@@ -116,7 +109,7 @@ public class Farm2JobTests
     {
         using (var s = Session(5000, new[] { 421, 425, 463, 464, 465, House }))
         {
-            var shows = HostSession.Shows(s.Run("wait 3", "tap BtnWorker", "show", "tap btn", "show", "tap btn", "show",
+            var shows = HostSession.Shows(s.Run("wait 0.5", "tap BtnWorker", "show", "tap btn", "show", "tap btn", "show",
                 "tap btnClose", "wait 27", "show"));
 
             Assert.Equal(new[] { "500", "1K", "1.5K" }, Regex.Matches(shows[0], @"textState: 解锁\n.*\n  textNum: (.*)")
@@ -143,7 +136,7 @@ public class Farm2JobTests
             d.FarmerMap[0] = farmer;
         }))
         {
-            var shows = HostSession.Shows(s.Run("wait 3", "drag 100 0 2.7", "wait 85", "show", "wait 25", "show"));
+            var shows = HostSession.Shows(s.Run("wait 0.5", "drag 100 0 2.7", "wait 85", "show", "wait 25", "show"));
 
             Assert.Contains("textNum1: 90/100", shows[0]);
             Assert.Contains("textNum1: 仓库已满", shows[1]);
@@ -160,7 +153,7 @@ public class Farm2JobTests
         using (var s = Session(0, new[] { 324, 325, 370, 416, 463, 464 }))
         {
             const string swipe = "drag 600 0 0.1";
-            var shows = HostSession.Shows(s.Run("wait 3", "drag 100 0 0.84", "drag 0 -100 1.8", "drag 100 0 0.7", "show",
+            var shows = HostSession.Shows(s.Run("wait 0.5", "drag 100 0 0.84", "drag 0 -100 1.8", "drag 100 0 0.7", "show",
                 "tap BtnAppleTree", "show", swipe, swipe, "show", swipe, swipe, swipe, "wait 2", "show",
                 "drag -100 0 0.9", "drag 100 0 0.9", "show", "wait 60", "drag -100 0 0.9", "drag 100 0 0.9", "show"));
 
@@ -171,7 +164,7 @@ public class Farm2JobTests
             Assert.DoesNotContain("[TreeView]", shows[3]);
             Assert.Contains("text: 5\n", shows[3]);
             Assert.Equal(5, s.Saved().BackpackItemMap[10015]);
-            Assert.Equal("325", Block(shows[4]));
+            Assert.Equal("325", HostSession.Block(shows[4]));
             Assert.DoesNotContain("BtnAppleTree", shows[4]);
             Assert.Contains("BtnAppleTree (button)", shows[5]);
         }
@@ -193,7 +186,7 @@ public class Farm2JobTests
             int gold = int.Parse(offer.Groups[1].Value);
             Assert.InRange(gold, 1000, 10000);
             Assert.DoesNotContain("[PiggyGiftDialog]", shows[1]);
-            Assert.Equal("460", Block(shows[1]));
+            Assert.Equal("460", HostSession.Block(shows[1]));
             Assert.Contains("text: 1\n", shows[2]);
             Assert.Contains("text: 1\n  text: 1\n", shows[3]);
             var saved = s.Saved();
@@ -212,11 +205,11 @@ public class Farm2JobTests
             d.VehicleId = 1;
         }))
         {
-            var shows = HostSession.Shows(s.Run("wait 3", "show", "drag 100 0 1", "drag -100 0 1", "tap BtnMount", "drag 100 0 1",
+            var shows = HostSession.Shows(s.Run("wait 0.5", "show", "drag 100 0 1", "drag -100 0 1", "tap BtnMount", "drag 100 0 1",
                 "show", "drag -100 0 1", "tap BtnMount", "drag 100 0 1", "show"));
 
             Assert.Contains("BtnMount (button)", shows[0]);
-            Assert.Equal(new[] { "461", "463", "462" }, shows.Select(Block));
+            Assert.Equal(new[] { "461", "463", "462" }, shows.Select(HostSession.Block));
         }
     }
 
@@ -227,11 +220,11 @@ public class Farm2JobTests
     {
         using (var s = Session(0, HostSession.Cheapest(28).Concat(new[] { 240, 286 }).ToArray()))
         {
-            var shows = HostSession.Shows(s.Run("wait 3", "tap BtnMap", "show", "tap BtnTransmit1", "show", "tap BtnMap",
+            var shows = HostSession.Shows(s.Run("wait 0.5", "tap BtnMap", "show", "tap BtnTransmit1", "show", "tap BtnMap",
                 "tap BtnTransmit0", "show", "drag 0 -100 0.45", "show"));
 
             Assert.Contains("[MapView]\n  BtnTransmit0 (button)\n  BtnTransmit1 (button)", shows[0]);
-            Assert.Equal(new[] { "461", "286", "460", "414" }, shows.Select(Block));
+            Assert.Equal(new[] { "461", "286", "460", "414" }, shows.Select(HostSession.Block));
             Assert.DoesNotContain("[MapView]", shows[1]);
             Assert.DoesNotContain("[MapView]", shows[2]);
             Assert.Contains("[MapView]", shows[3]);
@@ -244,7 +237,7 @@ public class Farm2JobTests
     {
         using (var s = Session(5000, new[] { 463 }))
         {
-            var shows = HostSession.Shows(s.Run("wait 3", "drag 100 0 3", "show", "wait 1", "show", "wait 3", "show"));
+            var shows = HostSession.Shows(s.Run("wait 0.5", "drag 100 0 3", "show", "wait 1", "show", "wait 3", "show"));
 
             const string saying = "集市开张啦，去卖菜吧！";
             var typed = shows.Take(2).Select(x => Regex.Match(x, @"\[ToastDialog\]\n  text: (.*)").Groups[1].Value)

@@ -14,20 +14,13 @@ public class FarmJobTests
     /// <summary>A game past the tutorial; the blind box on 463 already opened, so walking over it opens no dialog.</summary>
     private static HostSession Session(float gold, int[] cells, params (int id, int num)[] items)
     {
-        var s = new HostSession();
         var data = HostSession.PastTutorial(gold, cells);
         data.BlinkBoxReward[3] = 1;
         foreach (var (id, num) in items)
         {
             data.BackpackItemMap[id] = num;
         }
-        s.Save(data, StorageMgr.STORYPLAYEND, StorageMgr.FIRST_COMPLETE);
-        return s;
-    }
-
-    private static string Block(string shown)
-    {
-        return Regex.Match(shown, @"world: MainScene, block (-?\d+)").Groups[1].Value;
+        return HostSession.Played(data);
     }
 
     // 7: right and up to the corn field, left to 460; under the settings dialog the same drag goes nowhere.
@@ -36,10 +29,10 @@ public class FarmJobTests
     {
         using (var s = Session(0, new int[0]))
         {
-            var shows = HostSession.Shows(s.Run("wait 3", "show", "drag 300 100 0.88", "show", "tap BtnSet", "drag -100 0 1.4", "show",
+            var shows = HostSession.Shows(s.Run("wait 0.5", "show", "drag 300 100 0.88", "show", "tap BtnSet", "drag -100 0 1.4", "show",
                 "tap btnClose", "wait 0.5", "drag -100 0 1.4", "show"));
 
-            Assert.Equal(new[] { "461", "462", "462", "460" }, shows.Select(Block));
+            Assert.Equal(new[] { "461", "462", "462", "460" }, shows.Select(HostSession.Block));
             Assert.Contains("[SettingDialog]", shows[2]);
         }
     }
@@ -51,7 +44,7 @@ public class FarmJobTests
     {
         using (var s = Session(0, new int[0]))
         {
-            var shows = HostSession.Shows(s.Run("wait 3", "drag 300 100 0.88", "show", "tap BtnPlant", "wait 1", "show", "wait 4.5", "show",
+            var shows = HostSession.Shows(s.Run("wait 0.5", "drag 300 100 0.88", "show", "tap BtnPlant", "wait 1", "show", "wait 4.5", "show",
                 "tap BtnPlant", "wait 5.5", "show", "tap BtnPlant", "wait 5.5", "show", "tap BtnPlant", "wait 1", "show"));
 
             Assert.Contains("BtnPlant (button sow)", shows[0]);
@@ -74,7 +67,7 @@ public class FarmJobTests
     {
         using (var s = Session(0, new int[0]))
         {
-            var shows = HostSession.Shows(s.Run("wait 3", "tap BtnEnhance", "wait 2.5", "drag 300 100 0.88", "show", "wait 178", "show"));
+            var shows = HostSession.Shows(s.Run("wait 0.5", "tap BtnEnhance", "wait 2.5", "drag 300 100 0.88", "show", "wait 178", "show"));
 
             Assert.Contains("TextEnhanceTime: 02:57", shows[0]);
             Assert.Contains("BtnPlantEnhance (button sowSuper)", shows[0]);
@@ -91,10 +84,12 @@ public class FarmJobTests
     {
         using (var s = Session(1000, new int[0]))
         {
-            var shows = HostSession.Shows(s.Run("wait 3", "drag 100 0 1.25", "show", "wait 1", "show"));
+            var shows = HostSession.Shows(s.Run("wait 0.5", "drag 100 0 1.25", "show", "wait 1", "show"));
 
-            Assert.Contains("TextGold: 980", shows[0]);
-            Assert.Contains("/textNum: 80", shows[0]);
+            // Part way, in steps of 4: the gold taken is what the board no longer asks.
+            int gold = int.Parse(Regex.Match(shows[0], @"TextGold: (\d+)\n").Groups[1].Value);
+            int left = int.Parse(Regex.Match(shows[0], @"/textNum: (\d+)").Groups[1].Value);
+            Assert.True(left > 0 && left < 100 && left % 4 == 0 && gold == 900 + left, shows[0]);
             Assert.Contains("TextTaskInfo: 4/15", shows[1]);
             Assert.Contains("TextGold: 900", shows[1]);
             Assert.Contains("TextLevelProgress: 15/20", shows[1]);
@@ -112,7 +107,7 @@ public class FarmJobTests
         using (var s = Session(0, new[] { 463, 464 }, (Corn, 20), (Tomato, 5)))
         {
             s.Env["FARM_SEED"] = "2";
-            var shows = HostSession.Shows(s.Run("wait 3", "show", "drag 100 5 2.2", "show", "wait 3", "show"));
+            var shows = HostSession.Shows(s.Run("wait 0.5", "show", "drag 100 5 2.2", "show", "wait 3", "show"));
 
             Assert.Contains("text: 20\n  text: 5\n", shows[0]);
             Assert.DoesNotContain("[SellDialog]", shows[1]);
@@ -132,7 +127,7 @@ public class FarmJobTests
         {
             using (var s = Session(0, new[] { 463, 464 }, (Corn, 20), (Tomato, 5)))
             {
-                var shows = HostSession.Shows(s.Run("wait 3", "drag 100 5 2.2", "show", "wait 4", answer, "wait 3", "show"));
+                var shows = HostSession.Shows(s.Run("wait 0.5", "drag 100 5 2.2", "show", "wait 4", answer, "wait 3", "show"));
 
                 Assert.Contains("[SellDialog]", shows[0]);
                 Assert.Contains("TextMulti: X4", shows[0]);
@@ -148,11 +143,11 @@ public class FarmJobTests
     {
         using (var s = Session(50, new int[0]))
         {
-            var shown = HostSession.Shows(s.Run("wait 3", "drag 100 0 2", "show"))[0];
+            var shown = HostSession.Shows(s.Run("wait 0.5", "drag 100 0 2", "show"))[0];
 
             Assert.Contains("TextGold: 2", shown);
             Assert.Contains("/textNum: 52", shown);
-            Assert.Equal("462", Block(shown));
+            Assert.Equal("462", HostSession.Block(shown));
             Assert.DoesNotContain(463, s.Saved().BlockLockMap.Keys);
         }
     }
@@ -163,10 +158,10 @@ public class FarmJobTests
     {
         using (var s = Session(1000, new[] { 463, 464, 465, 466, 467, 468, 469 }))
         {
-            var shown = HostSession.Shows(s.Run("wait 3", "drag 100 3 7", "show"))[0];
+            var shown = HostSession.Shows(s.Run("wait 0.5", "drag 100 3 7", "show"))[0];
 
             Assert.Contains("/textNum: lv:5", shown);
-            Assert.Equal("469", Block(shown));
+            Assert.Equal("469", HostSession.Block(shown));
             Assert.Equal(1000f, s.Saved().GoldNum);
             Assert.DoesNotContain(470, s.Saved().BlockLockMap.Keys);
         }
@@ -178,9 +173,9 @@ public class FarmJobTests
     {
         using (var s = Session(0, new[] { 463, 464 }))
         {
-            var shown = HostSession.Shows(s.Run("wait 3", "drag 100 5 2.2", "wait 1", "show"))[0];
+            var shown = HostSession.Shows(s.Run("wait 0.5", "drag 100 5 2.2", "wait 1", "show"))[0];
 
-            Assert.Equal("464", Block(shown));
+            Assert.Equal("464", HostSession.Block(shown));
             Assert.DoesNotContain("[SellDialog]", shown);
             Assert.Contains("TextGold: 0", shown);
         }

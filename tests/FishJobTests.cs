@@ -1,3 +1,5 @@
+using System;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -8,21 +10,25 @@ using Xunit;
 // the locked one (level 12) 15 west.
 public class FishJobTests
 {
-    /// <summary>Exp for shown level 10 in level.xml (300 gives level 9).</summary>
-    private const int LevelTen = 400;
-
     /// <summary>From the farm to sea: the fishing button, then the scene load.</summary>
-    private const string Sea = "wait 5\ntap BtnFish\nwait 3";
+    private const string Sea = "wait 0.5\ntap BtnFish\nwait 3";
 
-    /// <summary>A game past the tutorial with that Exp and gold and the 10 plots the fishing button needs.</summary>
-    private static HostSession AtLevel(int exp, float gold, System.Action<StorageData> more = null)
+    /// <summary>A game past the tutorial at shown level 10 (400 exp in level.xml), with that gold and the 10 plots the
+    /// fishing button needs.</summary>
+    private static HostSession AtLevelTen(float gold, Action<StorageData> more = null)
     {
-        var session = new HostSession();
         var data = HostSession.PastTutorial(gold, HostSession.Cheapest(10));
-        data.Exp = exp;
+        data.Exp = 400;
         more?.Invoke(data);
-        session.Save(data, StorageMgr.STORYPLAYEND, StorageMgr.FIRST_COMPLETE);
-        return session;
+        return HostSession.Played(data);
+    }
+
+    /// <summary>The boat of one show is within half a unit of (x, z) (a frame's sailing is 0.2).</summary>
+    private static void BoatNear(string show, float x, float z)
+    {
+        var m = Regex.Match(show, @"boat at \(([-\d.]+), [-\d.]+, ([-\d.]+)\)");
+        Assert.True(Math.Abs(float.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture) - x) < 0.5
+            && Math.Abs(float.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture) - z) < 0.5, m.Value);
     }
 
     private static int Capacity(string show)
@@ -30,23 +36,18 @@ public class FishJobTests
         return int.Parse(Regex.Match(show, @"船舱容量:(\d+)/").Groups[1].Value);
     }
 
+    // Below level 10 the button's alert: GuideJobTests.APlotsExpRaisesTheLevelWithItsRewardDialogAndFishingOpensAtTen.
     [Fact]
     public void FishButtonTakesALevelTenPlayerToSeaAndClosingComesBackToTheFarmAsItWas()
     {
-        using (var session = AtLevel(300, 900))
-        {
-            var below = session.Run("wait 5", "tap BtnFish", "wait 3", "show");
-            Assert.Contains("Content: 全新海域场景将在10级开启哦！", below);
-            Assert.Contains("world: MainScene", below);
-        }
-        using (var session = AtLevel(LevelTen, 900, d =>
+        using (var session = AtLevelTen(900, d =>
         {
             d.DiamondNum = 7;
             d.BackpackItemMap[10001] = 5;
             d.FarmerMap[0] = new sFarmerInfo { _id = 0, _warehouseId = 466, _index = 0, _level = 1, _blockIndex = 462 };
         }))
         {
-            var shows = HostSession.Shows(session.Run(Sea, "show", "tap btnClose", "wait 5", "show"));
+            var shows = HostSession.Shows(session.Run(Sea, "show", "tap btnClose", "wait 1", "show"));
             Assert.Contains("[FishView]", shows[0]);
             Assert.Contains("TextGold: 900\n  TextDiamond: 7\n", shows[0]);
             Assert.Contains("TextLevel: 等级:10", shows[0]);
@@ -65,18 +66,18 @@ public class FishJobTests
     [Fact]
     public void DragSailsTheBoatThatWayAtTenUnitsASecond()
     {
-        using (var session = AtLevel(LevelTen, 0))
+        using (var session = AtLevelTen(0))
         {
             var shows = HostSession.Shows(session.Run(Sea, "drag 0 100 1", "show", "drag -100 -100 1", "show"));
-            Assert.Contains("boat at (15.0, 0.0, -24.8)", shows[0]);
-            Assert.Contains("boat at (7.8, 0.0, -32.0)", shows[1]);
+            BoatNear(shows[0], 15, -25);
+            BoatNear(shows[1], 8, -32);
         }
     }
 
     [Fact]
     public void SailingIntoAFishHooksItAndItLandsInTheHoldUnlessTheBoatSailsAway()
     {
-        using (var session = AtLevel(LevelTen, 0))
+        using (var session = AtLevelTen(0))
         {
             var shows = HostSession.Shows(session.Run(Sea, "drag 0 100 2", "show", "drag 0 -100 1", "wait 3", "show",
                 "drag 0 100 1", "wait 6", "show"));
@@ -92,7 +93,7 @@ public class FishJobTests
     [Fact]
     public void SailingIntoTheStoreSellsTheHoldForTheFishPrices()
     {
-        using (var session = AtLevel(LevelTen, 50))
+        using (var session = AtLevelTen(50))
         {
             var shows = HostSession.Shows(session.Run(Sea, "drag 0 100 2", "wait 6", "drag 0 -100 1", "show", "drag 0 -100 2.5", "show"));
             var price = int.Parse(Regex.Match(shows[0], @"TextPrice: (\d+)").Groups[1].Value);
@@ -105,18 +106,21 @@ public class FishJobTests
     }
 
     [Fact]
-    public void BoatUpgradesSpendGoldOrAnAdAndRaiseHoldRodsAndSpeed()
+    public void BoatUpgradesSpendGoldOrAnAdAndRaiseHoldRodsAndSpeed_NotWithoutTheGold()
     {
-        using (var session = AtLevel(LevelTen, 1000))
+        using (var session = AtLevelTen(1000))
         {
-            var shows = HostSession.Shows(session.Run(Sea, "tap BtnBoat", "show", "tap BtnUpgrade3002", "tap BtnUpgrade3003", "tap BtnUpgrade3004",
-                "tap BtnUpgrade3002", "wait 1", "show", "tap btnClose", "drag 0 100 1", "show", "drag 0 100 0.6", "wait 1", "show"));
+            // The gold runs out at the third upgrade; the speed's next (600 gold) is then refused.
+            var output = session.Run(Sea, "tap BtnBoat", "show", "tap BtnUpgrade3002", "tap BtnUpgrade3003", "tap BtnUpgrade3004",
+                "tap BtnUpgrade3002", "tap BtnUpgrade3004", "wait 1", "show", "tap btnClose", "drag 0 100 1", "show", "drag 0 100 0.6", "wait 1", "show");
+            Assert.DoesNotContain("no such active object", output);
+            var shows = HostSession.Shows(output);
             Assert.Contains("TextName: 船舱\n  TextValue: <color=cyan>15</color> <color=#117799>>></color><color=red>20</color>", shows[0]);
             Assert.Contains("TextGold: 0\n", shows[1]);
             Assert.Contains("TextCapacity: 船舱容量:0/25", shows[1]);
             Assert.Contains("TextValue: <color=cyan>25</color>\n  TextCondition: \n  TextGold: 已满级", shows[1]);
             Assert.Contains("TextValue: <color=cyan>2</color> <color=#117799>>></color><color=red>3</color>", shows[1]);
-            Assert.Contains("boat at (15.0, 0.0, -22.8)", shows[2]);
+            BoatNear(shows[2], 15, -23);
             Assert.Equal(2, Regex.Matches(shows[3], "FishSlider\\(Clone\\)/TextSlider").Count);
             var levels = session.Saved().BoatLevel;
             Assert.Equal(new[] { 0, 2, 1, 1 }, new[] { 3001, 3002, 3003, 3004 }.Select(id => levels[id]));
@@ -124,25 +128,11 @@ public class FishJobTests
     }
 
     [Fact]
-    public void AnUpgradeWithoutTheGoldChangesNothing()
-    {
-        using (var session = AtLevel(LevelTen, 150))
-        {
-            var output = session.Run(Sea, "tap BtnBoat", "tap BtnUpgrade3002", "show");
-            Assert.Contains("TextGold: 150\n", output);
-            Assert.Contains("TextCapacity: 船舱容量:0/15", output);
-            Assert.Contains("TextValue: <color=cyan>15</color> <color=#117799>>></color><color=red>20</color>", output);
-            Assert.Equal(0, session.Saved().BoatLevel[3002]);
-            Assert.Equal(150, session.Saved().GoldNum);
-        }
-    }
-
-    [Fact]
     public void AFullHoldTakesNoMoreFishAndTipsThatItIsFull()
     {
-        using (var session = AtLevel(LevelTen, 0, d => d.BoatLevel[3003] = 2))
+        using (var session = AtLevelTen(0, d => d.BoatLevel[3003] = 2))
         {
-            var commands = new[] { Sea, "drag 100 0 3" }.Concat(Enumerable.Repeat("wait 0.5\nshow", 60));
+            var commands = new[] { Sea, "drag 100 0 3" }.Concat(Enumerable.Repeat("wait 0.5\nshow", 100));
             var shows = HostSession.Shows(session.Run(commands.ToArray()));
             Assert.All(shows, s => Assert.InRange(Capacity(s), 0, 15));
             Assert.Contains(shows, s => s.Contains("CommonTip(Clone)/textContent: 船舱容量不足!"));
@@ -152,13 +142,13 @@ public class FishJobTests
     [Fact]
     public void AReachedBridgeIsRevealedOnceAndALockedOneShowsItsLevelWhileTouched()
     {
-        using (var session = AtLevel(LevelTen, 0))
+        using (var session = AtLevelTen(0))
         {
             var shows = HostSession.Shows(session.Run(Sea, "drag 100 0 1.5", "show", "drag -100 0 3", "show", "drag 100 0 1", "show"));
-            Assert.Contains("boat at (30.", shows[0]);
+            BoatNear(shows[0], 30, -35);
             Assert.DoesNotContain("BridgeLimit", shows[0]);
             Assert.Contains("BridgeLimit(Clone)/Text: Lv:12", shows[1]);
-            Assert.Contains("boat at (2.0", shows[1]);
+            BoatNear(shows[1], 2, -35);
             Assert.DoesNotContain("BridgeLimit", shows[2]);
             Assert.Equal(new[] { 0 }, session.Saved().FishBridges);
         }

@@ -6,79 +6,48 @@ using Xunit;
 // The game's framework rules: event bus, timers, time and grid maths, path grid.
 public class FrameworkTests
 {
-    // ---- FireNextFrame goes out on a later frame, never the one it was queued in ----
+    // ---- FireNextFrame goes out on a later frame, never the one it was queued in, to the handlers bound then ----
 
     [Fact]
     public void FireNextFrame_WaitsForALaterFrame()
     {
         var bus = new EventSystem();
-        int got = 0;
-        bus.Bind(eEventType.SellFish, a => got++);
-        bus.FireNextFrame(eEventType.SellFish);
-        bus.OnUpdate();
-        Assert.Equal(0, got);
-        EngineHost.RunFrame();
-        bus.OnUpdate();
-        bus.OnUpdate();
-        Assert.Equal(1, got);
-    }
-
-    [Fact]
-    public void FireNextFrame_QueuedWhileSendingWaitsAnotherFrame()
-    {
-        var bus = new EventSystem();
         var got = new List<eEventType>();
         bus.Bind(eEventType.TaskComplete, a => { got.Add(eEventType.TaskComplete); bus.FireNextFrame(eEventType.TaskUpdate); });
         bus.Bind(eEventType.TaskUpdate, a => got.Add(eEventType.TaskUpdate));
+        var unbound = bus.Bind(eEventType.AutoTextPlayEnd, a => got.Add(eEventType.AutoTextPlayEnd));
         bus.FireNextFrame(eEventType.TaskComplete);
+        bus.FireNextFrame(eEventType.AutoTextPlayEnd);
+        bus.UnBind(unbound);
+        bus.OnUpdate();
+        Assert.Empty(got);
         EngineHost.RunFrame();
         bus.OnUpdate();
+        bus.OnUpdate();
+        // Queued while sending: another frame.
         Assert.Equal(new[] { eEventType.TaskComplete }, got);
         EngineHost.RunFrame();
         bus.OnUpdate();
         Assert.Equal(new[] { eEventType.TaskComplete, eEventType.TaskUpdate }, got);
     }
 
-    [Fact]
-    public void FireNextFrame_HandlerUnboundBeforeItGoesOutIsNotCalled()
-    {
-        var bus = new EventSystem();
-        int got = 0;
-        var eo = bus.Bind(eEventType.AutoTextPlayEnd, a => got += (int)a[0]);
-        bus.FireNextFrame(eEventType.AutoTextPlayEnd);
-        bus.UnBind(eo);
-        EngineHost.RunFrame();
-        bus.OnUpdate();
-        Assert.Equal(0, got);
-    }
-
     // ---- Fire while handlers bind, unbind or fire ----
 
     [Fact]
-    public void Fire_UsesASnapshotAndSkipsHandlersUnboundDuringIt()
+    public void Fire_UsesASnapshotSkipsHandlersUnboundDuringItAndMayFireAgain()
     {
         var bus = new EventSystem();
         var got = new List<string>();
         EventObject b = null;
         CommonFunc c = a => got.Add("c");
-        bus.Bind(eEventType.SellItem, a => { got.Add("a"); bus.UnBind(b); bus.Bind(eEventType.SellItem, c); });
+        bus.Bind(eEventType.SellItem, a => { got.Add("a"); bus.UnBind(b); bus.Bind(eEventType.SellItem, c); bus.Fire(eEventType.AddGold, 2.5f); });
         b = bus.Bind(eEventType.SellItem, a => got.Add("b"));
+        bus.Bind(eEventType.AddGold, a => got.Add("gold " + (float)a[0]));
         bus.Fire(eEventType.SellItem, 1);
-        Assert.Equal(new[] { "a" }, got);
+        Assert.Equal(new[] { "a", "gold 2.5" }, got);
         got.Clear();
         bus.Fire(eEventType.SellItem, 1);
-        Assert.Equal(new[] { "a", "c" }, got);
-    }
-
-    [Fact]
-    public void Fire_IsReentrantAndPassesArgs()
-    {
-        var bus = new EventSystem();
-        float gold = 0;
-        bus.Bind(eEventType.SellFish, a => bus.Fire(eEventType.AddGold, 2.5f));
-        bus.Bind(eEventType.AddGold, a => gold += (float)a[0]);
-        bus.Fire(eEventType.SellFish);
-        Assert.Equal(2.5f, gold);
+        Assert.Equal(new[] { "a", "gold 2.5", "c" }, got);
     }
 
     [Fact]
@@ -130,23 +99,13 @@ public class FrameworkTests
     public void Timer_FirstCallAfterDelayThenEveryIntervalCountTimes()
     {
         var timers = new TimerManager();
-        var calls = new List<int>();
+        var calls = new List<string>();
         int step = 0;
-        timers.Launch(eTimerName.FishThink, 3, 3, 5, this, a => calls.Add(step));
+        timers.Launch(eTimerName.FishThink, 3, 3, 5, this, a => calls.Add("fish@" + step));
+        timers.Launch(eTimerName.CreatePiggy, GlobalDefine.Nodelay, 1, 1, this, a => calls.Add(a[0] + "@" + step), new object[] { 461 });
+        Assert.Empty(calls);
         Run(timers, 30, ref step);
-        Assert.Equal(new[] { 3, 8, 13 }, calls);
-    }
-
-    [Fact]
-    public void Timer_NoDelayFiresOnTheFirstStepAndPassesArgs()
-    {
-        var timers = new TimerManager();
-        var got = new List<object>();
-        timers.Launch(eTimerName.CreatePiggy, GlobalDefine.Nodelay, 1, 1, this, a => got.Add(a[0]), new object[] { 461 });
-        Assert.Empty(got);
-        timers.OnFixedUpdate();
-        timers.OnFixedUpdate();
-        Assert.Equal(new object[] { 461 }, got);
+        Assert.Equal(new[] { "461@1", "fish@3", "fish@8", "fish@13" }, calls);
     }
 
     [Fact]

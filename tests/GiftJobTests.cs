@@ -29,13 +29,6 @@ public class GiftJobTests : IDisposable
         return int.Parse(Regex.Match(show, @"TextNum: X(\d+)\n").Groups[1].Value);
     }
 
-    private static HostSession Played(StorageData data)
-    {
-        var session = new HostSession();
-        session.Save(data, StorageMgr.STORYPLAYEND, StorageMgr.FIRST_COMPLETE);
-        return session;
-    }
-
     /// <summary>Changes the saved PlayerPrefs ({"ints":{...},"strings":{...}}) between runs.</summary>
     private static void EditPrefs(HostSession session, Action<JsonObject, JsonObject> edit)
     {
@@ -68,7 +61,7 @@ public class GiftJobTests : IDisposable
         var data = HostSession.PastTutorial(0, HostSession.Cheapest(49));
         data.SkinIdList = new List<int> { 0, 1 };
         data.VehicleIdList = new List<int> { 1, 2 };
-        using (var session = Played(data))
+        using (var session = HostSession.Played(data))
         {
             // Day 1: today's gold shows, later days are hidden; the ad pays twice the day's amount; then only "claimed".
             var shows = HostSession.Shows(session.Run("wait 0.5", "tap BtnSign", "show", "tap BtnDoubleReward", "wait 0.2", "show",
@@ -125,7 +118,7 @@ public class GiftJobTests : IDisposable
     [Fact]
     public void PiggyBank_AdGivesTenDiamondsThroughTheRewardDialog_ThenTheCooldownCounts()
     {
-        using (var session = Played(HostSession.PastTutorial(0, HostSession.Cheapest(33))))
+        using (var session = HostSession.Played(HostSession.PastTutorial(0, HostSession.Cheapest(33))))
         {
             var shows = HostSession.Shows(session.Run("wait 0.5", "tap BtnPiggyBank", "show", "tap btnBuy", "wait 0.2", "show", "tap btnClose", "wait 2", "show"));
             Assert.Contains("[PiggyBankDialog]", shows[0]);
@@ -142,7 +135,7 @@ public class GiftJobTests : IDisposable
     [Fact]
     public void MagicGift_AdGivesTheGoldShown_ThenTheButtonIsOffWhileTheCooldownCounts()
     {
-        using (var session = Played(HostSession.PastTutorial(0, HostSession.Cheapest(31))))
+        using (var session = HostSession.Played(HostSession.PastTutorial(0, HostSession.Cheapest(31))))
         {
             var shows = HostSession.Shows(session.Run("wait 0.5", "tap BtnMagicGift", "show", "tap BtnAD", "wait 0.2", "show", "tap btnClose", "wait 2",
                 "tap BtnMagicGift", "wait 1", "show", "tap BtnAD", "wait 0.2", "show", "wait 120", "show"));
@@ -164,7 +157,7 @@ public class GiftJobTests : IDisposable
     {
         // Boxes: gold 463, vehicle 369, weapon 323, strength 372, plant 329, skin 376; walls stop the player at the
         // cells not bought, so the way between them is bought.
-        using (var session = Played(HostSession.PastTutorial(0, 463, 415, 369, 323, 370, 371, 372, 326, 327, 328, 329, 330, 376)))
+        using (var session = HostSession.Played(HostSession.PastTutorial(0, 463, 415, 369, 323, 370, 371, 372, 326, 327, 328, 329, 330, 376)))
         {
             var shows = HostSession.Shows(session.Run("wait 0.5",
                 "drag 100 0 2", "show", "tap BtnMultiReward", "wait 3",
@@ -199,7 +192,7 @@ public class GiftJobTests : IDisposable
         var data = HostSession.PastTutorial(0, 415, 369, 463);
         data.BlinkBoxReward[3] = 1;
         data.VehicleIdList.Add(1);
-        using (var session = Played(data))
+        using (var session = HostSession.Played(data))
         {
             var shows = HostSession.Shows(session.Run("wait 0.5", "drag 0 -100 1.13", "show", "drag 0 100 1.13", "drag 100 0 1.55", "show"));
             Assert.Contains("world: MainScene, block 369", shows[0]);
@@ -216,7 +209,7 @@ public class GiftJobTests : IDisposable
         // AD blocks: fields 418, warehouses 419, trees 374 (the apple tree 325), sell 468; the way between them is bought.
         var data = HostSession.PastTutorial(0, 416, 417, 418, 419, 420, 421, 422, 374, 468, 325);
         data.WarehouseMap[466] = new WarehouseInfo { _index = 466, _itemInfoMap = { [10002] = new ItemInfo(10002, 7) } };
-        using (var session = Played(data))
+        using (var session = HostSession.Played(data))
         {
             var shows = HostSession.Shows(session.Run("wait 0.5",
                 // grow the corn of 462: sow, water, water, standing at its centre
@@ -247,7 +240,7 @@ public class GiftJobTests : IDisposable
     {
         var data = HostSession.PastTutorial(0, 463, 464, 465, 466, 467, 468);
         data.BlinkBoxReward[3] = 1;
-        using (var session = Played(data))
+        using (var session = HostSession.Played(data))
         {
             var shows = HostSession.Shows(session.Run("wait 0.5", "drag 100 0 5.1", "show"));
             Assert.Contains("world: MainScene, block 468", shows[0]);
@@ -262,7 +255,7 @@ public class GiftJobTests : IDisposable
         data.FarmerMap[0] = new sFarmerInfo { _id = 0, _warehouseId = 466, _blockIndex = 462 };
         data.WarehouseMap[466] = new WarehouseInfo { _index = 466, _itemInfoMap = { [10001] = new ItemInfo(10001, 3) } };
         data.LastOfflineTime = TimeUtils.Now - 3600 * 1000;
-        using (var session = Played(data))
+        using (var session = HostSession.Played(data))
         {
             long start = TimeUtils.Now;
             session.Run("wait 0.5");
@@ -278,7 +271,7 @@ public class GiftJobTests : IDisposable
     public void Ads_ReportTheirPlacementToTheServer_AndAnIntersAdRewardShowsAnInterstitialWhenItCloses()
     {
         using (var server = new GameServer.Server())
-        using (var session = Played(HostSession.PastTutorial(0, HostSession.Cheapest(49))))
+        using (var session = HostSession.Played(HostSession.PastTutorial(0, HostSession.Cheapest(49))))
         {
             session.Env["FARM_SERVER_URL"] = server.Start();
             // The piggy bank's reward dialog carries no flag; the sign-in's does, and is left open.

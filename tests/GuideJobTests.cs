@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using MEvent;
 using UnityEngine;
@@ -38,14 +36,14 @@ public class GuideJobTests
             Assert.Contains("[GuideView]\n  Text: 滑动屏幕移动农夫", shows[2]);
             Assert.Equal(1, session.Prefs()[StorageMgr.STORYPLAYEND].GetInt32());
 
-            var again = session.Run("wait 6", "show");
+            var again = session.Run("wait 1", "show");
             Assert.DoesNotContain("[StoryView]", again);
             Assert.Contains("[GuideView]", again);
         }
         using (var session = new HostSession())
         {
             session.Save(new StorageData());
-            var output = session.Run("wait 6", "tap BtnCommonClosed", "wait 1", "show");
+            var output = session.Run("wait 1", "tap BtnCommonClosed", "wait 1", "show");
             Assert.Contains("tapped BtnCommonClosed", output);
             Assert.DoesNotContain("[StoryView]", output);
             Assert.Contains("[GuideView]", output);
@@ -59,7 +57,7 @@ public class GuideJobTests
         // From the first step: into the corn field 462, its four actions, then the plot 463 (its box already seen).
         using (var session = InTutorial(eGuideStep.BaseOperate, 0, 0))
         {
-            var shows = HostSession.Shows(session.Run("wait 6", "drag 100 0 0.85", "drag 0 100 0.3", "wait 1", "show",
+            var shows = HostSession.Shows(session.Run("wait 1", "drag 100 0 0.85", "drag 0 100 0.3", "wait 1", "show",
                 "tap BtnPlant", "wait 8", "show", "tap BtnPlant", "wait 8", "show", "tap BtnPlant", "wait 8", "show",
                 "tap BtnPlant", "wait 3", "show", "tap btnClose", "wait 2", "drag 100 0 1.2", "wait 1", "show"));
             Assert.Contains("Text: 点击按钮播种", shows[0]);
@@ -76,7 +74,7 @@ public class GuideJobTests
         // Past the strength tip, the apple tree plot 325 is reached over 463, 417 and the bridge 371.
         using (var session = InTutorial(eGuideStep.StrengthTip, 400, 110, 463, 464, 465, 466, 417, 371))
         {
-            var shows = HostSession.Shows(session.Run("wait 6", "show", "drag 100 0 1.57", "drag 0 -100 3.5", "wait 1", "show"));
+            var shows = HostSession.Shows(session.Run("wait 1", "show", "drag 100 0 1.57", "drag 0 -100 3.5", "wait 1", "show"));
             Assert.DoesNotContain("BtnTask", shows[0]);
             Assert.DoesNotContain("BtnEnhance", shows[0]);
             Assert.Contains("world: MainScene, block 325", shows[1]);
@@ -86,7 +84,7 @@ public class GuideJobTests
             Assert.Equal(eGuideStep.Count, session.Saved().GuideStep);
             Assert.Equal(1, session.Prefs()[StorageMgr.FIRST_COMPLETE].GetInt32());
 
-            var again = session.Run("wait 6", "show");
+            var again = session.Run("wait 1", "show");
             Assert.DoesNotContain("[GuideView]", again);
             Assert.Contains("TextTask: 解锁15块土地", again);
         }
@@ -95,13 +93,12 @@ public class GuideJobTests
     [Fact]
     public void TaskProgressMovesWithPlotsAndAFinishedTaskIsClaimedForItsGoldThenTheNextFollows()
     {
-        using (var session = new HostSession())
-        {
-            var data = HostSession.PastTutorial(1000, 463, 464, 465, 466, 416, 417, 418, 419, 420, 421, 422);
+        var data = HostSession.PastTutorial(1000, 463, 464, 465, 466, 416, 417, 418, 419, 420, 421, 422);
             data.TaskParam = 14;
             // 14 plots open; the 15th is 415, south of the spawn.
-            session.Save(data, StorageMgr.STORYPLAYEND, StorageMgr.FIRST_COMPLETE);
-            var shows = HostSession.Shows(session.Run("wait 6", "show", "tap BtnTaskBg", "show", "tap btnClose",
+        using (var session = HostSession.Played(data))
+        {
+            var shows = HostSession.Shows(session.Run("wait 1", "show", "tap BtnTaskBg", "show", "tap btnClose",
                 "drag 0 -100 1.2", "wait 1", "show", "tap BtnTaskBg", "wait 1", "show", "tap btnClose", "wait 3", "show"));
             Assert.Contains("TextTask: 解锁15块土地\n  TextTaskInfo: 14/15", shows[0]);
             Assert.Contains("[TaskDialog]\n  TextGold: 500\n  TextTask: 解锁15块土地\n  SliderTask (slider 0.93)\n  TextProgress: 14/15\n  BtnDo (button)\n  Text: 前往", shows[1]);
@@ -118,13 +115,12 @@ public class GuideJobTests
     [Fact]
     public void APlotsExpRaisesTheLevelWithItsRewardDialogAndFishingOpensAtTen()
     {
-        using (var session = new HostSession())
+        // 5 exp below shown level 10; the grass plot 415, south of the spawn, gives 10.
+        var data = HostSession.PastTutorial(1000, 463, 464, 465, 466, 416, 417, 418, 419, 420, 421, 422);
+        data.Exp = 355;
+        using (var session = HostSession.Played(data))
         {
-            var data = HostSession.PastTutorial(1000, 463, 464, 465, 466, 416, 417, 418, 419, 420, 421, 422);
-            data.Exp = 355;
-            // 5 exp below shown level 10; the grass plot 415, south of the spawn, gives 10.
-            session.Save(data, StorageMgr.STORYPLAYEND, StorageMgr.FIRST_COMPLETE);
-            var shows = HostSession.Shows(session.Run("wait 6", "show", "tap BtnFish", "show", "tap BtnConfirm", "drag 0 -100 1.2", "wait 1", "show",
+            var shows = HostSession.Shows(session.Run("wait 1", "show", "tap BtnFish", "show", "tap BtnConfirm", "drag 0 -100 1.2", "wait 1", "show",
                 "tap btnClose", "tap BtnFish", "wait 3", "show"));
             Assert.Contains("TextLevel: lv:9\n  SliderLevelProgress (slider 0.92)\n  TextLevelProgress: 55/60", shows[0]);
             Assert.Contains("Content: 全新海域场景将在10级开启哦！", shows[1]);
@@ -141,7 +137,7 @@ public class GuideJobTests
         // East along row 10 to the warehouse plot 466, then back into column 5 and south to the worker plot 419.
         using (var session = InTutorial(eGuideStep.WarehouseTip, 1000, 110, 463, 464, 465))
         {
-            var shows = HostSession.Shows(session.Run("wait 6", "drag 100 0 5", "wait 1", "show", "tap btnClose", "wait 2", "show",
+            var shows = HostSession.Shows(session.Run("wait 1", "drag 100 0 5", "wait 1", "show", "tap btnClose", "wait 2", "show",
                 "drag -100 0 0.3", "drag 0 -100 3", "wait 1", "show", "tap btnClose", "wait 2", "show"));
             Assert.Contains("[NewFeatureDialog]\n  btnClose (button)\n  TextNum: 仓库", shows[0]);
             Assert.DoesNotContain("[NewFeatureDialog]", shows[1]);
@@ -155,45 +151,34 @@ public class GuideJobTests
 
 // The rules under tasks and levels, in process: the game's TaskMgr and LevelMgr over the repo's config, each test on a
 // fresh event bus and save.
-public class GuideRuleTests : IDisposable
+public class GuideRuleTests : OnRepoAssets
 {
     private static readonly Type[] Fresh = { typeof(Singleton<EventSystem>), typeof(Singleton<StorageMgr>), typeof(Singleton<WorldMgr>),
         typeof(Singleton<TaskMgr>), typeof(Singleton<LevelMgr>) };
 
     private readonly object[] _old;
-    private readonly string _oldDataPath = Application.dataPath;
     private readonly string _oldPrefs = PlayerPrefs.FilePath;
-    private readonly CultureInfo _oldCulture = CultureInfo.CurrentCulture;
     private readonly string _prefs = Path.Combine(Path.GetTempPath(), "farm-guide-" + Guid.NewGuid().ToString("N") + ".json");
 
     private static StorageData Data => Singleton<StorageMgr>.Instance.sData;
     private static EventSystem Events => Singleton<EventSystem>.Instance;
 
-    private static FieldInfo Instance(Type t) => t.GetField("instance", BindingFlags.NonPublic | BindingFlags.Static);
-
     public GuideRuleTests()
     {
-        _old = Fresh.Select(t => Instance(t).GetValue(null)).ToArray();
-        foreach (var t in Fresh)
-        {
-            Instance(t).SetValue(null, null);
-        }
-        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
-        Application.dataPath = HostSession.Assets;
+        _old = Fresh.Select(t => HostSession.SwapSingleton(t, null)).ToArray();
         Singleton<AutoConfig>.Instance.InitConfig();
         PlayerPrefs.FilePath = _prefs;
     }
 
-    public void Dispose()
+    public override void Dispose()
     {
         for (int i = 0; i < Fresh.Length; i++)
         {
-            Instance(Fresh[i]).SetValue(null, _old[i]);
+            HostSession.SwapSingleton(Fresh[i], _old[i]);
         }
-        CultureInfo.CurrentCulture = _oldCulture;
-        Application.dataPath = _oldDataPath;
         PlayerPrefs.FilePath = _oldPrefs;
         File.Delete(_prefs);
+        base.Dispose();
     }
 
     [Fact]

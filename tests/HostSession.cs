@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text.Json;
+using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using Newtonsoft.Json;
 
@@ -65,7 +67,7 @@ public sealed class HostSession : IDisposable
     /// <summary>What each `show` of a run printed, in order: the lines between the command before it and "shown".</summary>
     public static string[] Shows(string output)
     {
-        var echo = new System.Text.RegularExpressions.Regex(@"^(waited|dragged|tapped|typed|no such active object|unknown command) ");
+        var echo = new Regex(@"^(waited|dragged|tapped|typed|no such active object|unknown command) ");
         return output.Split("\nshown").SkipLast(1).Select(part => string.Join("\n", part.Split('\n').Reverse()
             .TakeWhile(line => !echo.IsMatch(line)).Reverse())).ToArray();
     }
@@ -112,6 +114,20 @@ public sealed class HostSession : IDisposable
         File.WriteAllText(PrefsPath, System.Text.Json.JsonSerializer.Serialize(new { ints, strings }));
     }
 
+    /// <summary>A new session on a saved game past the story and the tutorial.</summary>
+    public static HostSession Played(StorageData data)
+    {
+        var session = new HostSession();
+        session.Save(data, StorageMgr.STORYPLAYEND, StorageMgr.FIRST_COMPLETE);
+        return session;
+    }
+
+    /// <summary>The farm block the player stands on in one show ("world: MainScene, block N").</summary>
+    public static string Block(string show)
+    {
+        return Regex.Match(show, @"world: MainScene, block (-?\d+)").Groups[1].Value;
+    }
+
     /// <summary>A game past the story and the tutorial, with the start area and the given farm cells bought.</summary>
     public static StorageData PastTutorial(float gold, params int[] bought)
     {
@@ -142,8 +158,42 @@ public sealed class HostSession : IDisposable
             .ToDictionary(r => (int)r.Attribute("index"), r => (float)r.Attribute("price"));
     }
 
+    /// <summary>
+    /// For in-process tests: sets the instance behind Singleton&lt;T&gt;.Instance (the type given is Singleton&lt;T&gt;) and
+    /// returns the one it held; null makes the next Instance a new one, as in a new process.
+    /// </summary>
+    public static object SwapSingleton(Type singleton, object instance)
+    {
+        var field = singleton.GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+        var old = field.GetValue(null);
+        field.SetValue(null, instance);
+        return old;
+    }
+
     public void Dispose()
     {
         File.Delete(PrefsPath);
+    }
+}
+
+/// <summary>
+/// For in-process tests on the repo's assets: Application.dataPath on assets/ and the invariant culture, as the host
+/// sets them, both put back when the test ends.
+/// </summary>
+public abstract class OnRepoAssets : IDisposable
+{
+    private readonly string _oldDataPath = UnityEngine.Application.dataPath;
+    private readonly CultureInfo _oldCulture = CultureInfo.CurrentCulture;
+
+    protected OnRepoAssets()
+    {
+        UnityEngine.Application.dataPath = HostSession.Assets;
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+    }
+
+    public virtual void Dispose()
+    {
+        UnityEngine.Application.dataPath = _oldDataPath;
+        CultureInfo.CurrentCulture = _oldCulture;
     }
 }

@@ -1,19 +1,10 @@
-using System;
-using System.Linq;
 using Xunit;
 
 // The entry jobs (issue 11): the notice, login, real-name check, age tip, anti-addiction info and the settings, each
-// through the host's built program. The start job itself (BtnOk, the farm, offline play) is in StartTests.
+// through the host's built program. The start job itself (BtnOk, the farm, the next login, offline play) is in StartTests.
 public class LoginJobTests
 {
     private const string ValidId = "110101199003071234";
-
-    private static HostSession PlayedGame()
-    {
-        var session = new HostSession();
-        session.Save(HostSession.PastTutorial(0), StorageMgr.STORYPLAYEND, StorageMgr.FIRST_COMPLETE);
-        return session;
-    }
 
     [Fact]
     public void NoticeOpensBothAgreementsAndRefusingQuitsWithoutKeepingIt()
@@ -35,24 +26,6 @@ public class LoginJobTests
             output = session.Run("wait 0.5", "show", "tap BtnClose", "show");
             Assert.Contains("[LimitsOfAuthorityDialog]", Assert.Single(HostSession.Shows(output)));
             Assert.EndsWith("tapped BtnClose\nquit\n", output);
-        }
-    }
-
-    [Fact]
-    public void NextStartLogsInWithTheKeptNameAndTheServerAnswersTheSameId()
-    {
-        using (var server = new GameServer.Server())
-        using (var session = new HostSession())
-        {
-            session.Env["FARM_SERVER_URL"] = server.Start();
-            session.Run("wait 0.5", "tap BtnOk", "wait 0.5");
-            var registered = session.Prefs();
-            var output = session.Run("wait 1", "show");
-
-            Assert.Contains("world: MainScene", output);
-            var prefs = session.Prefs();
-            Assert.Equal(registered[StorageMgr.USER_ID].GetInt32(), prefs[StorageMgr.USER_ID].GetInt32());
-            Assert.Equal(registered[StorageMgr.USER_NAME].GetString(), prefs[StorageMgr.USER_NAME].GetString());
         }
     }
 
@@ -107,7 +80,7 @@ public class LoginJobTests
     [Fact]
     public void SettingsCheckOpensTheAntiAddictionInfo()
     {
-        using (var session = PlayedGame())
+        using (var session = HostSession.Played(HostSession.PastTutorial(0)))
         {
             var output = session.Run("wait 1", "tap BtnSet", "tap BtnCheck", "show");
             Assert.Contains("[SettingDialog]", output);
@@ -118,7 +91,7 @@ public class LoginJobTests
     [Fact]
     public void MusicAndSoundSwitchOffHoldAfterARestartAndSwitchOnAgain()
     {
-        using (var session = PlayedGame())
+        using (var session = HostSession.Played(HostSession.PastTutorial(0)))
         {
             var off = session.Run("wait 1", "tap BtnSet", "show", "tap toggleBgm", "tap toggleSound", "show");
             Assert.Contains("toggleSound (toggle on)\n  toggleBgm (toggle on)", HostSession.Shows(off)[0]);

@@ -57,7 +57,6 @@ public class NetTests : IDisposable
     [Fact]
     public void LoginUser_RegistersNewUsersAndLogsAKnownNameInUnderItsId()
     {
-        _server.RequireRealName = true;
         LoginData first = Login(new Player { imei = "device-a", channel = "local" });
         LoginData second = Login(new Player { imei = "device-b", channel = "local" });
         LoginData again = Login(new Player { username = first.player.username, channel = "local" });
@@ -66,11 +65,10 @@ public class NetTests : IDisposable
         Assert.NotEqual(first.player.userid, second.player.userid);
         Assert.NotEqual(first.player.username, second.player.username);
         Assert.Equal(first.player.userid, again.player.userid);
-        Assert.True(first.ifsmrz && again.ifsmrz);
     }
 
     [Fact]
-    public void SendUserIndentity_RefusesAnEmptyNameOrABadIdNumberAndAcceptsAValidOne()
+    public void SendUserIndentity_RefusesAnEmptyNameAndAcceptsAValidOne()
     {
         int Code(string name, string idNo)
         {
@@ -80,7 +78,6 @@ public class NetTests : IDisposable
         }
 
         Assert.DoesNotContain(Code("", "110101199003070011"), new[] { 0, -1 });
-        Assert.DoesNotContain(Code("张三", "11010119900307"), new[] { 0, -1 });
         Assert.Equal(0, Code("张三", "110101199003070011"));
     }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -10,16 +9,14 @@ public class ShopJobTests
 {
     private static string[] Open(params string[] page)
     {
-        return new[] { "wait 4", "tap BtnShop" }.Concat(page).ToArray();
+        return new[] { "wait 0.5", "tap BtnShop" }.Concat(page).ToArray();
     }
 
     private static HostSession Session(float gold, float diamonds)
     {
-        var s = new HostSession();
         var data = HostSession.PastTutorial(gold, HostSession.Cheapest(38));
         data.DiamondNum = diamonds;
-        s.Save(data, StorageMgr.STORYPLAYEND, StorageMgr.FIRST_COMPLETE);
-        return s;
+        return HostSession.Played(data);
     }
 
     // 21: row 3 costs 100 diamonds for 15000 gold, which arrives when the reward dialog closes; tapped again with 50
@@ -140,7 +137,7 @@ public class ShopJobTests
         try
         {
             Singleton<AutoConfig>.Instance.InitConfig();
-            typeof(Singleton<StorageMgr>).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            HostSession.SwapSingleton(typeof(Singleton<StorageMgr>), null);
             SkinMgr.Instance.InitData();
             VehicleMgr.Instance.InitData();
             WeaponMgr.Instance.InitData();

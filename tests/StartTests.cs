@@ -1,14 +1,17 @@
 using Xunit;
 
-// The start job (issue 10): the host goes from the bootstrap scene through the notice, login and loading to the farm.
+// The start job (issue 10) and login (issue 11, job 2): the host goes from the bootstrap scene through the notice, login
+// and loading to the farm; the next start logs the kept name in again, to the same server, without the notice.
 public class StartTests
 {
     [Fact]
-    public void NewUserReachesTheFarmAndComesBackWithoutTheNotice()
+    public void NewUserReachesTheFarmAndComesBackUnderTheKeptNameWithoutTheNotice()
     {
+        using (var server = new GameServer.Server())
         using (var session = new HostSession())
         {
-            var first = session.Run("wait 5", "tap BtnOk", "wait 20", "show");
+            session.Env["FARM_SERVER_URL"] = server.Start();
+            var first = session.Run("wait 0.5", "tap BtnOk", "wait 1", "show");
             Assert.Contains("tapped BtnOk", first);
             Assert.Contains("[MainView]", first);
             Assert.Contains("TextLevel: lv:1", first);
@@ -17,10 +20,13 @@ public class StartTests
             Assert.Equal("player10001", prefs[StorageMgr.USER_NAME].GetString());
             Assert.Equal(10001, prefs[StorageMgr.USER_ID].GetInt32());
 
-            var second = session.Run("wait 5", "tap BtnOk", "wait 20", "show");
+            // A login without the kept name would be registered anew by the same server, as player10002.
+            var second = session.Run("wait 0.5", "tap BtnOk", "wait 1", "show");
             Assert.Contains("no such active object: BtnOk", second);
             Assert.Contains("world: MainScene, block 461", second);
-            Assert.Equal(10001, session.Prefs()[StorageMgr.USER_ID].GetInt32());
+            prefs = session.Prefs();
+            Assert.Equal("player10001", prefs[StorageMgr.USER_NAME].GetString());
+            Assert.Equal(10001, prefs[StorageMgr.USER_ID].GetInt32());
         }
     }
 
@@ -30,7 +36,7 @@ public class StartTests
         using (var session = new HostSession())
         {
             session.Env["FARM_SERVER_URL"] = "http://127.0.0.1:9";
-            var output = session.Run("wait 2", "tap BtnOk", "wait 20", "show");
+            var output = session.Run("wait 0.5", "tap BtnOk", "wait 1", "show");
             Assert.Contains("world: MainScene, block 461", output);
             Assert.False(session.Prefs().ContainsKey(StorageMgr.USER_NAME));
         }

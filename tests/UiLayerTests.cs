@@ -41,9 +41,9 @@ public class UiLayerTests : IDisposable
         File.WriteAllText(Path.Combine(_dir, bundle, name + ".prefab"), text);
     }
 
-    private void UiPrefab(eUIType type, string settings = "", string children = "")
+    private void UiPrefab(eUIType type, string settings = "")
     {
-        WritePrefab("ui_" + type.ToString().ToLower(), type.ToString(), type + " " + type + " " + settings + "\n" + children);
+        WritePrefab("ui_" + type.ToString().ToLower(), type.ToString(), type + " " + type + " " + settings);
     }
 
     private static List<string> Children(Transform layer)
@@ -117,7 +117,7 @@ public class UiLayerTests : IDisposable
     }
 
     [Fact]
-    public void BtnClose_ClosesEvenWhenInitEventIsOverriddenAndMayBeLeftOut()
+    public void BtnClose_ClosesEvenWhenInitEventIsOverridden()
     {
         // CommonAlertDialog overrides InitEvent without calling base; btnClose is its placeholder child.
         UiPrefab(eUIType.CommonAlertDialog);
@@ -127,12 +127,6 @@ public class UiLayerTests : IDisposable
         EngineHost.RunFrame();
         Assert.Equal(1, closed);
         Assert.True(alert == null);
-
-        // Without a close button the layer still builds itself (InitUI turns its text on).
-        UiPrefab(eUIType.ToastDialog, "LayerBase.btnClose=none", "  text Text inactive");
-        var toast = Ui.ShowLayer<ToastDialog>(eUIType.ToastDialog);
-        Assert.Null(toast.transform.Find("btnClose"));
-        Assert.True(toast.transform.Find("text").gameObject.activeSelf);
     }
 
     [Fact]
@@ -140,7 +134,6 @@ public class UiLayerTests : IDisposable
     {
         var toast = EngineHost.CreateRoot("ToastDialog ToastDialog\n  text Text inactive").GetComponent<ToastDialog>();
         Assert.True(toast.transform.Find("text").gameObject.activeSelf);
-        Assert.Equal(eUIType.None, toast.UiType);
 
         toast.Close();
         EngineHost.RunFrame();

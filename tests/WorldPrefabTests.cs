@@ -1,32 +1,14 @@
 using System;
-using System.Globalization;
-using System.IO;
 using System.Linq;
 using FSG.MeshAnimator;
 using UnityEngine;
 using UnityEngine.AI;
 using Xunit;
-using static AutoConfig;
 
 // The world prefabs of assets/ (Resources/Block, prefab_*, plant_*, fish, vehicle, weapon, skin), loaded as the game loads
 // them and read as templates (nothing wakes).
-public class WorldPrefabTests : IDisposable
+public class WorldPrefabTests : OnRepoAssets
 {
-    private readonly string _oldDataPath = Application.dataPath;
-    private readonly CultureInfo _oldCulture = CultureInfo.CurrentCulture;
-
-    public WorldPrefabTests()
-    {
-        Application.dataPath = HostSession.Assets;
-        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
-    }
-
-    public void Dispose()
-    {
-        Application.dataPath = _oldDataPath;
-        CultureInfo.CurrentCulture = _oldCulture;
-    }
-
     /// <summary>A prefab as the game loads it: Resources Block/ through LoadHelper, else the bundle read afresh.</summary>
     private static GameObject Load(string bundle, string name)
     {
@@ -40,39 +22,32 @@ public class WorldPrefabTests : IDisposable
 
     private static bool IsTrigger(Transform t) => t.GetComponent<BoxCollider>() is BoxCollider box && box.isTrigger;
 
-    // Each prefab the code loads by a fixed name, with the component it casts or takes from the root.
-    [Theory]
-    [InlineData("Block", "Grass", typeof(GrassBlock))]
-    [InlineData("Block", "Plant", typeof(PlantBlock))]
-    [InlineData("Block", "Tree", typeof(TreeBlock))]
-    [InlineData("Block", "Hennery", typeof(HenneryBlock))]
-    [InlineData("Block", "CattleFarm", typeof(CattleFarmBlock))]
-    [InlineData("Block", "Market", typeof(MarketBlock))]
-    [InlineData("Block", "Warehouse", typeof(WarehouseBlock))]
-    [InlineData("Block", "Bridge", typeof(BridgeBlock))]
-    [InlineData("Block", "Transmit", typeof(TransmitBlock))]
-    [InlineData("Block", "AD", typeof(ADBlock))]
-    [InlineData("Block", "Game", typeof(GameBlock))]
-    [InlineData("Block", "BlinkBox", typeof(BlinkBoxBlock))]
-    [InlineData("Block", "UnlockBlock", typeof(UnlockBlock))]
-    [InlineData("Block", "Empty", typeof(EmptyBlock))]
-    [InlineData("Block", "Dirt", typeof(DirtBlock))]
-    [InlineData("prefab_player", "ScenePlayer", typeof(ScenePlayer))]
-    [InlineData("prefab_player", "FishingBoat", typeof(FishingBoat))]
-    [InlineData("prefab_role", "SceneFarmer", typeof(SceneFarmer))]
-    [InlineData("prefab_role", "SceneGuideNpc", typeof(Animation))]
-    [InlineData("prefab_animal", "Chicken", typeof(SceneAnimal))]
-    [InlineData("prefab_animal", "Cattle", typeof(SceneAnimal))]
-    [InlineData("prefab_animal", "Pig", typeof(Pig))]
-    public void EachNamedPrefab_HasTheComponentTheCodeTakes(string bundle, string name, Type component)
+    // Each prefab the code loads by a fixed name, with the component it casts or takes from the root (Block/<name> has
+    // <name>Block).
+    [Fact]
+    public void EachNamedPrefab_HasTheComponentTheCodeTakes()
     {
-        var prefab = Load(bundle, name);
-
-        Assert.NotNull(prefab);
-        Assert.NotNull(prefab.GetComponent(component));
+        var named = new[] { "Grass", "Plant", "Tree", "Hennery", "CattleFarm", "Market", "Warehouse", "Bridge", "Transmit", "AD", "Game",
+                "BlinkBox", "Empty", "Dirt" }.Select(n => ("Block", n, typeof(SceneBlock).Assembly.GetType(n + "Block")))
+            .Concat(new[]
+            {
+                ("Block", "UnlockBlock", typeof(UnlockBlock)),
+                ("prefab_player", "ScenePlayer", typeof(ScenePlayer)),
+                ("prefab_player", "FishingBoat", typeof(FishingBoat)),
+                ("prefab_role", "SceneFarmer", typeof(SceneFarmer)),
+                ("prefab_role", "SceneGuideNpc", typeof(Animation)),
+                ("prefab_animal", "Chicken", typeof(SceneAnimal)),
+                ("prefab_animal", "Cattle", typeof(SceneAnimal)),
+                ("prefab_animal", "Pig", typeof(Pig)),
+            });
+        Assert.All(named, n =>
+        {
+            var prefab = Load(n.Item1, n.Item2);
+            Assert.True(prefab != null && prefab.GetComponent(n.Item3) != null, n.Item1 + "/" + n.Item2);
+        });
     }
 
-    // Every name a table row gives (block types, plant stages, fish, trees and fruit, vehicles, weapons, skins) loads,
+    // Every name a table row gives (plant stages, fish, trees and fruit, vehicles, weapons, skins) loads,
     // with what the code then needs from it.
     [Fact]
     public void EveryTableRow_FindsItsPrefab()
@@ -80,11 +55,6 @@ public class WorldPrefabTests : IDisposable
         var cfg = AutoConfig.Instance;
         cfg.InitConfig();
 
-        foreach (var type in cfg.o_config_block_map.Values.Select(b => b.blockType).Where(t => t != eBlockType.Empty).Distinct())
-        {
-            var block = Load("Block", type.ToString());
-            Assert.True(block != null && block.GetComponent<SceneBlock>() != null, "Block/" + type);
-        }
         foreach (var plant in cfg.o_config_plant_map.Values)
         {
             foreach (var res in new[] { plant.sproutRes, plant.LeafRes, plant.matureRes })

@@ -6,14 +6,12 @@ namespace Ads
 {
     public static class AdNetwork
     {
-        /// <summary>Rewarded videos shown (and interstitials shown) since the start or the last EngineHost.Reset.</summary>
+        /// <summary>Rewarded videos shown since the start or the last EngineHost.Reset.</summary>
         public static int VideosShown { get; private set; }
-
-        public static int InterstitialsShown { get; private set; }
 
         static AdNetwork()
         {
-            EngineLoop.OnReset += () => VideosShown = InterstitialsShown = 0;
+            EngineLoop.OnReset += () => VideosShown = 0;
         }
 
         /// <summary>Plays a rewarded video; at the start of the next frame it closes and reports onClosed(true): watched to the end.
@@ -29,10 +27,6 @@ namespace Ads
             }, null);
         }
 
-        public static void ShowInterstitial()
-        {
-            InterstitialsShown++;
-            Console.Error.WriteLine("Ads: interstitial shown");
-        }
+        public static void ShowInterstitial() => Console.Error.WriteLine("Ads: interstitial shown");
     }
 }

@@ -7,11 +7,11 @@ using System.Net.Sockets;
 
 namespace UnityEngine
 {
-    public class AndroidJavaObject : IDisposable
+    public class AndroidJavaObject
     {
         internal readonly string className;
 
-        public AndroidJavaObject(string className, params object[] args)
+        internal AndroidJavaObject(string className)
         {
             this.className = className;
         }
@@ -21,10 +21,6 @@ namespace UnityEngine
         public T CallStatic<T>(string methodName, params object[] args) => (T)JavaActivity.CallStatic(className, methodName, args);
 
         public void CallStatic(string methodName, params object[] args) => JavaActivity.CallStatic(className, methodName, args);
-
-        public void Dispose()
-        {
-        }
     }
 
     public class AndroidJavaClass : AndroidJavaObject
@@ -83,7 +79,7 @@ namespace UnityEngine
 
         private static void EnterGame()
         {
-            GameObject holder = EngineLoop.AllLiveObjects().FirstOrDefault(g => g.components.Any(c => c is MonoBehaviour && !c.destroyed && c.GetType().Name == "Starter"));
+            GameObject holder = EngineLoop.AllLiveObjects().FirstOrDefault(g => g.components.Any(c => !c.destroyed && c.GetType().Name == "Starter"));
             if (holder == null)
             {
                 Debug.LogError("UnitySendMessage: no object holds Starter");

@@ -10,7 +10,7 @@ namespace DG.Tweening
     // OutQuad is DOTween's default ease, used when SetEase is not called.
     public enum Ease { Linear, OutQuad, OutSine, InOutSine, InCirc, OutCirc }
 
-    public enum LoopType { Restart, Yoyo, Incremental }
+    public enum LoopType { Restart, Yoyo }
 
     // Every update type runs on the one frame clock here.
     public enum UpdateType { Normal }
@@ -56,8 +56,7 @@ namespace DG.Tweening
                 catch (Exception e)
                 {
                     EngineLoop.Report(e);
-                    t.alive = false;
-                    live.Remove(t);
+                    t.Kill();
                 }
             }
         }
@@ -65,23 +64,21 @@ namespace DG.Tweening
         public static Sequence Sequence() => new Sequence();
 
         /// <summary>Kills the tweens whose target or id is the given object.</summary>
-        public static int Kill(object targetOrId, bool complete = false) =>
-            targetOrId == null ? 0 : KillWhere(t => ReferenceEquals(t.target, targetOrId) || Equals(t.id, targetOrId), complete);
-
-        public static int KillAll(bool complete = false) => KillWhere(t => true, complete);
-
-        internal static int KillWhere(Predicate<Tween> match, bool complete)
+        public static void Kill(object targetOrId)
         {
-            int n = 0;
+            if (targetOrId != null)
+                KillWhere(t => ReferenceEquals(t.target, targetOrId) || Equals(t.id, targetOrId));
+        }
+
+        public static void KillAll() => KillWhere(t => true);
+
+        internal static void KillWhere(Predicate<Tween> match)
+        {
             foreach (var t in live.ToArray())
             {
-                if (t.alive && match(t))
-                {
-                    t.Kill(complete);
-                    n++;
-                }
+                if (match(t))
+                    t.Kill();
             }
-            return n;
         }
     }
 }

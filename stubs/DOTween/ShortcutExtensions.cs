@@ -31,8 +31,8 @@ namespace DG.Tweening
         public static Tweener DOScaleX(this Transform target, float endValue, float duration) =>
             To(target, duration, () => target.localScale.x, v => target.localScale = With(target.localScale, 0, v), endValue);
 
-        public static Tweener DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast) =>
-            Rotate(target, false, endValue, duration, mode);
+        public static Tweener DORotate(this Transform target, Vector3 endValue, float duration) =>
+            Rotate(target, false, endValue, duration, RotateMode.Fast);
 
         public static Tweener DOLocalRotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast) =>
             Rotate(target, true, endValue, duration, mode);
@@ -68,7 +68,7 @@ namespace DG.Tweening
                 string a = target.text ?? "";
                 return p =>
                 {
-                    int n = Math.Clamp((int)Math.Round(endValue.Length * p), 0, endValue.Length);
+                    int n = (int)Math.Round(endValue.Length * p);
                     target.text = endValue.Substring(0, n) + (n < a.Length ? a.Substring(n) : "");
                 };
             });
@@ -77,8 +77,7 @@ namespace DG.Tweening
             To(target, duration, () => target.alpha, v => target.alpha = v, endValue);
 
         /// <summary>Kills the root tweens whose target is this component (not Sequences holding tweens of it).</summary>
-        public static int DOKill(this Component target, bool complete = false) =>
-            DOTween.KillWhere(t => ReferenceEquals(t.target, target), complete);
+        public static void DOKill(this Component target) => DOTween.KillWhere(t => ReferenceEquals(t.target, target));
 
         static Tweener To(object target, float duration, Func<float> get, Action<float> set, float end) =>
             new Tweener(target, duration, rel =>
@@ -95,22 +94,20 @@ namespace DG.Tweening
             });
 
         // Fast turns each angle the short way; FastBeyond360 goes the whole way from the start angles to the end ones;
-        // the AxisAdd modes turn by the given angles about the local or world axes.
+        // the AxisAdd modes turn by the given angles about the local or world axes. (No rotation is made relative.)
         static Tweener Rotate(Transform t, bool local, Vector3 end, float duration, RotateMode mode)
         {
             bool world = !local || mode == RotateMode.WorldAxisAdd;
             Func<Quaternion> get = world ? () => t.rotation : () => t.localRotation;
             Action<Quaternion> set = world ? q => t.rotation = q : q => t.localRotation = q;
-            return new Tweener(t, duration, rel =>
+            return new Tweener(t, duration, r =>
             {
                 Quaternion q0 = get();
                 if (mode == RotateMode.LocalAxisAdd)
                     return p => set(q0 * Quaternion.Euler(end * p));
                 if (mode == RotateMode.WorldAxisAdd)
                     return p => set(Quaternion.Euler(end * p) * q0);
-                Vector3 a = q0.eulerAngles, b = rel ? a + end : end;
-                if (mode == RotateMode.Fast)
-                    b = Shortest(a, b);
+                Vector3 a = q0.eulerAngles, b = mode == RotateMode.Fast ? Shortest(a, end) : end;
                 return p => set(Quaternion.Euler(Lerp(a, b, p)));
             });
         }
@@ -133,7 +130,7 @@ namespace DG.Tweening
             int last = pts.Length - 1;
             if (p >= 1f || last == 0)
                 return pts[last];
-            float s = Math.Max(p, 0f) * last;
+            float s = p * last;
             int i = Math.Min((int)s, last - 1);
             float u = s - i;
             Vector3 p0 = pts[Math.Max(i - 1, 0)], p1 = pts[i], p2 = pts[i + 1], p3 = pts[Math.Min(i + 2, last)];

@@ -23,37 +23,35 @@ namespace DG.Tweening
         // Delay plus every loop; an endless tween counts one loop (inside a Sequence).
         internal double Length => delay + (double)duration * Math.Max(loops, 1);
 
-        internal abstract void Startup();
+        internal virtual void Startup()
+        {
+        }
 
         // Renders loop k at fraction f of the loop (already mirrored for Yoyo).
         internal abstract void Apply(int k, float f);
 
         internal abstract bool TargetDead();
 
-        internal abstract void Rewind();
+        // Back to its start, as before it first played (a nested tween, when its Sequence loops).
+        internal virtual void Rewind()
+        {
+            completed = false;
+            pos = 0;
+        }
 
+        // The game never asks for complete: a killed tween just stops where it is.
         public void Kill(bool complete = false)
         {
             if (!alive || nested)
                 return;
-            if (complete && loops >= 0)
-                Goto(double.MaxValue);
             alive = false;
             DOTween.Remove(this);
         }
 
         internal void Advance(float dt)
         {
-            if (TargetDead())
-            {
-                alive = false;
-                DOTween.Remove(this);
-            }
-            else if (Goto(pos + dt))
-            {
-                alive = false;
-                DOTween.Remove(this);
-            }
+            if (TargetDead() || Goto(pos + dt))
+                Kill();
         }
 
         /// <summary>Renders the tween at time t since it began; true once every loop has played.</summary>
@@ -118,7 +116,7 @@ namespace DG.Tweening
 
     /// <summary>
     /// One value tween. Its startup reads the start value (when the delay is over), is told whether the tween is
-    /// relative, and returns the setter of a progress value: 0 is the start, 1 the end, k + p in loop k of Incremental.
+    /// relative, and returns the setter of a progress value: 0 is the start, 1 the end.
     /// </summary>
     public class Tweener : Tween
     {
@@ -134,8 +132,7 @@ namespace DG.Tweening
 
         internal override void Startup() => set = startup(relative);
 
-        internal override void Apply(int k, float f) =>
-            set(Eval(ease, f) + (loopType == LoopType.Incremental ? k : 0));
+        internal override void Apply(int k, float f) => set(Eval(ease, f));
 
         internal override bool TargetDead() => target is UnityEngine.Object o && o == null;
 
@@ -143,8 +140,7 @@ namespace DG.Tweening
         {
             if (started)
                 set(0f);
-            completed = false;
-            pos = 0;
+            base.Rewind();
         }
     }
 
@@ -153,7 +149,6 @@ namespace DG.Tweening
     {
         readonly List<(float at, Tween tween)> items = new List<(float at, Tween tween)>();
         int loop = -1;
-        float last;
 
         internal Sequence()
         {
@@ -175,50 +170,28 @@ namespace DG.Tweening
         public Sequence AppendCallback(TweenCallback callback) =>
             Insert(duration, new Tweener(null, 0f, r => p => { }) { onComplete = callback });
 
-        internal override void Startup()
-        {
-        }
-
         internal override bool TargetDead() => items.Exists(i => i.tween.TargetDead());
 
-        // Sets the items back to their start, last first, so that the first item's start value stands.
-        void RewindItems()
-        {
-            for (int i = items.Count - 1; i >= 0; i--)
-                items[i].tween.Rewind();
-            last = 0f;
-        }
-
-        internal override void Rewind()
-        {
-            RewindItems();
-            completed = false;
-            pos = 0;
-            loop = -1;
-        }
-
-        // Forward, the items render in order and those not yet reached wait; backward (Yoyo), in reverse order,
-        // and an item the timeline has gone back past is set to its start.
+        // The items render in order, and those not yet reached wait. A new loop first sets the items back to their
+        // start, last first, so that the first item's start value stands. (The game loops Sequences by Restart only.)
         internal override void Apply(int k, float f)
         {
             if (k != loop)
             {
-                if (loop >= 0 && loopType != LoopType.Yoyo)
-                    RewindItems();
+                if (loop >= 0)
+                {
+                    for (int i = items.Count - 1; i >= 0; i--)
+                        items[i].tween.Rewind();
+                }
                 loop = k;
             }
             float s = Eval(ease, f) * duration;
-            bool back = s < last;
-            last = s;
-            for (int n = 0; n < items.Count; n++)
+            foreach (var (at, t) in items)
             {
-                var (at, t) = items[back ? items.Count - 1 - n : n];
                 double local = Math.Min(s - at, t.Length);
-                if (local < 0 && !(back && t.pos > 0))
+                if (local < 0 || (t.completed && t.pos >= t.Length))
                     continue;
-                if (t.completed && t.pos >= t.Length)
-                    continue;
-                t.Goto(Math.Max(local, 0));
+                t.Goto(local);
             }
         }
     }
@@ -233,7 +206,7 @@ namespace DG.Tweening
 
         public static T SetLoops<T>(this T t, int loops) where T : Tween
         {
-            t.loops = loops == 0 ? 1 : loops;
+            t.loops = loops;
             return t;
         }
 

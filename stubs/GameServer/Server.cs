@@ -20,9 +20,9 @@ namespace GameServer
     /// before this server started; it answers {player: {...}, ifsmrz}.
     /// /identity {userid, channel, name, idnum} answers {errorcode: 0, msg} when the name is not empty and the id number
     /// has 18 characters, else {errorcode: 1001 or 1002, msg}.
-    /// /adreward {adPos, ...}, /event {eventid, ...}, /record {uid, ...} are kept (AdRewards, Events, Records) and
+    /// /adreward {adPos, ...}, /event {eventid, ...}, /record {uid, ...} are recorded (AdRewards, Events, Records) and
     /// answered {errorcode: 0}; {errorcode: 1003, msg} when the named field is missing.
-    /// A wrong method, body or path gets status 405, 400 or 404.
+    /// A body that is not a JSON object gets status 400; an unknown path 404.
     /// </summary>
     public sealed class Server : IDisposable
     {
@@ -35,41 +35,44 @@ namespace GameServer
         private HttpListener _listener;
         private Thread _thread;
         private int _nextId = 10001;
-        private bool _ifsmrz;
 
         /// <summary>Whether a login must pass real-name checking (the login answer's ifsmrz).</summary>
-        public bool RequireRealName
+        public bool RequireRealName { get; set; }
+
+        /// <summary>The bodies of the ad reward reports received, in order.</summary>
+        public IReadOnlyList<string> AdRewards
         {
-            get { lock (_lock) return _ifsmrz; }
-            set { lock (_lock) _ifsmrz = value; }
+            get { lock (_lock) return _adRewards.ToArray(); }
         }
 
-        /// <summary>http://127.0.0.1:port, once started.</summary>
-        public string Url { get; private set; }
+        /// <summary>The bodies of the player event reports received, in order.</summary>
+        public IReadOnlyList<string> Events
+        {
+            get { lock (_lock) return _events.ToArray(); }
+        }
 
-        /// <summary>The bodies of the reports received, in order.</summary>
-        public IReadOnlyList<string> AdRewards => Copy(_adRewards);
+        /// <summary>The bodies of the player record logs received, in order.</summary>
+        public IReadOnlyList<string> Records
+        {
+            get { lock (_lock) return _records.ToArray(); }
+        }
 
-        public IReadOnlyList<string> Events => Copy(_events);
-
-        public IReadOnlyList<string> Records => Copy(_records);
-
-        /// <summary>Listens on a free port of 127.0.0.1 and answers on its own thread; returns the URL.</summary>
+        /// <summary>Listens on a free port of 127.0.0.1 and answers on its own thread; returns its URL, http://127.0.0.1:port.</summary>
         public string Start()
         {
+            string url = null;
             for (int attempt = 0; _listener == null; attempt++)
             {
                 var probe = new TcpListener(IPAddress.Loopback, 0);
                 probe.Start();
-                int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
                 probe.Stop();
                 var listener = new HttpListener();
-                listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+                listener.Prefixes.Add(url + "/");
                 try
                 {
                     listener.Start();
                     _listener = listener;
-                    Url = "http://127.0.0.1:" + port;
                 }
                 catch (HttpListenerException) when (attempt < 5)
                 {
@@ -78,7 +81,7 @@ namespace GameServer
             }
             _thread = new Thread(Serve) { IsBackground = true, Name = "GameServer" };
             _thread.Start();
-            return Url;
+            return url;
         }
 
         public void Stop()
@@ -90,14 +93,6 @@ namespace GameServer
         }
 
         public void Dispose() => Stop();
-
-        private IReadOnlyList<string> Copy(List<string> list)
-        {
-            lock (_lock)
-            {
-                return list.ToArray();
-            }
-        }
 
         private void Serve()
         {
@@ -140,12 +135,7 @@ namespace GameServer
             }
             int status = 200;
             JsonObject reply;
-            if (context.Request.HttpMethod != "POST")
-            {
-                status = 405;
-                reply = Code(405, "POST only");
-            }
-            else if (request == null)
+            if (request == null)
             {
                 status = 400;
                 reply = Code(400, "the body is not a JSON object");
@@ -165,13 +155,13 @@ namespace GameServer
                                 : Code(0, "认证成功");
                             break;
                         case "/adreward":
-                            reply = Keep(_adRewards, body, request, "adPos");
+                            reply = Report(request, "adPos", _adRewards, body);
                             break;
                         case "/event":
-                            reply = Keep(_events, body, request, "eventid");
+                            reply = Report(request, "eventid", _events, body);
                             break;
                         case "/record":
-                            reply = Keep(_records, body, request, "uid");
+                            reply = Report(request, "uid", _records, body);
                             break;
                         default:
                             status = 404;
@@ -210,18 +200,19 @@ namespace GameServer
                 }
                 _users[name] = user;
             }
-            return new JsonObject { ["player"] = user.DeepClone(), ["ifsmrz"] = _ifsmrz };
+            return new JsonObject { ["player"] = user.DeepClone(), ["ifsmrz"] = RequireRealName };
         }
 
         private bool IdTaken(int id) => _users.Values.Any(u => (int)u["userid"] == id);
 
-        private static JsonObject Keep(List<string> into, string body, JsonObject request, string required)
+        /// <summary>Answers a report: an error when the required field is missing, else ok, keeping the body.</summary>
+        private static JsonObject Report(JsonObject request, string required, List<string> keep, string body)
         {
             if (Text(request, required) == "")
             {
                 return Code(1003, required + " is missing");
             }
-            into.Add(body);
+            keep.Add(body);
             return Code(0, "ok");
         }
 

@@ -1,6 +1,5 @@
 // Stand-in for FSG MeshAnimator: records the animations played; every clip lasts one second and loops.
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace FSG.MeshAnimator
@@ -15,27 +14,27 @@ namespace FSG.MeshAnimator
         /// <summary>Raised with the clip's name each time the playing clip reaches its end.</summary>
         public event Action<string> OnAnimationFinished;
 
-        // Every clip played, in order; the last one is playing.
-        internal readonly List<string> played = new List<string>();
+        // The clip playing (the last one played), and how far into it.
+        string playing;
         double time;
 
         public void Play() => Play(defaultAnimation);
 
         public void Play(string animationName)
         {
-            played.Add(animationName);
+            playing = animationName;
             time = 0;
         }
 
         void Update()
         {
-            if (played.Count == 0 || played[played.Count - 1] == null)
+            if (playing == null)
                 return;
             time += Time.deltaTime;
             if (time >= ClipLength)
             {
                 time -= ClipLength;
-                OnAnimationFinished?.Invoke(played[played.Count - 1]);
+                OnAnimationFinished?.Invoke(playing);
             }
         }
     }

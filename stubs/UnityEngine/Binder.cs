@@ -16,26 +16,24 @@ namespace UnityEngine
     internal static class PrefabBinder
     {
         private const int MaxDepth = 3;
-        private static readonly Assembly Stubs = typeof(Component).Assembly;
 
         internal static void Bind(GameObject root, bool template, Dictionary<Component, HashSet<string>> given)
         {
-            var scripts = new[] { root }.Concat(Below(root)).SelectMany(g => g.GetComponents<Component>())
-                .Where(c => IsGame(c.GetType())).ToList();
+            var scripts = root.Tree().SelectMany(g => g.components).Where(c => IsGame(c.GetType())).ToList();
             for (int i = 0; i < scripts.Count; i++)
             {
+                List<GameObject> below = scripts[i].gameObject.Tree().Skip(1).ToList();
                 foreach (FieldInfo field in Unset(scripts[i], given))
                 {
                     Type element = Element(field.FieldType);
-                    GameObject named = Below(scripts[i].gameObject).FirstOrDefault(g => g.name == field.Name);
+                    List<GameObject> named = below.FindAll(g => g.name == field.Name);
                     if (element != null)
                     {
-                        field.SetValue(scripts[i], Collection(field.FieldType, element, named));
+                        field.SetValue(scripts[i], Collection(field.FieldType, element, named.FirstOrDefault()));
                     }
-                    else if (named != null)
+                    else if (named.Count > 0)
                     {
-                        GameObject holder = Below(scripts[i].gameObject).FirstOrDefault(g => g.name == field.Name && Part(g, field.FieldType, false) != null) ?? named;
-                        object part = Part(holder, field.FieldType, true);
+                        object part = Part(named.Find(g => Part(g, field.FieldType, false) != null) ?? named[0], field.FieldType, true);
                         field.SetValue(scripts[i], part);
                         if (part is Component added && IsGame(added.GetType()) && !scripts.Contains(added))
                         {
@@ -50,21 +48,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Every object under the given one, depth first, not the object itself.</summary>
-        internal static IEnumerable<GameObject> Below(GameObject go)
-        {
-            Transform parent = go.transform;
-            for (int i = 0; i < parent.childCount; i++)
-            {
-                GameObject child = parent.GetChild(i).gameObject;
-                yield return child;
-                foreach (GameObject below in Below(child))
-                {
-                    yield return below;
-                }
-            }
-        }
-
         /// <summary>The object itself for GameObject, else its component of that type (added if asked and possible).</summary>
         internal static object Part(GameObject go, Type type, bool add)
         {
@@ -72,12 +55,7 @@ namespace UnityEngine
             {
                 return go;
             }
-            Component part = go.GetComponent(type);
-            if (part == null && add && CanAdd(type))
-            {
-                part = go.AddComponent(type);
-            }
-            return part == null ? null : part;
+            return go.GetComponent(type) ?? (add && CanAdd(type) ? go.AddComponent(type) : null);
         }
 
         private static void Fill(Component script, bool template, int depth, Dictionary<Component, HashSet<string>> given)
@@ -107,18 +85,8 @@ namespace UnityEngine
         private static IEnumerable<FieldInfo> Unset(Component script, Dictionary<Component, HashSet<string>> given)
         {
             given.TryGetValue(script, out HashSet<string> named);
-            for (Type type = script.GetType(); type != null && IsGame(type); type = type.BaseType)
-            {
-                foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    bool serialized = (field.IsPublic || field.IsDefined(typeof(SerializeField))) && !field.IsInitOnly && !field.IsDefined(typeof(NonSerializedAttribute));
-                    if (serialized && (IsObject(field.FieldType) || Element(field.FieldType) != null)
-                        && (named == null || !named.Contains(field.Name)) && field.GetValue(script) == null)
-                    {
-                        yield return field;
-                    }
-                }
-            }
+            return Serialized.Fields(script.GetType()).Where(f => IsGame(f.DeclaringType) && (IsObject(f.FieldType) || Element(f.FieldType) != null)
+                && (named == null || !named.Contains(f.Name)) && f.GetValue(script) == null);
         }
 
         private static object Collection(Type type, Type element, GameObject named)
@@ -135,10 +103,7 @@ namespace UnityEngine
             if (type.IsArray)
             {
                 Array array = Array.CreateInstance(element, parts.Count);
-                for (int i = 0; i < parts.Count; i++)
-                {
-                    array.SetValue(parts[i], i);
-                }
+                Array.Copy(parts.ToArray(), array, parts.Count);
                 return array;
             }
             var list = (IList)Activator.CreateInstance(type);
@@ -146,12 +111,8 @@ namespace UnityEngine
             return list;
         }
 
-        private static Type Element(Type type)
-        {
-            Type element = type.IsArray ? type.GetElementType()
-                : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
-            return element != null && IsObject(element) ? element : null;
-        }
+        /// <summary>The element type of an array or List of Components or GameObjects, else null.</summary>
+        private static Type Element(Type type) => Serialized.Element(type) is Type e && IsObject(e) ? e : null;
 
         private static bool IsObject(Type type)
         {
@@ -166,7 +127,7 @@ namespace UnityEngine
 
         private static bool IsGame(Type type)
         {
-            return type.Assembly != Stubs;
+            return type.Assembly != Serialized.Engine;
         }
     }
 }

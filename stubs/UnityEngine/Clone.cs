@@ -12,7 +12,7 @@ namespace UnityEngine
         /// <summary>
         /// A GameObject or a component's object is cloned with its whole tree (named "X(Clone)", a root at the original's
         /// world position and rotation), woken after the copy is complete; for a component, the clone's matching component
-        /// is returned. Any other object is copied field by field.
+        /// is returned.
         /// </summary>
         public static T Instantiate<T>(T original) where T : Object
         {
@@ -20,13 +20,7 @@ namespace UnityEngine
             {
                 throw new ArgumentException("The Object you want to instantiate is null.");
             }
-            GameObject source = original as GameObject ?? (original as Component)?.gameObject;
-            if (source == null)
-            {
-                var copy = (T)original.MemberwiseClone();
-                copy.name = original.name + "(Clone)";
-                return copy;
-            }
+            GameObject source = original as GameObject ?? (original as Component).gameObject;
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             using (EngineLoop.DeferWake())
             {
@@ -36,7 +30,7 @@ namespace UnityEngine
                 clone.transform.localRotation = source.transform.rotation;
                 foreach (KeyValuePair<object, object> pair in map)
                 {
-                    if (pair.Key is Component from && !(from is Transform))
+                    if (pair.Key is Component from)
                     {
                         foreach (FieldInfo field in Serialized.Fields(from.GetType()))
                         {
@@ -57,7 +51,9 @@ namespace UnityEngine
     internal static class Serialized
     {
         private static readonly Dictionary<Type, FieldInfo[]> Cache = new Dictionary<Type, FieldInfo[]>();
-        private static readonly Assembly Engine = typeof(Object).Assembly;
+
+        /// <summary>The stand-ins' own assembly: the engine types, as opposed to the game's.</summary>
+        internal static readonly Assembly Engine = typeof(Object).Assembly;
 
         /// <summary>The serialized fields of the type and its bases, down to (not including) MonoBehaviour, Behaviour and Component.</summary>
         internal static FieldInfo[] Fields(Type type)
@@ -103,38 +99,29 @@ namespace UnityEngine
         /// <summary>New objects for the tree (children in order, flags, transforms, components constructed but not yet filled).</summary>
         internal static GameObject CopyTree(GameObject source, IDictionary<object, object> map)
         {
-            var copy = new GameObject(source.name) { tag = source.tag, layer = source.layer };
-            copy.activeFlag = source.activeFlag;
+            var copy = new GameObject(source.name) { tag = source.tag, activeFlag = source.activeFlag };
             map[source] = copy;
             Transform from = source.transform, to = copy.transform;
             map[from] = to;
             to.localPos = from.localPos;
             to.localRot = from.localRot;
             to.localScl = from.localScl;
-            if (from is RectTransform rf && to is RectTransform rt)
-            {
-                rt.sizeDelta = rf.sizeDelta;
-            }
+            ((RectTransform)to).sizeDelta = ((RectTransform)from).sizeDelta;
             foreach (Component c in source.components)
             {
                 if (!(c is Transform) && !c.destroyed)
                 {
-                    Component made = EngineLoop.Construct(copy, c.GetType());
-                    copy.components.Add(made);
+                    Component made = copy.Attach(c.GetType());
                     map[c] = made;
                     if (c is Behaviour b)
                     {
-                        ((Behaviour)made).SetEnabledQuietly(b.enabled);
+                        ((Behaviour)made).enabled = b.enabled;
                     }
-                    EngineLoop.Added(made);
                 }
             }
             foreach (Transform child in from.children)
             {
-                GameObject childCopy = CopyTree(child.gameObject, map);
-                childCopy.transform.Detach();
-                childCopy.transform.parentT = to;
-                to.children.Add(childCopy.transform);
+                CopyTree(child.gameObject, map).transform.SetParent(to, false);
             }
             return copy;
         }
@@ -170,11 +157,9 @@ namespace UnityEngine
             {
                 return value;
             }
-            object copy = type.IsValueType ? value : RuntimeHelpers.GetUninitializedObject(type);
-            if (!type.IsValueType && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
-            {
-                copy = Activator.CreateInstance(type, true);
-            }
+            object copy = type.IsValueType ? value
+                : type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                    ? Activator.CreateInstance(type, true) : RuntimeHelpers.GetUninitializedObject(type);
             foreach (FieldInfo field in Fields(type))
             {
                 field.SetValue(copy, Copy(field.GetValue(value), map, depth + 1));

@@ -1,17 +1,10 @@
 // Stand-in for UnityEngine.Component and Behaviour: parts attached to a GameObject, forwarding to it.
-using System;
-
 namespace UnityEngine
 {
     public class Component : Object
     {
-        private readonly GameObject _gameObject;
-
         /// <summary>The object is known while the constructor runs (AddComponent sets it), as in Unity.</summary>
-        public Component()
-        {
-            _gameObject = EngineLoop.constructing;
-        }
+        private readonly GameObject _gameObject = EngineLoop.constructing;
 
         public GameObject gameObject => _gameObject;
 
@@ -23,17 +16,9 @@ namespace UnityEngine
             set => _gameObject.name = value;
         }
 
-        public string tag
-        {
-            get => _gameObject.tag;
-            set => _gameObject.tag = value;
-        }
-
         public bool CompareTag(string tag) => _gameObject.CompareTag(tag);
 
         public T GetComponent<T>() => _gameObject.GetComponent<T>();
-
-        public Component GetComponent(Type type) => _gameObject.GetComponent(type);
 
         public bool TryGetComponent<T>(out T component) => _gameObject.TryGetComponent(out component);
 
@@ -44,11 +29,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => _gameObject.GetComponentsInChildren<T>(includeInactive);
 
         public T GetComponentInParent<T>() => _gameObject.GetComponentInParent<T>();
-
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            _gameObject.SendMessage(methodName, value, options);
-        }
     }
 
     public class Behaviour : Component
@@ -68,9 +48,5 @@ namespace UnityEngine
                 }
             }
         }
-
-        public bool isActiveAndEnabled => _enabled && gameObject.activeInHierarchy;
-
-        internal void SetEnabledQuietly(bool value) => _enabled = value;
     }
 }

@@ -5,11 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class YieldInstruction
-    {
-    }
-
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float seconds;
 
@@ -19,53 +15,13 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction
+    public sealed class WaitForEndOfFrame
     {
-    }
-
-    public sealed class WaitForFixedUpdate : YieldInstruction
-    {
-    }
-
-    /// <summary>Waits while keepWaiting is true, checked once a frame.</summary>
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-
-        public object Current => null;
-
-        public bool MoveNext() => keepWaiting;
-
-        public virtual void Reset()
-        {
-        }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> _predicate;
-
-        public WaitUntil(Func<bool> predicate) => _predicate = predicate;
-
-        public override bool keepWaiting => !_predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> _predicate;
-
-        public WaitWhile(Func<bool> predicate) => _predicate = predicate;
-
-        public override bool keepWaiting => _predicate();
     }
 
     /// <summary>Done at once unless a subclass says otherwise (a scene load or a web request sets isDone false until it ends).</summary>
-    public class AsyncOperation : YieldInstruction
+    public class AsyncOperation
     {
-        internal AsyncOperation()
-        {
-        }
-
         public bool isDone { get; internal set; } = true;
 
         public float progress { get; internal set; } = 1f;
@@ -73,7 +29,7 @@ namespace UnityEngine
         public bool allowSceneActivation { get; set; } = true;
     }
 
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal readonly MonoBehaviour owner;
         internal readonly IEnumerator routine;
@@ -93,12 +49,11 @@ namespace UnityEngine
 
     /// <summary>
     /// Every running coroutine. A yielded IEnumerator runs nested at once; anything else is waited on and checked from
-    /// the next frame: null (one frame), WaitForSeconds (game time), Coroutine (until it ends), AsyncOperation (isDone),
-    /// CustomYieldInstruction (keepWaiting); WaitForEndOfFrame and WaitForFixedUpdate resume in their own phases.
+    /// the next frame: null (one frame), WaitForSeconds (game time), AsyncOperation (isDone); WaitForEndOfFrame resumes
+    /// at the end of the frame.
     /// </summary>
     internal static class Coroutines
     {
-        internal const int Frame = 0, EndOfFrame = 1, Fixed = 2;
         internal static readonly List<Coroutine> running = new List<Coroutine>();
 
         internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
@@ -120,16 +75,15 @@ namespace UnityEngine
             }
         }
 
-        internal static void Resume(int phase)
+        internal static void Resume(bool endOfFrame)
         {
             foreach (Coroutine c in running.ToArray())
             {
-                int kind = c.wait is WaitForEndOfFrame ? EndOfFrame : c.wait is WaitForFixedUpdate ? Fixed : Frame;
                 if (Object.IsNull(c.owner))
                 {
                     c.done = true;
                 }
-                else if (!c.done && kind == phase && (phase == EndOfFrame || Time.frameCount > c.yieldFrame) && Ready(c))
+                else if (!c.done && c.wait is WaitForEndOfFrame == endOfFrame && (endOfFrame || Time.frameCount > c.yieldFrame) && Ready(c))
                 {
                     Step(c);
                 }
@@ -143,12 +97,8 @@ namespace UnityEngine
             {
                 case WaitForSeconds _:
                     return Time.now >= c.resumeAt - 1e-9;
-                case Coroutine other:
-                    return other.done;
                 case AsyncOperation op:
                     return op.isDone;
-                case CustomYieldInstruction custom:
-                    return !custom.keepWaiting;
                 default:
                     return true;
             }
@@ -181,7 +131,7 @@ namespace UnityEngine
                     continue;
                 }
                 object current = top.Current;
-                if (current is IEnumerator nested && !(current is CustomYieldInstruction))
+                if (current is IEnumerator nested)
                 {
                     c.stack.Push(nested);
                     continue;

@@ -59,9 +59,6 @@ namespace UnityEngine
         /// For in-process tests: every object is gone at once (no callbacks), scenes, coroutines, posted callbacks, touch,
         /// time and the quit flag are cleared, logging is on, PlayerPrefs rereads its file; EngineLoop.OnReset tells the other parts.
         /// </summary>
-        public static void Reset()
-        {
-            EngineLoop.Reset();
-        }
+        public static void Reset() => EngineLoop.Reset();
     }
 }

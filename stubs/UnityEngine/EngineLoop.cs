@@ -22,9 +22,6 @@ namespace UnityEngine
         /// <summary>Once a frame, after coroutines resume and before LateUpdate.</summary>
         internal static event Action TweenUpdate;
 
-        /// <summary>At the end of each frame, before the pending destroys.</summary>
-        internal static event Action EndOfFrame;
-
         /// <summary>Raised by EngineHost.Reset: everything with static state clears it.</summary>
         internal static event Action OnReset;
 
@@ -34,9 +31,11 @@ namespace UnityEngine
         /// <summary>The object whose component is being constructed (read by Component's constructor).</summary>
         internal static GameObject constructing;
 
+        /// <summary>What Destroy asked for: destroyed at the end of the frame.</summary>
+        internal static readonly List<Object> Doomed = new List<Object>();
+
         private static readonly List<MonoBehaviour> Woken = new List<MonoBehaviour>();
         private static readonly List<MonoBehaviour> Deferred = new List<MonoBehaviour>();
-        private static readonly List<(Object obj, double due)> Doomed = new List<(Object, double)>();
         private static readonly Dictionary<(Type, string), MethodInfo> Methods = new Dictionary<(Type, string), MethodInfo>();
         private static readonly string[] LoopNames = { "FixedUpdate", "Update", "LateUpdate" };
         private static int _deferDepth;
@@ -66,15 +65,8 @@ namespace UnityEngine
 
         private sealed class Scope : IDisposable
         {
-            private bool _closed;
-
             public void Dispose()
             {
-                if (_closed)
-                {
-                    return;
-                }
-                _closed = true;
                 _deferDepth = Math.Max(0, _deferDepth - 1);
                 if (_deferDepth > 0)
                 {
@@ -82,10 +74,6 @@ namespace UnityEngine
                 }
                 MonoBehaviour[] batch = Deferred.ToArray();
                 Deferred.Clear();
-                foreach (MonoBehaviour mb in batch)
-                {
-                    mb.wakePending = false;
-                }
                 foreach (MonoBehaviour mb in batch)
                 {
                     if (!mb.awoken && !mb.destroyed && mb.gameObject.activeInHierarchy && !mb.gameObject.IsTemplate)
@@ -104,7 +92,6 @@ namespace UnityEngine
             }
             if (_deferDepth > 0)
             {
-                mb.wakePending = true;
                 Deferred.Add(mb);
             }
             else if (mb.gameObject.activeInHierarchy)
@@ -162,9 +149,7 @@ namespace UnityEngine
             {
                 return;
             }
-            var affected = new List<GameObject>();
-            Collect(go, affected, true);
-            foreach (GameObject g in affected)
+            foreach (GameObject g in go.Tree().ToList())
             {
                 foreach (Component c in g.components.ToArray())
                 {
@@ -181,7 +166,7 @@ namespace UnityEngine
                     {
                         SendEnable(mb);
                     }
-                    else if (!mb.wakePending)
+                    else if (!Deferred.Contains(mb))
                     {
                         Wake(mb);
                     }
@@ -189,24 +174,11 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>The object and its descendants, parents first; onlyActiveSelf stops at children switched off.</summary>
-        private static void Collect(GameObject go, List<GameObject> into, bool onlyActiveSelf)
-        {
-            into.Add(go);
-            foreach (Transform child in go.transform.children)
-            {
-                if (!onlyActiveSelf || child.gameObject.activeFlag)
-                {
-                    Collect(child.gameObject, into, onlyActiveSelf);
-                }
-            }
-        }
-
         /// <summary>
-        /// Calls the named method (any visibility, most-derived declaration, none or one parameter) and reports an exception
-        /// as Unity logs it. An IEnumerator result is started as a coroutine (IEnumerator Start). False when there is none.
+        /// Calls the named method, if the script has one (any visibility, most-derived declaration, none or one parameter),
+        /// and reports an exception as Unity logs it. An IEnumerator result is started as a coroutine (IEnumerator Start).
         /// </summary>
-        internal static bool Call(MonoBehaviour mb, string name, object arg = null) => Invoke(mb, Find(mb.GetType(), name), arg);
+        internal static void Call(MonoBehaviour mb, string name, object arg = null) => Invoke(mb, Find(mb.GetType(), name), arg);
 
         private static MethodInfo Find(Type type, string name)
         {
@@ -222,11 +194,11 @@ namespace UnityEngine
             return found;
         }
 
-        private static bool Invoke(MonoBehaviour mb, MethodInfo method, object arg)
+        private static void Invoke(MonoBehaviour mb, MethodInfo method, object arg)
         {
             if (method == null)
             {
-                return false;
+                return;
             }
             try
             {
@@ -240,13 +212,10 @@ namespace UnityEngine
             {
                 Report(e);
             }
-            return true;
         }
 
         /// <summary>An exception thrown by a script: printed to standard error (even with logging off) and the frame goes on, as in Unity.</summary>
         internal static void Report(Exception e) => Console.Error.WriteLine("Exception: " + e);
-
-        internal static void DestroyLater(Object obj, float delay) => Doomed.Add((obj, Time.now + delay));
 
         internal static void DestroyNow(Object obj)
         {
@@ -279,8 +248,7 @@ namespace UnityEngine
             {
                 return;
             }
-            var all = new List<GameObject>();
-            Collect(go, all, false);
+            List<GameObject> all = go.Tree().ToList();
             all.ForEach(g => g.dying = true);
             Finish(all.SelectMany(g => g.components).OfType<MonoBehaviour>().ToList());
             go.transform.Detach();
@@ -308,19 +276,8 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Every live object that is not a template: the roots first, then their descendants level by level.</summary>
-        internal static IEnumerable<GameObject> AllLiveObjects()
-        {
-            var level = roots.Where(g => !g.destroyed).OrderBy(g => g.serial).ToList();
-            while (level.Count > 0)
-            {
-                foreach (GameObject g in level)
-                {
-                    yield return g;
-                }
-                level = level.SelectMany(g => g.transform.children).Select(t => t.gameObject).Where(g => !g.destroyed).ToList();
-            }
-        }
+        /// <summary>Every live object that is not a template: each root, in creation order, then the objects under it.</summary>
+        internal static IEnumerable<GameObject> AllLiveObjects() => EngineHost.Roots.SelectMany(g => g.Tree());
 
         /// <summary>Sends a message to every woken script still alive (OnApplicationQuit, OnApplicationPause).</summary>
         internal static void Broadcast(string name, object arg = null)
@@ -353,7 +310,7 @@ namespace UnityEngine
             SynchronizationContext.SetSynchronizationContext(Context);
             Time.frameCount++;
             Context.RunPosted();
-            Time.now += Time.FrameStep * Time.timeScale;
+            Time.now += Time.FrameStep;
             while (Time.fixedNow + Time.FixedStep <= Time.now + 1e-9)
             {
                 Time.inFixed = true;
@@ -361,7 +318,6 @@ namespace UnityEngine
                 PhysicsStep?.Invoke();
                 Time.fixedNow += Time.FixedStep;
                 Time.inFixed = false;
-                Coroutines.Resume(Coroutines.Fixed);
             }
             MonoBehaviour[] scripts = Woken.ToArray();
             foreach (MonoBehaviour mb in scripts)
@@ -373,20 +329,22 @@ namespace UnityEngine
                 }
             }
             Each(scripts, 1);
-            Coroutines.Resume(Coroutines.Frame);
+            Coroutines.Resume(false);
             TweenUpdate?.Invoke();
             Each(scripts, 2);
-            Coroutines.Resume(Coroutines.EndOfFrame);
-            EndOfFrame?.Invoke();
-            for (int pass = 0; pass < 100; pass++)
+            Coroutines.Resume(true);
+            // Destroys asked for by OnDestroy are done here too (a bounded number of rounds).
+            for (int round = 0; round < 100 && Doomed.Count > 0; round++)
             {
-                var due = Doomed.Where(d => d.due <= Time.now + 1e-9).ToList();
-                if (due.Count == 0)
+                Object[] due = Doomed.ToArray();
+                Doomed.Clear();
+                foreach (Object obj in due)
                 {
-                    break;
+                    if (!Object.IsNull(obj))
+                    {
+                        DestroyNow(obj);
+                    }
                 }
-                Doomed.RemoveAll(d => d.due <= Time.now + 1e-9);
-                due.ForEach(d => { if (!Object.IsNull(d.obj)) DestroyNow(d.obj); });
             }
             SceneManagement.SceneManager.EndOfFrame();
             Woken.RemoveAll(mb => mb.destroyed);
@@ -406,7 +364,6 @@ namespace UnityEngine
             Coroutines.running.Clear();
             Context.Clear();
             _deferDepth = 0;
-            constructing = null;
             SceneManagement.SceneManager.Reset();
             Time.Reset();
             PlayerPrefs.Reset();
@@ -422,8 +379,6 @@ namespace UnityEngine
             private readonly ConcurrentQueue<(SendOrPostCallback callback, object state)> _posted = new ConcurrentQueue<(SendOrPostCallback, object)>();
 
             public override void Post(SendOrPostCallback d, object state) => _posted.Enqueue((d, state));
-
-            public override SynchronizationContext CreateCopy() => this;
 
             internal void RunPosted()
             {

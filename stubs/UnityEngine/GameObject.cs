@@ -1,6 +1,7 @@
-// Stand-in for UnityEngine.GameObject: a named node with a transform, components, tag, layer and an active flag.
+// Stand-in for UnityEngine.GameObject: a named node with a transform, components, a tag and an active flag.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -25,8 +26,7 @@ namespace UnityEngine
         {
             this.name = name;
             this.template = template;
-            _transform = (Transform)EngineLoop.Construct(this, typeof(RectTransform));
-            components.Add(_transform);
+            _transform = (Transform)Attach(typeof(RectTransform));
             if (!template)
             {
                 EngineLoop.roots.Add(this);
@@ -44,8 +44,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
 
         public string tag { get; set; } = "Untagged";
-
-        public int layer { get; set; }
 
         public bool activeSelf => activeFlag;
 
@@ -67,6 +65,19 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>This object and every object under it, depth first, parents before their children.</summary>
+        internal IEnumerable<GameObject> Tree()
+        {
+            yield return this;
+            foreach (Transform child in _transform.children)
+            {
+                foreach (GameObject go in child.gameObject.Tree())
+                {
+                    yield return go;
+                }
+            }
+        }
+
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
         /// <summary>Adds the components named by [RequireComponent] first; wakes the new one as Unity does (see EngineLoop).</summary>
@@ -83,6 +94,12 @@ namespace UnityEngine
                     AddComponent(require.m_Type0);
                 }
             }
+            return Attach(type);
+        }
+
+        /// <summary>Constructs the component on this object, adds it and wakes it (or defers that, see EngineLoop.Added).</summary>
+        internal Component Attach(Type type)
+        {
             Component c = EngineLoop.Construct(this, type);
             components.Add(c);
             EngineLoop.Added(c);
@@ -112,26 +129,12 @@ namespace UnityEngine
             return components.Find(c => type.IsInstanceOfType(c) && !c.destroyed);
         }
 
-        public T[] GetComponents<T>()
-        {
-            var found = new List<T>();
-            Collect(this, found, true, false);
-            return found.ToArray();
-        }
+        public T[] GetComponents<T>() => Parts<T>(new[] { this }).ToArray();
 
-        public T GetComponentInChildren<T>(bool includeInactive = false)
-        {
-            var found = new List<T>();
-            Collect(this, found, includeInactive, true, true);
-            return found.Count > 0 ? found[0] : default;
-        }
+        /// <summary>Depth first, this object first; inactive objects are skipped unless asked for.</summary>
+        public T GetComponentInChildren<T>(bool includeInactive = false) => Parts<T>(Tree(), includeInactive).FirstOrDefault();
 
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
-        {
-            var found = new List<T>();
-            Collect(this, found, includeInactive, true);
-            return found.ToArray();
-        }
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => Parts<T>(Tree(), includeInactive).ToArray();
 
         public T GetComponentInParent<T>()
         {
@@ -146,61 +149,29 @@ namespace UnityEngine
             return default;
         }
 
-        /// <summary>Depth first, this object first; inactive objects are skipped unless asked for.</summary>
-        private static bool Collect<T>(GameObject go, List<T> found, bool includeInactive, bool deep, bool first = false)
+        private static IEnumerable<T> Parts<T>(IEnumerable<GameObject> objects, bool includeInactive = true)
         {
-            if (!includeInactive && !go.activeInHierarchy)
-            {
-                return false;
-            }
-            foreach (Component c in go.components)
-            {
-                if (c is T t && !c.destroyed)
-                {
-                    found.Add(t);
-                    if (first)
-                    {
-                        return true;
-                    }
-                }
-            }
-            if (deep)
-            {
-                foreach (Transform child in go._transform.children)
-                {
-                    if (Collect(child.gameObject, found, includeInactive, true, first) && first)
-                    {
-                        return true;
-                    }
-                }
-            }
-            return false;
+            return objects.Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.components).Where(c => !c.destroyed).OfType<T>();
         }
 
         /// <summary>
         /// Calls the method of that name (any visibility, most-derived declaration; with the value when it takes one
-        /// parameter) on every MonoBehaviour of this object, disabled ones included.
+        /// parameter) on every MonoBehaviour of this object, disabled ones included. Every caller here passes DontRequireReceiver.
         /// </summary>
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
-            bool received = false;
             foreach (Component c in components.ToArray())
             {
                 if (c is MonoBehaviour mb && !mb.destroyed)
                 {
-                    received |= EngineLoop.Call(mb, methodName, value);
+                    EngineLoop.Call(mb, methodName, value);
                 }
-            }
-            if (!received && options == SendMessageOptions.RequireReceiver)
-            {
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
             }
         }
     }
 
     public enum SendMessageOptions
     {
-        RequireReceiver,
         DontRequireReceiver
     }
 }

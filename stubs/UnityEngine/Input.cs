@@ -23,8 +23,6 @@ namespace UnityEngine
 
         public static int touchCount => held.HasValue ? 1 : 0;
 
-        public static Touch[] touches => held.HasValue ? new[] { held.Value } : new Touch[0];
-
         public static Touch GetTouch(int index)
         {
             if (index != 0 || !held.HasValue)

@@ -6,8 +6,8 @@ namespace UnityEngine
 {
     public class MonoBehaviour : Behaviour
     {
-        /// <summary>awoken: Awake ran; started: Start ran; enabledSent: OnEnable sent and OnDisable not yet; wakePending: in a DeferWake queue.</summary>
-        internal bool awoken, started, enabledSent, wakePending;
+        /// <summary>awoken: Awake ran; started: Start ran; enabledSent: OnEnable sent and OnDisable not yet.</summary>
+        internal bool awoken, started, enabledSent;
 
         /// <summary>This script's FixedUpdate, Update and LateUpdate (null where it has none), found when it wakes.</summary>
         internal System.Reflection.MethodInfo[] loop;

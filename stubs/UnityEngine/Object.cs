@@ -5,13 +5,8 @@ namespace UnityEngine
     public partial class Object
     {
         internal bool destroyed;
-        private string _name;
 
-        public virtual string name
-        {
-            get => _name;
-            set => _name = value;
-        }
+        public virtual string name { get; set; }
 
         public static bool operator ==(Object a, Object b)
         {
@@ -25,20 +20,16 @@ namespace UnityEngine
 
         public override bool Equals(object other) => other is Object o ? this == o : other == null && IsNull(this);
 
-        public override int GetHashCode() => System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
-
-        public override string ToString() => IsNull(this) ? "null" : name + " (" + GetType().FullName + ")";
+        public override int GetHashCode() => base.GetHashCode();
 
         internal static bool IsNull(Object o) => ReferenceEquals(o, null) || o.destroyed;
 
-        /// <summary>Takes effect at the end of the frame (after t seconds of game time when given).</summary>
-        public static void Destroy(Object obj) => Destroy(obj, 0f);
-
-        public static void Destroy(Object obj, float t)
+        /// <summary>Takes effect at the end of the frame.</summary>
+        public static void Destroy(Object obj)
         {
             if (!IsNull(obj))
             {
-                EngineLoop.DestroyLater(obj, t);
+                EngineLoop.Doomed.Add(obj);
             }
         }
 

@@ -11,13 +11,12 @@ namespace UnityEngine
     /// <summary>
     /// One line per GameObject, two spaces of indent per child level, # starts a comment line:
     /// <c>Name Component ... [tag=X] [inactive] [Component.member=value ...]</c>. A value is a number, bool, enum name,
-    /// string ("quoted" when it holds spaces), <c>x,y[,z[,w]]</c> for Vector2/3/4, Color, Quaternion and structs of floats, the name of an
+    /// string ("quoted" when it holds spaces), <c>x,y[,z[,w]]</c> for Vector2/3, Quaternion and structs of floats, the name of an
     /// object in the tree for an object reference, or <c>none</c> (the field stays unset and gets no placeholder).
     /// </summary>
     internal static class Prefab
     {
         private const BindingFlags Members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-        private static readonly Assembly Stubs = typeof(Component).Assembly;
         private static readonly Dictionary<string, Type> Types = new Dictionary<string, Type>();
         private static int _assemblyCount;
 
@@ -109,7 +108,7 @@ namespace UnityEngine
             GameObject root = path[0];
             foreach (var (owner, member, target, where) in references)
             {
-                GameObject named = root.name == target ? root : PrefabBinder.Below(root).FirstOrDefault(g => g.name == target);
+                GameObject named = root.Tree().FirstOrDefault(g => g.name == target);
                 object part = named == null ? null : PrefabBinder.Part(named, MemberType(member), false);
                 SetMember(member, owner, part ?? throw new FormatException(where + ": no object " + target + " with a " + MemberType(member).Name));
             }
@@ -193,7 +192,7 @@ namespace UnityEngine
             {
                 type = loaded.Where(UsesStubs).SelectMany(TypesOf)
                     .Where(t => t.Name == name && typeof(Component).IsAssignableFrom(t))
-                    .OrderBy(t => t.Assembly == Stubs).ThenBy(t => t.Namespace != null).FirstOrDefault();
+                    .OrderBy(t => t.Assembly == Serialized.Engine).ThenBy(t => t.Namespace != null).FirstOrDefault();
                 Types[name] = type ?? throw new FormatException(where + ": no component type " + name);
             }
             return type;
@@ -201,7 +200,7 @@ namespace UnityEngine
 
         private static bool UsesStubs(Assembly assembly)
         {
-            return assembly == Stubs || assembly.GetReferencedAssemblies().Any(r => r.Name == Stubs.GetName().Name);
+            return assembly == Serialized.Engine || assembly.GetReferencedAssemblies().Any(r => r.Name == Serialized.Engine.GetName().Name);
         }
 
         private static IEnumerable<Type> TypesOf(Assembly assembly)

@@ -5,10 +5,8 @@ namespace UnityEngine
 {
     public static class Random
     {
-        private static System.Random _rng = new System.Random(
+        private static readonly System.Random _rng = new System.Random(
             int.TryParse(Environment.GetEnvironmentVariable("FARM_SEED"), out int seed) ? seed : Environment.TickCount);
-
-        public static void InitState(int seed) => _rng = new System.Random(seed);
 
         /// <summary>A float in [0, 1], both ends included.</summary>
         public static float value => (float)(_rng.Next() / (double)(int.MaxValue - 1));

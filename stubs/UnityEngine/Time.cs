@@ -10,13 +10,11 @@ namespace UnityEngine
         /// <summary>Game time in seconds; inside FixedUpdate the time of the fixed step, as in Unity.</summary>
         public static float time => (float)(inFixed ? fixedNow : now);
 
-        public static float deltaTime => inFixed ? fixedDeltaTime : (float)FrameStep * timeScale;
+        public static float deltaTime => inFixed ? fixedDeltaTime : unscaledDeltaTime;
 
         public static float fixedDeltaTime => (float)FixedStep;
 
         public static float unscaledDeltaTime => (float)FrameStep;
-
-        public static float timeScale { get; set; } = 1f;
 
         /// <summary>The number of the frame being run (the first frame is 1), or of the last one between frames.</summary>
         public static int frameCount { get; internal set; }
@@ -25,7 +23,6 @@ namespace UnityEngine
         {
             now = fixedNow = 0;
             inFixed = false;
-            timeScale = 1f;
             frameCount = 0;
         }
     }

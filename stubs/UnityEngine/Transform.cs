@@ -11,11 +11,7 @@ namespace UnityEngine
         internal Quaternion localRot = Quaternion.identity;
         internal Vector3 localScl = Vector3.one;
 
-        public Transform parent
-        {
-            get => parentT;
-            set => SetParent(value, true);
-        }
+        public Transform parent => parentT;
 
         public Transform root => parentT == null ? this : parentT.root;
 
@@ -102,8 +98,6 @@ namespace UnityEngine
             }
         }
 
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-
         /// <summary>A path of child names separated by '/', inactive children included.</summary>
         public Transform Find(string path)
         {
@@ -179,16 +173,12 @@ namespace UnityEngine
             return new Vector3(Div(v.x, s.x), Div(v.y, s.y), Div(v.z, s.z));
         }
 
-        public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
-
-        public void LookAt(Transform target) => LookAt(target.position);
-
         public void LookAt(Vector3 worldPosition)
         {
             Vector3 dir = worldPosition - position;
             if (dir.sqrMagnitude > 1e-12f)
             {
-                rotation = Quaternion.LookRotation(dir, Vector3.up);
+                rotation = Quaternion.LookRotation(dir);
             }
         }
 
@@ -202,11 +192,5 @@ namespace UnityEngine
     public class RectTransform : Transform
     {
         public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
-
-        public Vector2 anchoredPosition
-        {
-            get => new Vector2(localPos.x, localPos.y);
-            set => localPos = new Vector3(value.x, value.y, localPos.z);
-        }
     }
 }

@@ -8,34 +8,28 @@ namespace UnityEngine.AI
     public class NavMeshAgent : MonoBehaviour
     {
         public float speed = 3.5f;
-        private Vector3 _destination;
-        private bool _hasPath;
+        private Vector3? _destination;
 
         public Vector3 destination
         {
-            get => _hasPath ? _destination : transform.position;
-            set
-            {
-                _destination = value;
-                _hasPath = true;
-            }
+            set => _destination = value;
         }
 
         public bool pathPending => false;
 
         /// <summary>Straight horizontal distance to the destination; 0 with no destination.</summary>
-        public float remainingDistance => _hasPath ? Flat(_destination - transform.position).magnitude : 0f;
+        public float remainingDistance => _destination is Vector3 d ? Flat(d - transform.position).magnitude : 0f;
 
         private static Vector3 Flat(Vector3 v) => new Vector3(v.x, 0f, v.z);
 
         private void Update()
         {
-            if (!_hasPath)
+            if (!(_destination is Vector3 target))
             {
                 return;
             }
             Vector3 position = transform.position;
-            Vector3 way = Flat(_destination - position);
+            Vector3 way = Flat(target - position);
             float distance = way.magnitude;
             if (distance <= 0f)
             {
@@ -43,7 +37,7 @@ namespace UnityEngine.AI
             }
             float step = speed * Time.deltaTime;
             transform.position = distance <= step
-                ? new Vector3(_destination.x, position.y, _destination.z)
+                ? new Vector3(target.x, position.y, target.z)
                 : position + way * (step / distance);
             transform.rotation = Quaternion.LookRotation(way);
         }

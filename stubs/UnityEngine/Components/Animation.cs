@@ -1,4 +1,4 @@
-// Stand-in for Unity's Animation and Animator: they record what is played; nothing moves.
+// Stand-in for Unity's Animation and Animator: Animation records what is played; nothing moves.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -60,13 +60,11 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>Nothing reads an animator's state, so Play keeps none.</summary>
     public class Animator : Behaviour
     {
-        private string _state;
-
         public void Play(string stateName)
         {
-            _state = stateName;
         }
     }
 }

@@ -42,12 +42,9 @@ namespace UnityEngine
         }
     }
 
-    [System.Flags]
     public enum DepthTextureMode
     {
-        None = 0,
-        Depth = 1,
-        DepthNormals = 2,
-        MotionVectors = 4,
+        None,
+        Depth
     }
 }

@@ -8,30 +8,15 @@ namespace UnityEngine
 
     public class SkinnedMeshRenderer : Renderer
     {
-        [SerializeField]
-        private Transform _rootBone;
-
-        /// <summary>Stand-in for missing skinned art: with no bone set, the renderer's own transform.</summary>
-        public Transform rootBone
-        {
-            get => _rootBone != null ? _rootBone : transform;
-            set => _rootBone = value;
-        }
+        /// <summary>Stand-in for missing skinned art: the renderer's own transform.</summary>
+        public Transform rootBone => transform;
     }
 
+    /// <summary>Nothing reads a line's points, so SetPosition keeps none.</summary>
     public class LineRenderer : Renderer
     {
-        private Vector3[] _positions = new Vector3[2];
-
-        public int positionCount
-        {
-            get => _positions.Length;
-            set => System.Array.Resize(ref _positions, value);
-        }
-
         public void SetPosition(int index, Vector3 position)
         {
-            _positions[index] = position;
         }
     }
 

@@ -13,30 +13,14 @@ namespace UnityEngine.EventSystems
         }
 
         /// <summary>True while the component is enabled and its object is active in the hierarchy.</summary>
-        public virtual bool IsActive()
+        public bool IsActive()
         {
             return enabled && gameObject.activeInHierarchy;
         }
     }
 
-    /// <summary>
-    /// Holds nothing but <see cref="current"/>: the last enabled EventSystem. Pointer events are delivered by the host.
-    /// </summary>
+    /// <summary>A scene object only: pointer events are delivered by the host.</summary>
     public class EventSystem : UIBehaviour
     {
-        public static EventSystem current { get; set; }
-
-        protected override void OnEnable()
-        {
-            base.OnEnable();
-            current = this;
-        }
-
-        protected override void OnDisable()
-        {
-            if (current == this)
-                current = null;
-            base.OnDisable();
-        }
     }
 }

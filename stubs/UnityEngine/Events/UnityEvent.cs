@@ -9,31 +9,18 @@ namespace UnityEngine.Events
 
     /// <summary>
     /// Runtime listeners only. Invoke calls the listeners present when it starts, so a listener may add or remove
-    /// listeners (itself included) while it runs; the change takes effect from the next Invoke.
+    /// listeners while it runs; the change takes effect from the next Invoke.
     /// </summary>
     public class UnityEvent
     {
-        List<UnityAction> _calls;
+        readonly List<UnityAction> _calls = new List<UnityAction>();
 
-        public void AddListener(UnityAction call)
-        {
-            (_calls ??= new List<UnityAction>()).Add(call);
-        }
+        public void AddListener(UnityAction call) => _calls.Add(call);
 
-        public void RemoveListener(UnityAction call)
-        {
-            _calls?.Remove(call);
-        }
-
-        public void RemoveAllListeners()
-        {
-            _calls?.Clear();
-        }
+        public void RemoveAllListeners() => _calls.Clear();
 
         public void Invoke()
         {
-            if (_calls == null || _calls.Count == 0)
-                return;
             foreach (var call in _calls.ToArray())
                 call();
         }
@@ -42,27 +29,12 @@ namespace UnityEngine.Events
     /// <summary>The one-argument form of <see cref="UnityEvent"/>, with the same rules.</summary>
     public class UnityEvent<T0>
     {
-        List<UnityAction<T0>> _calls;
+        readonly List<UnityAction<T0>> _calls = new List<UnityAction<T0>>();
 
-        public void AddListener(UnityAction<T0> call)
-        {
-            (_calls ??= new List<UnityAction<T0>>()).Add(call);
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            _calls?.Remove(call);
-        }
-
-        public void RemoveAllListeners()
-        {
-            _calls?.Clear();
-        }
+        public void AddListener(UnityAction<T0> call) => _calls.Add(call);
 
         public void Invoke(T0 arg0)
         {
-            if (_calls == null || _calls.Count == 0)
-                return;
             foreach (var call in _calls.ToArray())
                 call(arg0);
         }

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Net.Http;
 using System.Text;
-using System.Threading;
 using System.Threading.Tasks;
 
 namespace UnityEngine.Networking
@@ -15,33 +14,26 @@ namespace UnityEngine.Networking
             InProgress,
             Success,
             ConnectionError,
-            ProtocolError,
-            DataProcessingError
+            ProtocolError
         }
 
-        private static readonly HttpClient Client = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
-        private static readonly TimeSpan Limit = TimeSpan.FromSeconds(10);
+        private static readonly HttpClient Client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
+        private readonly string _url, _method;
         private readonly List<KeyValuePair<string, string>> _headers = new List<KeyValuePair<string, string>>();
 
         public UnityWebRequest(string url, string method)
         {
-            this.url = url;
-            this.method = method;
+            _url = url;
+            _method = method;
         }
 
-        public string url { get; set; }
+        public UploadHandlerRaw uploadHandler { get; set; }
 
-        public string method { get; set; }
+        public DownloadHandlerBuffer downloadHandler { get; set; }
 
-        public UploadHandler uploadHandler { get; set; }
-
-        public DownloadHandler downloadHandler { get; set; }
-
-        public Result result { get; private set; } = Result.InProgress;
+        public Result result { get; private set; }
 
         public string error { get; private set; }
-
-        public long responseCode { get; private set; }
 
         public void SetRequestHeader(string name, string value) => _headers.Add(new KeyValuePair<string, string>(name, value));
 
@@ -49,21 +41,20 @@ namespace UnityEngine.Networking
         /// Sends the request now on a worker thread; the operation is done at the start of the next frame, which waits
         /// for the answer (up to 10 s) so that the coroutine yielding it resumes that frame, never the frame it was sent in.
         /// </summary>
-        public UnityWebRequestAsyncOperation SendWebRequest()
+        public AsyncOperation SendWebRequest()
         {
-            var operation = new UnityWebRequestAsyncOperation(this) { isDone = false, progress = 0f };
-            var cancel = new CancellationTokenSource(Limit);
-            Task<HttpResponseMessage> exchange = Task.Run(() => Client.SendAsync(Build(), cancel.Token));
-            EngineLoop.Context.Post(_ => Finish(operation, exchange, cancel), null);
+            var operation = new AsyncOperation { isDone = false, progress = 0f };
+            Task<HttpResponseMessage> exchange = Task.Run(() => Client.SendAsync(Build()));
+            EngineLoop.Context.Post(_ => Finish(operation, exchange), null);
             return operation;
         }
 
         private HttpRequestMessage Build()
         {
-            var request = new HttpRequestMessage(new HttpMethod(method), url);
+            var request = new HttpRequestMessage(new HttpMethod(_method), _url);
             if (uploadHandler != null)
             {
-                request.Content = new ByteArrayContent(uploadHandler.data ?? Array.Empty<byte>());
+                request.Content = new ByteArrayContent(uploadHandler.data);
             }
             foreach (KeyValuePair<string, string> header in _headers)
             {
@@ -75,41 +66,27 @@ namespace UnityEngine.Networking
             return request;
         }
 
-        private void Finish(UnityWebRequestAsyncOperation operation, Task<HttpResponseMessage> exchange, CancellationTokenSource cancel)
+        private void Finish(AsyncOperation operation, Task<HttpResponseMessage> exchange)
         {
             try
             {
-                if (!exchange.Wait(Limit))
+                using HttpResponseMessage response = exchange.Result;
+                byte[] answer = response.Content.ReadAsByteArrayAsync().Result;
+                if (downloadHandler != null)
                 {
-                    cancel.Cancel();
-                    Fail("Request timeout");
+                    downloadHandler.data = answer;
                 }
-                else
-                {
-                    using HttpResponseMessage response = exchange.Result;
-                    responseCode = (long)response.StatusCode;
-                    byte[] answer = response.Content.ReadAsByteArrayAsync().Result;
-                    if (downloadHandler != null)
-                    {
-                        downloadHandler.data = answer;
-                    }
-                    result = response.IsSuccessStatusCode ? Result.Success : Result.ProtocolError;
-                    error = response.IsSuccessStatusCode ? null : "HTTP/1.1 " + responseCode + " " + response.ReasonPhrase;
-                }
+                result = response.IsSuccessStatusCode ? Result.Success : Result.ProtocolError;
+                error = response.IsSuccessStatusCode ? null : "HTTP/1.1 " + (int)response.StatusCode + " " + response.ReasonPhrase;
             }
             catch (AggregateException e)
             {
-                Fail(e.InnerException is OperationCanceledException ? "Request timeout"
-                    : e.InnerException is HttpRequestException ? "Cannot connect to destination host" : e.InnerException?.Message);
+                result = Result.ConnectionError;
+                error = e.InnerException is OperationCanceledException ? "Request timeout"
+                    : e.InnerException is HttpRequestException ? "Cannot connect to destination host" : e.InnerException?.Message;
             }
             operation.progress = 1f;
             operation.isDone = true;
-        }
-
-        private void Fail(string message)
-        {
-            result = Result.ConnectionError;
-            error = message;
         }
 
         public void Dispose()
@@ -117,37 +94,21 @@ namespace UnityEngine.Networking
         }
     }
 
-    public class UnityWebRequestAsyncOperation : AsyncOperation
+    public class UploadHandlerRaw
     {
-        internal UnityWebRequestAsyncOperation(UnityWebRequest request)
-        {
-            webRequest = request;
-        }
+        internal readonly byte[] data;
 
-        public UnityWebRequest webRequest { get; }
-    }
-
-    public class UploadHandler
-    {
-        public byte[] data { get; protected set; }
-    }
-
-    public class UploadHandlerRaw : UploadHandler
-    {
         public UploadHandlerRaw(byte[] data)
         {
-            this.data = data;
+            this.data = data ?? Array.Empty<byte>();
         }
     }
 
-    public class DownloadHandler
+    /// <summary>Holds the answer's bytes; text reads them as UTF-8.</summary>
+    public class DownloadHandlerBuffer
     {
-        public byte[] data { get; internal set; }
+        internal byte[] data;
 
         public string text => data == null ? null : Encoding.UTF8.GetString(data);
-    }
-
-    public class DownloadHandlerBuffer : DownloadHandler
-    {
     }
 }

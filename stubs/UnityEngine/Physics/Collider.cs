@@ -1,22 +1,22 @@
 // Stand-in for Unity's colliders: Collider, BoxCollider and CharacterController as world-space boxes for PhysicsWorld.
 namespace UnityEngine
 {
-    public class Collider : Component
+    public abstract class Collider : Component
     {
         public bool enabled = true;
         public bool isTrigger;
         internal readonly int id;
 
-        public Collider()
+        protected Collider()
         {
             id = PhysicsWorld.Add(this);
         }
 
         /// <summary>The Rigidbody on this object or its nearest ancestor, as in Unity.</summary>
-        public Rigidbody attachedRigidbody => PhysicsWorld.InSelfOrParents<Rigidbody>(transform);
+        public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
 
-        /// <summary>Half size in the collider's own space, before scale; null when it has no shape.</summary>
-        internal virtual Vector3? LocalHalfSize => null;
+        /// <summary>Half size in the collider's own space, before scale.</summary>
+        internal abstract Vector3 LocalHalfSize { get; }
 
         internal virtual Vector3 LocalCenter => Vector3.zero;
     }
@@ -26,7 +26,7 @@ namespace UnityEngine
         public Vector3 center;
         public Vector3 size = Vector3.one;
 
-        internal override Vector3? LocalHalfSize => size * 0.5f;
+        internal override Vector3 LocalHalfSize => size * 0.5f;
         internal override Vector3 LocalCenter => center;
     }
 
@@ -35,18 +35,14 @@ namespace UnityEngine
     {
         public float radius = 0.5f;
         public float height = 2f;
-        public Vector3 center;
 
-        internal override Vector3? LocalHalfSize => new Vector3(radius, Mathf.Max(height * 0.5f, radius), radius);
-        internal override Vector3 LocalCenter => center;
+        internal override Vector3 LocalHalfSize => new Vector3(radius, Mathf.Max(height * 0.5f, radius), radius);
 
         /// <summary>Moves by speed * Time.deltaTime, along x then z, so that it slides along a solid collider that stops it
         /// (PhysicsWorld.Move), and reports grounded (the world here is flat).</summary>
         public bool SimpleMove(Vector3 speed)
         {
-            Vector3 step = speed * Time.deltaTime;
-            PhysicsWorld.Move(this, new Vector3(step.x, 0, 0), Vector3.right);
-            PhysicsWorld.Move(this, new Vector3(0, step.y, step.z), Vector3.forward);
+            PhysicsWorld.Move(this, speed * Time.deltaTime);
             return true;
         }
     }

@@ -19,13 +19,12 @@ namespace UnityEngine
     {
         internal Collision(Collider other)
         {
-            collider = other;
-            rigidbody = other.attachedRigidbody;
+            Rigidbody body = other.attachedRigidbody;
+            gameObject = body != null ? body.gameObject : other.gameObject;
         }
 
-        public Collider collider { get; }
-        public Rigidbody rigidbody { get; }
-        public GameObject gameObject => rigidbody != null ? rigidbody.gameObject : collider.gameObject;
+        /// <summary>The other side's body object, else its collider's, as in Unity.</summary>
+        public GameObject gameObject { get; }
         public Transform transform => gameObject.transform;
     }
 }

@@ -6,14 +6,8 @@ namespace UnityEngine
     public enum TextAnchor
     {
         UpperLeft,
-        UpperCenter,
-        UpperRight,
         MiddleLeft,
-        MiddleCenter,
-        MiddleRight,
-        LowerLeft,
-        LowerCenter,
-        LowerRight
+        MiddleCenter
     }
 }
 
@@ -21,8 +15,6 @@ namespace UnityEngine.UI
 {
     public abstract class Graphic : UIBehaviour
     {
-        public Color color = Color.white;
-
         /// <summary>Would size the rect to the graphic's own size; nothing is drawn here, so it does nothing.</summary>
         public virtual void SetNativeSize()
         {
@@ -32,12 +24,11 @@ namespace UnityEngine.UI
     public class Text : Graphic
     {
         public string text = "";
-        public TextAnchor alignment = TextAnchor.UpperLeft;
+        public TextAnchor alignment;
     }
 
     public class Image : Graphic
     {
         public Sprite sprite;
-        public float fillAmount = 1f;
     }
 }

@@ -9,24 +9,9 @@ namespace UnityEngine.UI
         public bool interactable = true;
 
         /// <summary>The Image on the same object (the usual target graphic of a button), or null.</summary>
-        public Image image
-        {
-            get { return GetComponent<Image>(); }
-        }
+        public Image image => GetComponent<Image>();
 
-        /// <summary>False when not interactable or when a CanvasGroup on the object or a parent is not interactable.</summary>
-        public virtual bool IsInteractable()
-        {
-            if (!interactable)
-                return false;
-            for (var t = transform; t != null; t = t.parent)
-            {
-                var group = t.GetComponent<CanvasGroup>();
-                if (group != null && !group.interactable)
-                    return false;
-            }
-            return true;
-        }
+        public bool IsInteractable() => interactable;
 
         public virtual void OnPointerDown(PointerEventData eventData)
         {
@@ -40,22 +25,12 @@ namespace UnityEngine.UI
     /// <summary>A click (pointer click) invokes onClick while the button is active and interactable.</summary>
     public class Button : Selectable, IPointerClickHandler
     {
-        public class ButtonClickedEvent : UnityEvent
-        {
-        }
-
-        ButtonClickedEvent _onClick = new ButtonClickedEvent();
-
-        public ButtonClickedEvent onClick
-        {
-            get { return _onClick; }
-            set { _onClick = value; }
-        }
+        public UnityEvent onClick { get; } = new UnityEvent();
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {
             if (IsActive() && IsInteractable())
-                _onClick.Invoke();
+                onClick.Invoke();
         }
     }
 }

@@ -5,22 +5,16 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    /// <summary>A click flips isOn while active and interactable. A change of isOn invokes onValueChanged.</summary>
+    /// <summary>
+    /// A click flips isOn while active and interactable. A change of isOn invokes onValueChanged; turning it on turns off
+    /// the other enabled toggles of its group (m_Group, set by the prefab).
+    /// </summary>
     public class Toggle : Selectable, IPointerClickHandler
     {
-        public class ToggleEvent : UnityEvent<bool>
-        {
-        }
-
         [SerializeField] bool m_IsOn;
-        [SerializeField] ToggleGroup m_Group;
-        ToggleEvent _onValueChanged = new ToggleEvent();
+        [SerializeField] ToggleGroup m_Group = null;
 
-        public ToggleEvent onValueChanged
-        {
-            get { return _onValueChanged; }
-            set { _onValueChanged = value; }
-        }
+        public UnityEvent<bool> onValueChanged { get; } = new UnityEvent<bool>();
 
         public bool isOn
         {
@@ -32,32 +26,13 @@ namespace UnityEngine.UI
                 m_IsOn = value;
                 if (value && m_Group != null)
                     m_Group.TurnOthersOff(this);
-                _onValueChanged.Invoke(value);
-            }
-        }
-
-        /// <summary>While the toggle is enabled and in a group, turning it on turns the group's other toggles off.</summary>
-        public ToggleGroup group
-        {
-            get { return m_Group; }
-            set
-            {
-                if (m_Group != null)
-                    m_Group.toggles.Remove(this);
-                m_Group = value;
-                if (m_Group != null && IsActive())
-                {
-                    m_Group.toggles.Add(this);
-                    if (m_IsOn)
-                        m_Group.TurnOthersOff(this);
-                }
+                onValueChanged.Invoke(value);
             }
         }
 
         protected override void OnEnable()
         {
-            base.OnEnable();
-            if (m_Group != null && !m_Group.toggles.Contains(this))
+            if (m_Group != null)
                 m_Group.toggles.Add(this);
         }
 
@@ -65,7 +40,6 @@ namespace UnityEngine.UI
         {
             if (m_Group != null)
                 m_Group.toggles.Remove(this);
-            base.OnDisable();
         }
 
         public virtual void OnPointerClick(PointerEventData eventData)
