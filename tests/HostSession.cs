@@ -31,7 +31,7 @@ public sealed class HostSession : IDisposable
         return Path.GetDirectoryName(Path.GetDirectoryName(source));
     }
 
-    /// <summary>Starts the host, feeds it the commands (one a line) and returns what it printed.</summary>
+    /// <summary>Starts the host, feeds it the commands (one a line) and returns what it printed; throws when the game threw.</summary>
     public string Run(params string[] commands)
     {
         var start = new ProcessStartInfo("dotnet", "exec \"" + Path.Combine(AppContext.BaseDirectory, "Host.dll") + "\"")
@@ -60,6 +60,12 @@ public sealed class HostSession : IDisposable
                 throw new TimeoutException("host did not end: " + output.Result);
             }
             Log = error.Result;
+            // A script exception (the engine prints "Exception: ...") breaks whatever job the run tries.
+            int fault = Log.IndexOf("Exception: ", StringComparison.Ordinal);
+            if (fault >= 0)
+            {
+                throw new InvalidOperationException("the game threw: " + Log.Substring(fault));
+            }
             return output.Result;
         }
     }
