@@ -1277,12 +1277,12 @@ public class MainView : LayerBase
         ShowTaskBg();
     }
     /// <summary>
-    /// The task bar is hidden when tasks are not open yet or are all done. Otherwise the click
+    /// The task bar is hidden when tasks are not open yet. Otherwise the click
     /// handler is rebuilt on every update. RemoveAllListeners keeps earlier handlers from stacking.
     /// </summary>
     private void UpdateBtnTask()
     {
-        if (!Singleton<TaskMgr>.Instance.CheckTaskOpen() || Singleton<TaskMgr>.Instance.isAllTaskComplete())
+        if (!Singleton<TaskMgr>.Instance.CheckTaskOpen())
         {
             BtnTask.transform.parent.gameObject.SetActive(false);
             return;

@@ -91,11 +91,11 @@ public class GuideJobTests
     }
 
     [Fact]
-    public void TaskProgressMovesWithPlotsAndAFinishedTaskIsClaimedForItsGoldThenTheNextFollows()
+    public void TaskProgressMovesWithPlotsAndAFinishedTaskIsClaimedForItsGoldThenTheNextFollowsUntilAllAreDone()
     {
+        // 14 plots open; the 15th is 415, south of the spawn.
         var data = HostSession.PastTutorial(1000, 463, 464, 465, 466, 416, 417, 418, 419, 420, 421, 422);
-            data.TaskParam = 14;
-            // 14 plots open; the 15th is 415, south of the spawn.
+        data.TaskParam = 14;
         using (var session = HostSession.Played(data))
         {
             var shows = HostSession.Shows(session.Run("wait 1", "show", "tap BtnTaskBg", "show", "tap btnClose",
@@ -109,6 +109,14 @@ public class GuideJobTests
             Assert.Contains("TextTask: 累计获得1000金币\n  TextTaskInfo: 0/1000", shows[3]);
             Assert.Contains("TextTaskInfo: 500/1000", shows[4]);
             Assert.Equal(2, session.Saved().TaskId);
+        }
+        // The last task claimed: nothing follows.
+        data.TaskId = 6;
+        data.TaskComplete = true;
+        using (var session = HostSession.Played(data))
+        {
+            var shows = HostSession.Shows(session.Run("wait 1", "tap BtnTaskBg", "tap btnClose", "wait 1", "show"));
+            Assert.Contains("TextTaskComplete: 已全部完成", shows[0]);
         }
     }
 
