@@ -294,6 +294,21 @@ public static class Program
             EngineHost.CreateRoot("MainCamera Camera OrbitCamera tag=MainCamera OrbitCamera.camera=MainCamera");
             // Tagged too: while a tree is shaken it is the enabled one, so Camera.main is this camera.
             EngineHost.CreateRoot("GameCamera Camera GameCamera tag=MainCamera Camera.enabled=false");
+            // The ground's edge: a solid wall on each side of a farm cell (5 units wide, at column * 5, row * 5) with no cell beyond.
+            var farm = Singleton<AutoConfig>.Instance.o_config_farm.Values;
+            var edge = "Edge";
+            foreach (var cell in farm)
+            {
+                foreach (var (dx, dz) in new[] { (1, 0), (-1, 0), (0, 1), (0, -1) })
+                {
+                    if (!farm.Any(c => c._column == cell._column + dx && c._row == cell._row + dz))
+                    {
+                        edge += "\n  Wall BoxCollider BoxCollider.size=" + (dx == 0 ? 5 : 0.2) + ",2," + (dz == 0 ? 5 : 0.2) +
+                            " Transform.localPosition=" + (cell._column * 5 + dx * 2.5) + ",1," + (cell._row * 5 + dz * 2.5);
+                    }
+                }
+            }
+            EngineHost.CreateRoot(edge);
         });
         EngineHost.RegisterScene("FishScene", () =>
         {

@@ -23,16 +23,17 @@ public class FarmJobTests
         return HostSession.Played(data);
     }
 
-    // 7: right and up to the corn field, left to 460; under the settings dialog the same drag goes nowhere.
+    // 7: right and up to the corn field, left to 460; under the settings dialog the same drag goes nowhere. From 460 the
+    // walls of the unbought 414 (south) and the farm's edge (west) keep the player there.
     [Fact]
-    public void Walking_FollowsTheDrag_ButNotUnderADialog()
+    public void Walking_FollowsTheDrag_ButNotUnderADialogNorOntoAnUnboughtCellOrOffTheFarm()
     {
         using (var s = Session(0, new int[0]))
         {
             var shows = HostSession.Shows(s.Run("wait 0.5", "show", "drag 300 100 0.88", "show", "tap BtnSet", "drag -100 0 1.4", "show",
-                "tap btnClose", "wait 0.5", "drag -100 0 1.4", "show"));
+                "tap btnClose", "wait 0.5", "drag -100 0 1.4", "show", "drag 0 -100 1.5", "show", "drag -100 0 3", "show"));
 
-            Assert.Equal(new[] { "461", "462", "462", "460" }, shows.Select(HostSession.Block));
+            Assert.Equal(new[] { "461", "462", "462", "460", "460", "460" }, shows.Select(HostSession.Block));
             Assert.Contains("[SettingDialog]", shows[2]);
         }
     }
