@@ -97,6 +97,10 @@ public static class Program
                 EngineHost.RunFrame();
                 return "typed into " + args[0];
             case "drag":
+                if (!float.TryParse(args[0], NumberStyles.Float, CultureInfo.InvariantCulture, out _))
+                {
+                    return DragUi(args[0], float.Parse(args[1], CultureInfo.InvariantCulture), float.Parse(args[2], CultureInfo.InvariantCulture));
+                }
                 return Drag(float.Parse(args[0], CultureInfo.InvariantCulture), float.Parse(args[1], CultureInfo.InvariantCulture),
                     float.Parse(args[2], CultureInfo.InvariantCulture));
             case "show":
@@ -111,9 +115,7 @@ public static class Program
     /// would: pointer down, up and click go to the first object from it upwards that handles each.</summary>
     private static string Tap(string name)
     {
-        var parts = name.Split('#');
-        var found = Walk().Where(g => g.name == parts[0] && g.activeInHierarchy).ToList();
-        var target = parts.Length < 2 ? found.LastOrDefault() : int.TryParse(parts[1], out var k) ? found.ElementAtOrDefault(k - 1) : null;
+        var target = FindActive(name);
         if (target == null)
         {
             return "no such active object: " + name;
@@ -124,6 +126,28 @@ public static class Program
         Send<IPointerClickHandler>(target, h => h.OnPointerClick(data));
         EngineHost.RunFrame();
         return "tapped " + name;
+    }
+
+    /// <summary>The active object of that name (NAME#k: the k-th, depth first; else the last), or null.</summary>
+    private static GameObject FindActive(string name)
+    {
+        var parts = name.Split('#');
+        var found = Walk().Where(g => g.name == parts[0] && g.activeInHierarchy).ToList();
+        return parts.Length < 2 ? found.LastOrDefault() : int.TryParse(parts[1], out var k) ? found.ElementAtOrDefault(k - 1) : null;
+    }
+
+    /// <summary>Drags a UI object as the EventSystem would: one OnDrag with the pointer's delta, to the first handler from it upwards.</summary>
+    private static string DragUi(string name, float dx, float dy)
+    {
+        var target = FindActive(name);
+        if (target == null)
+        {
+            return "no such active object: " + name;
+        }
+        var data = new PointerEventData(null) { position = new Vector2(Screen.width / 2f + dx, Screen.height / 2f + dy), delta = new Vector2(dx, dy) };
+        Send<IDragHandler>(target, h => h.OnDrag(data));
+        EngineHost.RunFrame();
+        return "dragged " + name + " to " + target.transform.localPosition;
     }
 
     private static void Send<T>(GameObject target, Action<T> call)

@@ -213,16 +213,19 @@ public class Farm2JobTests
         }
     }
 
-    // 19: at 30 open plots BtnMap opens the map; teleport button 1 (Transmit 240) lands on 286, button 0 (414) on 460,
-    // and each closes it. Walking from 460 onto 414 opens the map too.
+    // 19: at 30 open plots BtnMap opens the map, its content centred on the player's column (1: -85 - 36); it scrolls by
+    // drag while it stays within -1450..-85. Teleport button 1 (Transmit 240) lands on 286, button 0 (414) on 460, and
+    // each closes it. Walking from 460 onto 414 opens the map too.
     [Fact]
-    public void Map_OpensFromItsButtonOrATransmitBlock_AndTeleports()
+    public void Map_OpensFromItsButtonOrATransmitBlock_ScrollsAndTeleports()
     {
         using (var s = Session(0, HostSession.Cheapest(28).Concat(new[] { 240, 286 }).ToArray()))
         {
-            var shows = HostSession.Shows(s.Run("wait 0.5", "tap BtnMap", "show", "tap BtnTransmit1", "show", "tap BtnMap",
-                "tap BtnTransmit0", "show", "drag 0 -100 0.45", "show"));
+            var output = s.Run("wait 0.5", "tap BtnMap", "show", "drag Content -200 0", "drag Content 300 0", "tap BtnTransmit1", "show",
+                "tap BtnMap", "tap BtnTransmit0", "show", "drag 0 -100 0.45", "show");
+            var shows = HostSession.Shows(output);
 
+            Assert.Contains("dragged Content to (-321.0, 0.0, 0.0)\ndragged Content to (-321.0, 0.0, 0.0)\n", output);
             Assert.Contains("[MapView]\n  BtnTransmit0 (button)\n  BtnTransmit1 (button)", shows[0]);
             Assert.Equal(new[] { "461", "286", "460", "414" }, shows.Select(HostSession.Block));
             Assert.DoesNotContain("[MapView]", shows[1]);

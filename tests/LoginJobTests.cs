@@ -12,11 +12,13 @@ public class LoginJobTests
         using (var session = new HostSession())
         {
             var output = session.Run("wait 0.5", "tap BtnGameAgreement", "show", "tap btnClose", "tap BtnPrivacyAgreement", "show",
-                "tap btnClose", "show", "tap BtnReject", "show");
+                "drag ImgPrivacyAgreement 0 2000", "tap btnClose", "show", "tap BtnReject", "show");
             var shows = HostSession.Shows(output);
             Assert.Equal(3, shows.Length);
             Assert.Contains("[GameAgreementDialog]", shows[0]);
             Assert.Contains("[PrivacyAgreementDialog]", shows[1]);
+            // Dragged up past its MaxHeight, the agreement image stops there.
+            Assert.Contains("dragged ImgPrivacyAgreement to (0.0, 1200.0, 0.0)", output);
             Assert.DoesNotContain("[GameAgreementDialog]", shows[1]);
             Assert.Contains("[LimitsOfAuthorityDialog]", shows[2]);
             Assert.DoesNotContain("AgreementDialog]", shows[2]);
