@@ -337,7 +337,7 @@ public static class Program
         EngineHost.RegisterScene("FishScene", () =>
         {
             // The boat starts at (15, 0, -35): the store lies south, a fish point north, and east and west a bridge
-            // (levels 10 and 12) with a fish point behind it.
+            // (levels 10 and 12) with a fish point behind it. A bridge's deck stands above the water, as high as the hull.
             EngineHost.CreateRoot(
                 "FishWorld FishWorld\n" +
                 "  FishCamera Camera FishCamera tag=MainCamera Transform.localEulerAngles=60,0,0\n" +
@@ -350,9 +350,19 @@ public static class Program
                 "FishBridges FishBridges\n" +
                 "  Bridges\n" +
                 "    Bridge0 FishBridge BoxCollider FishBridge.LimitLevel=10 BoxCollider.isTrigger=true BoxCollider.size=2,2,10 Transform.localPosition=30,0,-35\n" +
-                "      Deck BoxCollider BoxCollider.size=2,2,10\n" +
+                "      Deck BoxCollider BoxCollider.center=0,1,0 BoxCollider.size=2,4,10\n" +
                 "    Bridge1 FishBridge BoxCollider FishBridge.LimitLevel=12 BoxCollider.isTrigger=true BoxCollider.size=2,2,10 Transform.localPosition=0,0,-35\n" +
-                "      Deck BoxCollider BoxCollider.size=2,2,10");
+                "      Deck BoxCollider BoxCollider.center=0,1,0 BoxCollider.size=2,4,10");
+            // The water behind each bridge, a pen 30 units wide, is closed off by walls but for the bridge (z -40 to -30).
+            var sea = "Sea";
+            foreach (var (x, side) in new[] { (30, 1), (0, -1) })
+            {
+                foreach (var (cx, cz, sx, sz) in new[] { (x, -25, 2, 10), (x, -45, 2, 10), (x + 15 * side, -20, 30, 2), (x + 15 * side, -50, 30, 2), (x + 30 * side, -35, 2, 30) })
+                {
+                    sea += "\n  Wall BoxCollider BoxCollider.center=0,1,0 BoxCollider.size=" + sx + ",4," + sz + " Transform.localPosition=" + cx + ",0," + cz;
+                }
+            }
+            EngineHost.CreateRoot(sea);
             var infos = typeof(FishPoint).GetField("FishPointInfos", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
             // Each fish point with its (fish id, weight) pairs: small fish to the north, bigger ones behind the bridges.
             foreach (var (position, fish) in new[] { ("15,0,-15", new[] { (1, 3), (3, 1) }), ("45,0,-35", new[] { (2, 1), (3, 1) }), ("-15,0,-35", new[] { (2, 1) }) })

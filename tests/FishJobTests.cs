@@ -74,13 +74,14 @@ public class FishJobTests
         }
     }
 
+    // Parked on the fish point, a hooked fish (hook times 2 and 3 s there) lands within its time.
     [Fact]
     public void SailingIntoAFishHooksItAndItLandsInTheHoldUnlessTheBoatSailsAway()
     {
         using (var session = AtLevelTen(0))
         {
             var shows = HostSession.Shows(session.Run(Sea, "drag 0 100 2", "show", "drag 0 -100 1", "wait 3", "show",
-                "drag 0 100 1", "wait 6", "show"));
+                "drag 0 100 1", "wait 4", "show"));
             Assert.Contains("FishSlider(Clone)/TextSlider", shows[0]);
             Assert.Equal(0, Capacity(shows[0]));
             Assert.DoesNotContain("FishSlider(Clone)/TextSlider", shows[1]);
@@ -140,16 +141,19 @@ public class FishJobTests
     }
 
     [Fact]
-    public void AReachedBridgeIsRevealedOnceAndALockedOneShowsItsLevelWhileTouched()
+    public void AReachedBridgeIsRevealedOnceAndALockedOneShowsItsLevelWhileTouchedAndKeepsTheBoatOut()
     {
         using (var session = AtLevelTen(0))
         {
-            var shows = HostSession.Shows(session.Run(Sea, "drag 100 0 1.5", "show", "drag -100 0 3", "show", "drag 100 0 1", "show"));
+            // Round the locked bridge's north end and south: the wall of the water behind it (z -20) keeps the boat out.
+            var shows = HostSession.Shows(session.Run(Sea, "drag 100 0 1.5", "show", "drag -100 0 3", "show", "drag 100 0 1", "show",
+                "drag 0 100 2", "drag -100 0 3", "drag 0 -100 2", "show"));
             BoatNear(shows[0], 30, -35);
             Assert.DoesNotContain("BridgeLimit", shows[0]);
             Assert.Contains("BridgeLimit(Clone)/Text: Lv:12", shows[1]);
             BoatNear(shows[1], 2, -35);
             Assert.DoesNotContain("BridgeLimit", shows[2]);
+            BoatNear(shows[3], -18.4f, -17);
             Assert.Equal(new[] { 0 }, session.Saved().FishBridges);
         }
     }
