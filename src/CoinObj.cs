@@ -87,8 +87,10 @@ public class CoinObj : PoolObject
 				ItemIcon itemIcon = itemIconPool.RentObject<ItemIcon>();
 				Vector3 wordPos = Camera.main.WorldToScreenPoint(transform.position);
 				Singleton<UIManager>.Instance.AddUpperLayer (itemIcon.transform, wordPos);
-				// Gold is added only when the icon reaches the wallet.
-				itemIcon.OnInit(10000, mainView.ImgGold.position, (o) => { Singleton<MoneyMgr>.Instance.AddGold(_gold); });
+				// Gold is added only when the icon reaches the wallet: the amount this coin carried, as
+				// the coin is given back below and the next reward may rent it and set its own.
+				float gold = _gold;
+				itemIcon.OnInit(10000, mainView.ImgGold.position, (o) => { Singleton<MoneyMgr>.Instance.AddGold(gold); });
 			}
 		}
 		

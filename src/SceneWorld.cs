@@ -23,6 +23,9 @@ public class SceneWorld : MonoBehaviour
 
 	private void Awake()
 	{
+		// Bound before MainView shows (and binds), so a bought block is built, and counted as open,
+		// before MainView reacts to it.
+        _addBlockEO = Singleton<EventSystem>.Instance.Bind(eEventType.AddBlock, AddBlockCallback);
 		Singleton<UIManager>.Instance.ShowMainView();
 		Singleton<UIManager>.Instance.ShowLayer<BillboardView>(eUIType.BillboardView, null);
 		// Registered in Awake so other objects can reach the world and its parents before any
@@ -37,7 +40,6 @@ public class SceneWorld : MonoBehaviour
 
 		Singleton<FindWayHelper>.Instance.OnInit();
 		Singleton<GuideMgr>.Instance.OnInit();
-        _addBlockEO = Singleton<EventSystem>.Instance.Bind(eEventType.AddBlock, AddBlockCallback);
 
         // CreateBlock repeats on a timer until the queue is empty; it is killed there and again in
         // OnDestroy in case the scene unloads mid-build.

@@ -61,7 +61,6 @@ public class StorageMgr : Singleton<StorageMgr>
         }
         sData = Load();
         _loaded = true;
-        // The world before DailySignMgr, whose gold reward reads the unbought blocks.
         Singleton<WorldMgr>.Instance.InitData();
         Singleton<SkinMgr>.Instance.InitData();
         Singleton<VehicleMgr>.Instance.InitData();
@@ -71,6 +70,9 @@ public class StorageMgr : Singleton<StorageMgr>
         Singleton<MoneyMgr>.Instance.InitData();
         Singleton<OfflineMgr>.Instance.InitData();
         Singleton<DailySignMgr>.Instance.InitData();
+        // Today's sign-in gold is rolled from the unlock blocks, which stand only once the world is
+        // built, so DailySignMgr loads again then (binding again keeps the one handle).
+        Singleton<MEvent.EventSystem>.Instance.Bind(eEventType.WorldLoaded, OnWorldLoaded);
 
         int delay = TimeUtils.GetTimerDelay(SaveDelay);
         Singleton<TimerManager>.Instance.Kill(eTimerName.SaveData, this);
@@ -107,6 +109,11 @@ public class StorageMgr : Singleton<StorageMgr>
     public void DataChange()
     {
         _dirty = true;
+    }
+
+    private void OnWorldLoaded(params object[] args)
+    {
+        Singleton<DailySignMgr>.Instance.InitData();
     }
 
     private void OnSaveTimer(params object[] args)

@@ -12,7 +12,7 @@ public class ToastDialog : LayerBase
     public int _time;
 
     /// <summary>
-    /// Starts with an empty handler; SetToast appends the caller's handler with +=.
+    /// Starts with an empty handler; SetToast replaces it with the caller's.
     /// </summary>
     public event Action _completed = () =>{ };
 
@@ -25,9 +25,11 @@ public class ToastDialog : LayerBase
     {
         _content = content;
         _time = time;
-        _completed += completed;
-        // Types the text over _time seconds, then runs the handlers and closes. A null completed
-        // adds nothing.
+        _completed = completed;
+        // Types the text over _time seconds, then runs the handler and closes. A toast still open
+        // (UIManager hands it back) is replaced: its typing ends and the new text types from blank.
+        text.DOKill();
+        text.text = string.Empty;
         text.DOText(_content, _time).OnComplete(OnComplete);
     }
 

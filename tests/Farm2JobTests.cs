@@ -234,19 +234,20 @@ public class Farm2JobTests
         }
     }
 
-    // 20: buying the Market 464 (a plot in npcsayings) brings the toast, typing its 3 s saying, then it goes.
+    // 20: buying a plot in npcsayings brings the toast, typing its 3 s saying, then it goes. Buying 463 and then the
+    // Market 464 while 463's saying types: the Market's replaces it, typed from blank, then the toast goes.
     [Fact]
-    public void BuyingASayingsPlot_TypesItsSaying_ThenTheToastGoes()
+    public void BuyingSayingsPlots_TypesTheSaying_ALaterOneReplacesIt_ThenTheToastGoes()
     {
-        using (var s = Session(5000, new[] { 463 }))
+        using (var s = Session(5000, new int[0]))
         {
-            var shows = HostSession.Shows(s.Run("wait 0.5", "drag 100 0 3", "show", "wait 1", "show", "wait 3", "show"));
+            var shows = HostSession.Shows(s.Run("wait 0.5", "drag 100 0 1.2", "drag 100 0 1.2", "wait 1", "show", "wait 1", "show", "wait 3", "show"));
 
             const string saying = "集市开张啦，去卖菜吧！";
             var typed = shows.Take(2).Select(x => Regex.Match(x, @"\[ToastDialog\]\n  text: (.*)").Groups[1].Value)
                 .ToArray();
             Assert.True(typed[0].Length > 0 && typed[1].Length > typed[0].Length, string.Join("|", typed));
-            Assert.StartsWith(typed[1], saying);
+            Assert.All(typed, t => Assert.StartsWith(t, saying));
             Assert.DoesNotContain("[ToastDialog]", shows[2]);
             Assert.Contains(464, s.Saved().BlockLockMap.Keys);
         }

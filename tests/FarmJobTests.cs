@@ -119,7 +119,7 @@ public class FarmJobTests
         }
     }
 
-    // 12: with FARM_SEED=7 the market offers 4 times the price: the ad takes it (1100 gold), BtnCommon (after 4 s)
+    // 12: with FARM_SEED=4 the market offers 4 times the price: the ad takes it (1100 gold), BtnCommon (after 4 s)
     // declines it (275).
     [Fact]
     public void PriceOffer_PaysFourTimesAfterTheAd_TheUsualPriceWhenDeclined()
@@ -128,6 +128,7 @@ public class FarmJobTests
         {
             using (var s = Session(0, new[] { 463, 464 }, (Corn, 20), (Tomato, 5)))
             {
+                s.Env["FARM_SEED"] = "4";
                 var shows = HostSession.Shows(s.Run("wait 0.5", "drag 100 5 2.2", "show", "wait 4", answer, "wait 3", "show"));
 
                 Assert.Contains("[SellDialog]", shows[0]);

@@ -56,20 +56,32 @@ public class GiftJobTests : IDisposable
     }
 
     [Fact]
-    public void DailySign_AdPaysTwiceFreeOnce_DaysThreeAndSevenGiveWhatIsNotOwnedElseGold_NextDayOffersTheNext()
+    public void DailySign_OpensAtThe49thPlot_AdPaysTwiceFreeOnce_DaysThreeAndSevenGiveWhatIsNotOwnedElseGold_NextDayOffersTheNext()
     {
-        var data = HostSession.PastTutorial(0, HostSession.Cheapest(49));
+        // 48 open plots (the 3 free ones and the 46 cheapest but 463) and 463's 100 gold; its blind box already opened.
+        var data = HostSession.PastTutorial(100, HostSession.Cheapest(46).Where(c => c != 463).ToArray());
+        data.BlinkBoxReward[3] = 1;
         data.SkinIdList = new List<int> { 0, 1 };
         data.VehicleIdList = new List<int> { 1, 2 };
         using (var session = HostSession.Played(data))
         {
-            // Day 1: today's gold shows, later days are hidden; the ad pays twice the day's amount; then only "claimed".
-            var shows = HostSession.Shows(session.Run("wait 0.5", "tap BtnSign", "show", "tap BtnDoubleReward", "wait 0.2", "show",
+            // Walking onto 463 buys the 49th plot: the button shows and the dialog opens.
+            var shows = HostSession.Shows(session.Run("wait 0.5", "drag 100 0 1.2", "wait 1", "show"));
+            Assert.Contains("BtnSign (button", shows[0]);
+            Assert.Contains("[DailySignDialog]", shows[0]);
+
+            // Day 1, every plot up to 1200 bought: today's gold is 70-90 % of the cheapest left (1500). It shows, later
+            // days are hidden; the ad pays twice the day's amount; then only "claimed".
+            data.GoldNum = 0;
+            HostSession.Buy(data, HostSession.Cheapest(51));
+            session.Save(data, StorageMgr.STORYPLAYEND, StorageMgr.FIRST_COMPLETE);
+            shows = HostSession.Shows(session.Run("wait 0.5", "tap BtnSign", "show", "tap BtnDoubleReward", "wait 0.2", "show",
                 "tap btnClose", "wait 3", "tap BtnSign", "wait 3.5", "show"));
             var days = Texts(shows[0], "textNum");
             Assert.Matches(@"^金币X[\d.]+K?$", days[0]);
             Assert.Equal(new[] { "金币X???", "皮肤", "钻石X???", "金币X???", "钻石X???", "盲盒X???" }, days.Skip(1));
             int first = Reward(shows[1]);
+            Assert.InRange(DayNum(session, 1), 1050, 1350);
             Assert.Equal(2 * DayNum(session, 1), first);
             Assert.Contains("HasReward (button, off)", shows[2]);
             Assert.DoesNotContain("BtnDoubleReward", shows[2]);
@@ -112,6 +124,18 @@ public class GiftJobTests : IDisposable
             Assert.Equal(DayNum(session, 7), seventh);
             Assert.Equal(gold + seventh / 10 * 10, session.Saved().GoldNum);
             Assert.Equal(new[] { 1, 2 }, session.Saved().VehicleIdList);
+        }
+    }
+
+    // Each reward's coin pays what it carried, though the next reward rents it again before its icon lands.
+    [Fact]
+    public void TwoGoldRewardsASecondApart_BothReachTheWallet()
+    {
+        using (var session = HostSession.Played(HostSession.PastTutorial(0, HostSession.Cheapest(49))))
+        {
+            var shows = HostSession.Shows(session.Run("wait 0.5", "tap BtnMagicGift", "tap BtnAD", "wait 0.2", "show", "tap btnClose", "wait 1",
+                "tap BtnSign", "tap BtnDoubleReward", "wait 0.2", "show", "tap btnClose", "wait 8"));
+            Assert.Equal(Reward(shows[0]) / 10 * 10 + Reward(shows[1]) / 10 * 10, session.Saved().GoldNum);
         }
     }
 
