@@ -155,6 +155,10 @@ public class BlinkBoxRewardDialog : DialogBase
             // The last argument is 1 for a doubled reward and 0 otherwise.
             Singleton<EventSystem>.Instance.Fire(eEventType.PlayPlantCollectAni, _blockId, _blinkboxId, _isDoubleReward ? 1: 0);
         }
+        else if (configBlinkBox.blinkboxType == AutoConfig.eBlinkBoxType.Diamond)
+        {
+            Singleton<MoneyMgr>.Instance.AddDiamond(_isDoubleReward ? _gold * 2 : _gold);
+        }
     }
 
     /// <summary>

@@ -188,9 +188,6 @@ public class DailySignDialog : DialogBase
             {
                 Singleton<EventSystem>.Instance.FireNextFrame(eEventType.ShowRewardDialog,
                     eCommonRewardType.Vehicle, vehicle.icon, 1, RewardShowIntersAd.ShowIntersAd);
-                // Returning here skips the ad-report and the Close below, so the dialog stays open
-                // after a vehicle reward.
-                return;
             }
             else
             {

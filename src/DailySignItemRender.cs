@@ -57,9 +57,8 @@ public class DailySignItemRender : MonoBehaviour
             {
                 if (Singleton<DailySignMgr>.Instance.isCurrentDay(_configDailyReward))
                 {
-                    // Rolls a fresh random gold value each time it renders, so the displayed
-                    // figure can differ from the num stored in InitData.
-                    var num = DailySignMgr.GetRewardGoldNum();
+                    // Today's num stored in InitData, the amount the claim pays.
+                    var num = Singleton<DailySignMgr>.Instance.GetCurrentDayReward().num;
                     textNum.text = _configDailyReward.name + "X" + MathUtils.GetShowNum(num);
                 }
                 else

@@ -6,7 +6,7 @@ using UnityEngine;
 public class OfflineMgr : Singleton<OfflineMgr>
 {
     private int _second = 0;    //0表示没有离线奖励
-    private readonly float OfflineRewardRatio;      //离线奖励比率
+    private readonly float OfflineRewardRatio = 0.5f;      //离线奖励比率
 
     /// <summary>
     /// InitData must run before this, or _second still holds its last value.

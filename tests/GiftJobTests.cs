@@ -44,6 +44,20 @@ public class GiftJobTests : IDisposable
             strings[DailySignMgr.CURRENT_DAY_SIGN] = DateTime.Now.AddDays(-1).ToString(CultureInfo.InvariantCulture));
     }
 
+    /// <summary>Marks sign-in days as signed or not in the saved sign-in list.</summary>
+    private static void MarkSigned(HostSession session, bool signed, params string[] days)
+    {
+        EditPrefs(session, (ints, strings) =>
+        {
+            var signs = JsonNode.Parse(strings[DailySignMgr.DAILY_SIGN].GetValue<string>());
+            foreach (var day in days)
+            {
+                signs[day]["sign"] = signed;
+            }
+            strings[DailySignMgr.DAILY_SIGN] = signs.ToJsonString();
+        });
+    }
+
     /// <summary>The saved amount of a sign-in day.</summary>
     private static int DayNum(HostSession session, int day)
     {
@@ -62,7 +76,7 @@ public class GiftJobTests : IDisposable
         var data = HostSession.PastTutorial(100, HostSession.Cheapest(46).Where(c => c != 463).ToArray());
         data.BlinkBoxReward[3] = 1;
         data.SkinIdList = new List<int> { 0, 1 };
-        data.VehicleIdList = new List<int> { 1, 2 };
+        data.VehicleIdList = new List<int> { 1 };
         using (var session = HostSession.Played(data))
         {
             // Walking onto 463 buys the 49th plot: the button shows and the dialog opens.
@@ -78,7 +92,7 @@ public class GiftJobTests : IDisposable
             shows = HostSession.Shows(session.Run("wait 0.5", "tap BtnSign", "show", "tap BtnDoubleReward", "wait 0.2", "show",
                 "tap btnClose", "wait 3", "tap BtnSign", "wait 3.5", "show"));
             var days = Texts(shows[0], "textNum");
-            Assert.Matches(@"^金币X[\d.]+K?$", days[0]);
+            Assert.Equal("金币X" + MathUtils.GetShowNum(DayNum(session, 1)), days[0]);
             Assert.Equal(new[] { "金币X???", "皮肤", "钻石X???", "金币X???", "钻石X???", "盲盒X???" }, days.Skip(1));
             int first = Reward(shows[1]);
             Assert.InRange(DayNum(session, 1), 1050, 1350);
@@ -106,16 +120,17 @@ public class GiftJobTests : IDisposable
             Assert.Equal(1, Reward(shows[1]));
             Assert.Equal(new[] { 0, 1, 2 }, session.Saved().SkinIdList);
 
-            // Day 7 (days 4 to 6 taken): every vehicle is owned, so it pays its gold instead.
-            EditPrefs(session, (ints, strings) =>
-            {
-                var signs = JsonNode.Parse(strings[DailySignMgr.DAILY_SIGN].GetValue<string>());
-                foreach (var day in new[] { "4", "5", "6" })
-                {
-                    signs[day]["sign"] = true;
-                }
-                strings[DailySignMgr.DAILY_SIGN] = signs.ToJsonString();
-            });
+            // Day 7 (days 4 to 6 taken): the vehicle not owned, and the dialog closes as after every claim.
+            MarkSigned(session, true, "4", "5", "6");
+            SignedYesterday(session);
+            shows = HostSession.Shows(session.Run("wait 0.5", "tap BtnSign", "tap QuickReward", "wait 0.2", "show", "tap btnClose", "wait 3"));
+            Assert.Contains("[CommonRewardDialog]", shows[0]);
+            Assert.Equal(1, Reward(shows[0]));
+            Assert.DoesNotContain("[DailySignDialog]", shows[0]);
+            Assert.Equal(new[] { 1, 2 }, session.Saved().VehicleIdList);
+
+            // Day 7 again: every vehicle is owned now, so it pays its gold instead.
+            MarkSigned(session, false, "7");
             SignedYesterday(session);
             float gold = session.Saved().GoldNum;
             shows = HostSession.Shows(session.Run("wait 0.5", "tap BtnSign", "show", "tap QuickReward", "wait 0.2", "show", "tap btnClose", "wait 3"));
@@ -211,6 +226,22 @@ public class GiftJobTests : IDisposable
     }
 
     [Fact]
+    public void DiamondBlindBox_TheAdDoublesTheDiamondsShown()
+    {
+        // The diamond box on 423, reached along row 10 (the pig's 469 at its end); 463's gold box already opened.
+        var data = HostSession.PastTutorial(0, 462, 463, 464, 465, 466, 467, 468, 469, 423);
+        data.BlinkBoxReward[3] = 1;
+        using (var session = HostSession.Played(data))
+        {
+            var shows = HostSession.Shows(session.Run("wait 0.5", "drag 100 0 6.5", "drag 0 -100 0.8", "show", "tap BtnMultiReward", "wait 1", "show"));
+            Assert.Contains("[BlinkBoxRewardDialog]\n  BtnMultiReward (button)", shows[0]);
+            Assert.Equal(10, Reward(shows[0]));
+            Assert.Contains("TextDiamond: 20\n", shows[1]);
+            Assert.Equal(20f, session.Saved().DiamondNum);
+        }
+    }
+
+    [Fact]
     public void BlindBox_AlreadyOpenedOnItsBlockOrItsRewardOwned_OpensNothing()
     {
         var data = HostSession.PastTutorial(0, 415, 369, 463);
@@ -273,19 +304,20 @@ public class GiftJobTests : IDisposable
     }
 
     [Fact]
-    public void OfflineEarnings_PayEachWorkersWarehouseWhatTheCodesRatioGives()
+    public void OfflineEarnings_PayEachWorkersWarehouseHalfACropASecondAway()
     {
         var data = HostSession.PastTutorial(0, 466);
         data.FarmerMap[0] = new sFarmerInfo { _id = 0, _warehouseId = 466, _blockIndex = 462 };
         data.WarehouseMap[466] = new WarehouseInfo { _index = 466, _itemInfoMap = { [10001] = new ItemInfo(10001, 3) } };
-        data.LastOfflineTime = TimeUtils.Now - 3600 * 1000;
+        data.LastOfflineTime = TimeUtils.Now - 125 * 1000;
         using (var session = HostSession.Played(data))
         {
             long start = TimeUtils.Now;
             session.Run("wait 0.5");
             var saved = session.Saved();
-            // An hour away at OfflineMgr's ratio (never set, so 0): floor(3600 x 0) = 0 more corn.
-            Assert.Equal(3, saved.WarehouseMap[466]._itemInfoMap[10001]._itemNum);
+            // 125 s away (and the start's own second or two) at OfflineMgr's ratio 0.5: floor(125 x 0.5) = 62 more corn.
+            int away = (int)(TimeUtils.Now - data.LastOfflineTime) / 1000;
+            Assert.InRange(saved.WarehouseMap[466]._itemInfoMap[10001]._itemNum, 3 + 62, 3 + away / 2);
             Assert.Single(saved.FarmerMap);
             Assert.InRange(saved.LastOfflineTime, start, TimeUtils.Now);
         }
