@@ -220,7 +220,7 @@ public class FishBase : MonoBehaviour
 
         // Once full, movement stops, the collider is disabled so it can't be hooked again, and
         // BezierMove takes over.
-        if (_slider.AddValue(_hookBase))
+        if (_slider.AddValue(_hookBase * (_configHook + _configHookAdd * _hookLevel)))
         {
             _harvest = true;
             GetComponentInChildren<BoxCollider>().enabled = false;

@@ -8,6 +8,7 @@ public class FishMgr : Singleton<FishMgr>
     private readonly Dictionary<int, FishBase> _fishMap = new Dictionary<int, FishBase>();
     private int _id = 0;
     private int _capacity = 0; //渔船仓库容量
+    private readonly List<int> _harvestFishes = new List<int>(); //渔船仓库里的鱼
 
     public void RegisterFish(FishBase fish)
     {
@@ -40,5 +41,10 @@ public class FishMgr : Singleton<FishMgr>
     public void SetCapacity(int value)
     {
         _capacity = value;
+    }
+
+    public List<int> GetHarvestFishes()
+    {
+        return _harvestFishes;
     }
 }

@@ -127,13 +127,11 @@ public class FishView : LayerBase
     }
 
     /// <summary>
-    /// Resets the label to an empty hold and zero cargo value, so it is only accurate when called
-    /// while the hold is empty.
+    /// Shows the hold's fill and cargo value against the new maximum.
     /// </summary>
     public void SetMaxCapacity(int num)
     {
-        TextCapacity.text = $"船舱容量:0/{num}";
-        TextPrice.text = "0";
+        OnFishCapacityChange(Singleton<FishMgr>.Instance.GetCapacity(), num);
     }
 
     private void UpdateLevelInfo()

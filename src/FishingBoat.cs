@@ -60,7 +60,7 @@ public class FishingBoat : MonoBehaviour
     /// <summary>
     /// Config ids of caught fish, kept so the cargo value can be summed at sale time.
     /// </summary>
-    private readonly List<int> _harvestFishes = new List<int>();
+    private readonly List<int> _harvestFishes = Singleton<FishMgr>.Instance.GetHarvestFishes();
     private int _maxCapacity;
     private EventObject _harvestFishEO;
     private EventObject _sellFishEO;
@@ -138,12 +138,15 @@ public class FishingBoat : MonoBehaviour
             int currentCapacity = Singleton<FishMgr>.Instance.GetCapacity();
             if (Singleton<AutoConfig>.Instance.o_config_fish_map.TryGetValue(fishBaseId, out AutoConfig.o_config_fish config))
             {
-                // Only warns and skips when the tip cooldown is idle; during the cooldown the fish
-                // can still be hooked even if it would overfill the hold.
-                if (config.capacity + currentCapacity > _maxCapacity && _tipCount <= 0)
+                // A fish that would overfill the hold is skipped; the tip shows only when its
+                // cooldown is idle.
+                if (config.capacity + currentCapacity > _maxCapacity)
                 {
-                    _tipCount = 300;
-                    Singleton<CommonTipCtrl>.Instance.ShowTip("船舱容量不足!");
+                    if (_tipCount <= 0)
+                    {
+                        _tipCount = 300;
+                        Singleton<CommonTipCtrl>.Instance.ShowTip("船舱容量不足!");
+                    }
                     return;
                 }
             }

@@ -36,6 +36,11 @@ public class FishJobTests
         return int.Parse(Regex.Match(show, @"船舱容量:(\d+)/").Groups[1].Value);
     }
 
+    private static int Slider(string show)
+    {
+        return int.Parse(Regex.Match(show, @"FishSlider\(Clone\)/TextSlider: (\d+)%").Groups[1].Value);
+    }
+
     // Below level 10 the button's alert: GuideJobTests.APlotsExpRaisesTheLevelWithItsRewardDialogAndFishingOpensAtTen.
     [Fact]
     public void FishButtonTakesALevelTenPlayerToSeaAndClosingComesBackToTheFarmAsItWas()
@@ -74,34 +79,42 @@ public class FishJobTests
         }
     }
 
-    // Parked on the fish point, a hooked fish (hook times 2 and 3 s there) lands within its time.
+    // Parked on the fish point, a hooked fish (hook times 2 and 3 s there) lands within its time; hook level 2 (1 + 0.5 x 2)
+    // fills its bar twice as fast, over the 25 points in half a second of level 0. A hold upgrade keeps the hold shown.
     [Fact]
     public void SailingIntoAFishHooksItAndItLandsInTheHoldUnlessTheBoatSailsAway()
     {
-        using (var session = AtLevelTen(0))
+        using (var session = AtLevelTen(200, d => d.BoatLevel[3001] = 2))
         {
-            var shows = HostSession.Shows(session.Run(Sea, "drag 0 100 2", "show", "drag 0 -100 1", "wait 3", "show",
-                "drag 0 100 1", "wait 4", "show"));
+            var shows = HostSession.Shows(session.Run(Sea, "drag 0 100 2", "show", "wait 0.5", "show", "drag 0 -100 1", "wait 3", "show",
+                "drag 0 100 1", "wait 4", "show", "tap BtnBoat", "tap BtnUpgrade3002", "tap btnClose", "show"));
             Assert.Contains("FishSlider(Clone)/TextSlider", shows[0]);
             Assert.Equal(0, Capacity(shows[0]));
-            Assert.DoesNotContain("FishSlider(Clone)/TextSlider", shows[1]);
-            Assert.Equal(0, Capacity(shows[1]));
-            Assert.InRange(Capacity(shows[2]), 1, 15);
-            Assert.DoesNotContain("TextPrice: 0\n", shows[2]);
+            Assert.True(Slider(shows[1]) - Slider(shows[0]) >= 30, shows[1]);
+            Assert.DoesNotContain("FishSlider(Clone)/TextSlider", shows[2]);
+            Assert.Equal(0, Capacity(shows[2]));
+            Assert.InRange(Capacity(shows[3]), 1, 15);
+            Assert.DoesNotContain("TextPrice: 0\n", shows[3]);
+            Assert.Contains("TextCapacity: 船舱容量:" + Capacity(shows[3]) + "/20", shows[4]);
+            Assert.Contains(Regex.Match(shows[3], @"TextPrice: \d+\n").Value, shows[4]);
         }
     }
 
+    // The hold is kept through a trip back to the farm and out again.
     [Fact]
     public void SailingIntoTheStoreSellsTheHoldForTheFishPrices()
     {
         using (var session = AtLevelTen(50))
         {
-            var shows = HostSession.Shows(session.Run(Sea, "drag 0 100 2", "wait 6", "drag 0 -100 1", "show", "drag 0 -100 2.5", "show"));
+            var shows = HostSession.Shows(session.Run(Sea, "drag 0 100 2", "wait 6", "drag 0 -100 1", "show", "tap btnClose", "wait 1", Sea,
+                "show", "drag 0 -100 1.5", "show"));
             var price = int.Parse(Regex.Match(shows[0], @"TextPrice: (\d+)").Groups[1].Value);
             Assert.True(Capacity(shows[0]) > 0 && price > 0);
-            Assert.Contains("TextGold: " + (50 + price) + "\n", shows[1]);
-            Assert.Equal(0, Capacity(shows[1]));
-            Assert.Contains("TextPrice: 0\n", shows[1]);
+            Assert.Equal(Capacity(shows[0]), Capacity(shows[1]));
+            Assert.Contains("TextPrice: " + price + "\n", shows[1]);
+            Assert.Contains("TextGold: " + (50 + price) + "\n", shows[2]);
+            Assert.Equal(0, Capacity(shows[2]));
+            Assert.Contains("TextPrice: 0\n", shows[2]);
             Assert.Equal(50 + price, session.Saved().GoldNum);
         }
     }
@@ -128,15 +141,19 @@ public class FishJobTests
         }
     }
 
+    // Behind the open bridge the fish take 2 and 3; one rod fills the hold to 14 of 15, and after the tip, in its cooldown
+    // and later, no fish is hooked.
     [Fact]
     public void AFullHoldTakesNoMoreFishAndTipsThatItIsFull()
     {
-        using (var session = AtLevelTen(0, d => d.BoatLevel[3003] = 2))
+        using (var session = AtLevelTen(0))
         {
             var commands = new[] { Sea, "drag 100 0 3" }.Concat(Enumerable.Repeat("wait 0.5\nshow", 100));
             var shows = HostSession.Shows(session.Run(commands.ToArray()));
             Assert.All(shows, s => Assert.InRange(Capacity(s), 0, 15));
-            Assert.Contains(shows, s => s.Contains("CommonTip(Clone)/textContent: 船舱容量不足!"));
+            var tip = Array.FindIndex(shows, s => s.Contains("CommonTip(Clone)/textContent: 船舱容量不足!"));
+            Assert.True(tip >= 0);
+            Assert.All(shows.Skip(tip + 1), s => Assert.DoesNotContain("FishSlider(Clone)/TextSlider", s));
         }
     }
 
