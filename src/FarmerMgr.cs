@@ -228,7 +228,7 @@ public class FarmerMgr : Singleton<FarmerMgr>
     }
 
     /// <summary>
-    /// True if any opened warehouse has an empty slot whose price is below the current gold.
+    /// True if any opened warehouse has an empty slot whose price is at most the current gold.
     /// </summary>
     public bool CanUnlocked()
     {
@@ -249,8 +249,8 @@ public class FarmerMgr : Singleton<FarmerMgr>
                     continue;
                 }
                 int price = warehouseConfig.npcInfo[i]._price;
-                // Gold must be above the price: 100 gold with a price of 100 does not count.
-                if (Singleton<MoneyMgr>.Instance.GetGold() > price)
+                // Gold at the price counts, as hiring accepts it: 100 gold with a price of 100 does.
+                if (Singleton<MoneyMgr>.Instance.GetGold() >= price)
                 {
                     return true;
                 }

@@ -34,8 +34,8 @@ public class PiggyGiftCtrl : Singleton<PiggyGiftCtrl>
     private void OnAddBlockComplete(object[] args)
     {
         var blockIndex = (int) args[0];
-        // Only blocks that already had a pig recorded reschedule one when a block is added.
-        if (!_piggyTrans.TryGetValue(blockIndex, out var tf)) return;
+        // A bought pig block gets its pig 20 s later, as at a world load (tutorial complete only).
+        if (!Singleton<StorageMgr>.Instance.isFirstComplete() || !Singleton<AutoConfig>.Instance.o_config_pig_map.ContainsKey(blockIndex)) return;
         Singleton<TimerManager>.Instance.Launch(eTimerName.CreatePiggy, TimeUtils.GetTimerDelay(20),
             1, 1, this, CreatePiggy, new object[] {blockIndex});
     }
@@ -110,14 +110,15 @@ public class PiggyGiftCtrl : Singleton<PiggyGiftCtrl>
 
     public void ChangeFishWorld()
     {
-        // Destroys the pig objects but leaves the keys in the dictionary, so CreatePiggy1 skips
-        // those blocks afterwards.
+        // Destroys the pig objects and forgets their blocks, so the next world load brings them
+        // back.
         foreach (var kv in _piggyTrans)
             if (_piggyTrans.TryGetValue(kv.Key, out var tf))
             {
                 UnityEngine.Object.Destroy(tf.gameObject);
                 tf = null;
             }
+        _piggyTrans.Clear();
 
         Singleton<TimerManager>.Instance.Kill(eTimerName.CreatePiggy, this);
     }

@@ -339,8 +339,8 @@ public class PlantUnionBlock
     //收获
     public void HarvestPlantBlock()
     {
-        // Harvest applies only when the whole union is Mature; each plot resets itself and grants
-        // fruit.
+        // Harvest applies only when the whole union is Mature; each ripe plot resets itself and
+        // grants fruit.
         if (_plantStage != AutoConfig.ePlantStage.Mature)
         {
             return;
@@ -349,10 +349,12 @@ public class PlantUnionBlock
         var kvPairs = _dirtMap.Values;
         foreach (var dirtBlock in kvPairs)
         {
-            dirtBlock.OnHarvest();
+            if (dirtBlock.GetPlantStage() == AutoConfig.ePlantStage.Mature)
+                dirtBlock.OnHarvest();
         }
 
-        // This resets the union's stage only, leaving _dirtIdMap flags and timers untouched.
+        // The flags reset as at every stage change, so the whole field can be sown again.
+        ResetDirtIdMap();
         _plantStage = AutoConfig.ePlantStage.Empty;
     }
 

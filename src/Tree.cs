@@ -87,8 +87,8 @@ public class Tree : MonoBehaviour
         p.gameObject.SetActive(false);
         _dropFruitList.Add(fruit.transform);
 
-        // Sends the index just dropped and the total, e.g. 0 of 5 on the first shake.
-        Singleton<MEvent.EventSystem>.Instance.Fire(eEventType.AppleDrop, _DropId, _fruitList.Count);
+        // Sends the number dropped so far and the total, e.g. 1 of 5 on the first shake.
+        Singleton<MEvent.EventSystem>.Instance.Fire(eEventType.AppleDrop, _DropId + 1, _fruitList.Count);
 
         // The last drop ends the shake, converts the fruit to icons and resets the index for the
         // next round.
@@ -192,7 +192,7 @@ public class Tree : MonoBehaviour
     public void OnHarvest()
     {
         // Skips trees already on cooldown; otherwise grants all fruit at once and starts the
-        // cooldown, but no regrow timer is launched here.
+        // cooldown and, as a shake does, the regrow timer.
         if (Singleton<TreeCtrl>.Instance.GetTreeShakeState(_treeId))
         {
             return;
@@ -205,5 +205,7 @@ public class Tree : MonoBehaviour
         }
 
         Singleton<MoneyMgr>.Instance.AddItem(_fruitId, _fruitList.Count);
+        if (Singleton<AutoConfig>.Instance.o_config_tree_map.TryGetValue((int) TreeType, out var config))
+            Singleton<TimerManager>.Instance.Launch(eTimerName.AppleTreeMature, TimeUtils.GetTimerDelay(config.recoverTime), 1, 1, this, OnAppleTreeMature);
     }
 }

@@ -134,11 +134,13 @@ public class WarehouseBlock : SceneBlock
         CheckCapacityFull(warehouseIndex);
     }
     /// <summary>
-    /// Applies to every warehouse, since the index is not checked.
+    /// Applies to this block's warehouse only.
     /// </summary>
     void OnResetWarehouseResource (params object []args)
     {
         int warehouseIndex = (int)args[0];
+        if (warehouseIndex != _index)
+            return;
         _isHalf = false;
         _isFull = false;
         anim.Play("empty");

@@ -103,23 +103,26 @@ public class Farm2JobTests
 
     // 15: one row per slot of 466 (462 corn 500, 421 tomato 1000, 425 sunflower 1500; the last row's button is the
     // one tapped). Hiring spends 1500, upgrading 900 and raises the speed to 110 %; the farmer walks to 425 and sows
-    // it: its 15 s countdown shows.
+    // it: its 15 s countdown shows. The gold box of 463 then brings 300, so the gold equals the corn slot's 500:
+    // BtnWorker's badge (newer) shows.
     [Fact]
     public void Workers_HireAndUpgrade_AndTheFarmerSowsItsField()
     {
-        using (var s = Session(5000, new[] { 421, 425, 463, 464, 465, House }))
+        using (var s = Session(2600, new[] { 421, 425, 463, 464, 465, House }, d => d.BlinkBoxReward.Clear()))
         {
-            var shows = HostSession.Shows(s.Run("wait 0.5", "tap BtnWorker", "show", "tap btn", "show", "tap btn", "show",
-                "tap btnClose", "wait 27", "show"));
+            var output = s.Run("wait 0.5", "tap BtnWorker", "show", "tap btn", "show", "tap btn", "show",
+                "tap btnClose", "wait 27", "show", "drag 100 0 2", "wait 3", "tap BtnCommonReward", "wait 3", "tap newer");
+            var shows = HostSession.Shows(output);
 
             Assert.Equal(new[] { "500", "1K", "1.5K" }, Regex.Matches(shows[0], @"textState: 解锁\n.*\n  textNum: (.*)")
                 .Select(m => m.Groups[1].Value));
-            Assert.Contains("TextGold: 3.5K", shows[1]);
+            Assert.Contains("TextGold: 1.1K", shows[1]);
             Assert.Contains("textLevel: LV1\n  textState: 升级\n  textInfo: 100%<color=#008000>(+10%)</color>\n"
                 + "  textNum: 900", shows[1]);
-            Assert.Contains("TextGold: 2.6K", shows[2]);
+            Assert.Contains("TextGold: 200", shows[2]);
             Assert.Contains("textLevel: LV2\n  textState: 升级\n  textInfo: 110%", shows[2]);
             Assert.Matches(@"\[MainView\][^\[]*  text: 00:(0\d|1[0-5])\n", shows[3]);
+            Assert.Contains("tapped newer", output);
             var farmer = Assert.Single(s.Saved().FarmerMap.Values);
             Assert.Equal((House, 2, 1, 425), (farmer._warehouseId, farmer._index, farmer._level, farmer._blockIndex));
         }
@@ -146,41 +149,47 @@ public class Farm2JobTests
 
     // 16: at the tree (462, then south to 324 and east to 325) BtnAppleTree shows; each 600 px swipe drops one of the 5
     // apples and the slider falls; at the last the view closes and the apples are in the backpack. Walking out and back
-    // in shows no button while the tree regrows (recoverTime 60 s), and the button again after it.
+    // in shows no button while the tree regrows (recoverTime 60 s), and the button again after it. The one-click
+    // harvest (AD block 374, east to 328 and north) takes 5 more, and the tree regrows as after a shake.
     [Fact]
     public void FruitTree_ShakesIntoTheBackpack_ThenRegrowsForItsRecoverTime()
     {
-        using (var s = Session(0, new[] { 324, 325, 370, 416, 463, 464 }))
+        using (var s = Session(0, new[] { 324, 325, 370, 416, 463, 464, 326, 327, 328, 374 }))
         {
             const string swipe = "drag 600 0 0.1";
             var shows = HostSession.Shows(s.Run("wait 0.5", "drag 100 0 0.84", "drag 0 -100 1.8", "drag 100 0 0.7", "show",
                 "tap BtnAppleTree", "show", swipe, swipe, "show", swipe, swipe, swipe, "wait 2", "show",
-                "drag -100 0 0.9", "drag 100 0 0.9", "show", "wait 60", "drag -100 0 0.9", "drag 100 0 0.9", "show"));
+                "drag -100 0 0.9", "drag 100 0 0.9", "show", "wait 60", "drag -100 0 0.9", "drag 100 0 0.9", "show",
+                "drag 100 0 2.2", "drag 0 100 0.6", "tap BtnSell", "wait 60", "drag 0 -100 0.6", "drag -100 0 2.2", "show"));
 
             Assert.Contains("BtnAppleTree (button)", shows[0]);
             Assert.Contains("[TreeView]\n  slider (slider 1)", shows[1]);
             Assert.DoesNotContain("[MainView]", shows[1]);
-            Assert.Contains("slider (slider 0.8)", shows[2]);
+            Assert.Contains("slider (slider 0.6)", shows[2]);
             Assert.DoesNotContain("[TreeView]", shows[3]);
             Assert.Contains("text: 5\n", shows[3]);
-            Assert.Equal(5, s.Saved().BackpackItemMap[10015]);
+            Assert.Equal(10, s.Saved().BackpackItemMap[10015]);
             Assert.Equal("325", HostSession.Block(shows[4]));
             Assert.DoesNotContain("BtnAppleTree", shows[4]);
             Assert.Contains("BtnAppleTree (button)", shows[5]);
+            Assert.Contains("BtnAppleTree (button)", shows[6]);
         }
     }
 
-    // 17: 20 s after the start a pig stands on 460: walking into it opens the gift, the ad pays the gold shown (as ten
-    // coins of a tenth of it) and sends the pig away (walking in again opens nothing). The chicken of 465 has an egg
-    // 270 s after it came (30 + 60 + 120 + 60 s), the cattle of 467 milk 30 s later: walking through each takes it.
+    // 17: 20 s after the start a pig stands on 460; after a trip to sea (level 10) it is back 20 s after the return:
+    // walking into it opens the gift, the ad pays the gold shown (as ten coins of a tenth of it) and sends the pig away
+    // (walking in again opens nothing). The chicken of 465 has an egg 270 s after it came (30 + 60 + 120 + 60 s), the
+    // cattle of 467 milk 30 s later: walking through each takes it. Past the sell offer of 468, buying the pig block 469
+    // brings its pig 20 s later.
     [Fact]
     public void Animals_ProduceForTheWalker_AndThePigGiftPaysItsGold()
     {
-        using (var s = Session(0, new[] { 416, 463, 464, 465, House, 467 }))
+        using (var s = Session(0, new[] { 416, 463, 464, 465, House, 467, 468 }, d => d.Exp = 400))
         {
-            var shows = HostSession.Shows(s.Run("wait 22", "drag -100 50 0.6", "show", "tap BtnAD", "wait 1", "tap btnClose",
-                "wait 2", "drag 100 0 0.6", "drag -100 0 0.8", "show", "drag 100 5 2.7", "wait 245", "drag 100 0 1",
-                "show", "wait 30", "drag 100 0 1", "show"));
+            var shows = HostSession.Shows(s.Run("wait 22", "tap BtnFish", "wait 3", "tap btnClose", "wait 22", "drag -100 50 0.6",
+                "show", "tap BtnAD", "wait 1", "tap btnClose", "wait 2", "drag 100 0 0.6", "drag -100 0 0.8", "show",
+                "drag 100 5 2.7", "wait 245", "drag 100 0 1", "show", "wait 30", "drag 100 0 1", "show",
+                "drag 100 0 1", "wait 4", "tap BtnCommon", "drag 100 0 4", "wait 21", "drag -100 50 0.3", "show"));
 
             var offer = Regex.Match(shows[0], @"\[PiggyGiftDialog\]\n  BtnAD \(button\)\n  TextNum: X(\d+)");
             int gold = int.Parse(offer.Groups[1].Value);
@@ -189,8 +198,9 @@ public class Farm2JobTests
             Assert.Equal("460", HostSession.Block(shows[1]));
             Assert.Contains("text: 1\n", shows[2]);
             Assert.Contains("text: 1\n  text: 1\n", shows[3]);
+            Assert.Contains("[PiggyGiftDialog]", shows[4]);
             var saved = s.Saved();
-            Assert.Equal(gold / 10 * 10f, saved.GoldNum);
+            Assert.Equal(gold / 10 * 10f - 650, saved.GoldNum);
             Assert.Equal((1, 1), (saved.BackpackItemMap[10004], saved.BackpackItemMap[10005]));
         }
     }

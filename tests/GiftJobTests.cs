@@ -267,20 +267,26 @@ public class GiftJobTests : IDisposable
         using (var session = HostSession.Played(data))
         {
             var shows = HostSession.Shows(session.Run("wait 0.5",
-                // grow the corn of 462: sow, water, water, standing at its centre
+                // grow the corn of 462: sow, water, water, standing at its centre; 2 units south, pick 12 of its 16 plots
                 "drag 100 0 0.83", "drag 0 100 0.27", "tap BtnPlant", "wait 6", "tap BtnPlant", "wait 6", "tap BtnPlant", "wait 6",
-                "drag 0 -100 0.7", "drag 100 0 2", "show", "tap BtnSell", "wait 0.5", "show",
+                "drag 0 -100 0.27", "tap BtnPlant", "drag 0 -100 0.43", "drag 100 0 2", "show", "tap BtnSell", "wait 0.5", "show",
+                // back at its centre the harvested field sows, and watering its sprouts starts the next stage
+                "drag -100 0 1", "drag 0 100 0.7", "tap BtnPlant", "wait 6", "tap BtnPlant", "wait 1", "show",
+                "drag 0 -100 0.7", "drag 100 0 1", "tap BtnSell", "wait 0.5",
                 "drag 100 0 2", "wait 4", "tap BtnCommon", "show", "drag -100 0 0.1", "drag 100 0 1", "tap BtnSell", "wait 0.5", "show",
                 "drag 100 0 1.1", "drag 0 -100 1", "tap BtnSell", "wait 0.5", "show",
                 "drag 0 100 0.3", "drag 100 0 1.41", "drag 0 100 2", "show", "tap BtnSell", "wait 3"));
             Assert.Contains("[OneClickSellDialog]\n  BtnSell (button)", shows[0]);
+            int picked = int.Parse(Assert.Single(Texts(shows[0], "text")));
             int corn = int.Parse(Assert.Single(Texts(shows[1], "text")));
-            Assert.InRange(corn, 16, 48);
-            Assert.DoesNotContain("[OneClickSellDialog]", shows[2]);
-            Assert.Equal(new[] { corn.ToString() }, Texts(shows[2], "text"));
-            Assert.Equal(new[] { corn.ToString(), "7" }, Texts(shows[3], "text"));
-            Assert.Equal(new[] { corn.ToString(), "7", "5" }, Texts(shows[4], "text"));
-            Assert.Contains("[OneClickSellDialog]", shows[5]);
+            // Only the 4 plots left ripe pay, 1 to 3 each.
+            Assert.InRange(corn - picked, 4, 12);
+            Assert.Contains("text: 00:05", shows[2]);
+            Assert.DoesNotContain("[OneClickSellDialog]", shows[3]);
+            Assert.Equal(new[] { corn.ToString() }, Texts(shows[3], "text"));
+            Assert.Equal(new[] { corn.ToString(), "7" }, Texts(shows[4], "text"));
+            Assert.Equal(new[] { corn.ToString(), "7", "5" }, Texts(shows[5], "text"));
+            Assert.Contains("[OneClickSellDialog]", shows[6]);
             var saved = session.Saved();
             Assert.Empty(saved.BackpackItemMap);
             Assert.Equal(0, saved.WarehouseMap[466]._itemInfoMap[10002]._itemNum);
