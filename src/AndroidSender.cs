@@ -39,7 +39,7 @@ public class AndroidSender : Singleton<AndroidSender>
     }
     public string GetUserIP()
     {
-        string result = CurrentContext().CallStatic<string>("getSystemModel");
+        string result = CurrentContext().CallStatic<string>("getIPAddress", CurrentContext());
         Debug.Log("Android Sender UserIp : " + result);
         return result;
     }

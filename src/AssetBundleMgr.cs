@@ -95,10 +95,10 @@ public class AssetBundleMgr
             return null;
         }
 
-        // Unloads the bundle right after loading, keeping the loaded assets, but leaves it in the
-        // cache dictionary.
+        // Unloads the bundle right after loading, keeping the loaded assets, and drops it from the
+        // cache dictionary, so the next load reads it from file again.
         var asset = res.LoadAllAssets<T>();
-        res.Unload(false);
+        DisposeAsset(path);
         return asset;
     }
 

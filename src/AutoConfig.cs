@@ -2,6 +2,7 @@ using System.IO;
 using System.Xml;
 using System.Collections.Generic;
 using System.Collections;
+using System.Globalization;
 using UnityEngine;
 
 public class AutoConfig : Singleton<AutoConfig>
@@ -87,11 +88,11 @@ public class AutoConfig : Singleton<AutoConfig>
             // Numeric attributes go through float.Parse and then an int cast, which truncates
             // toward zero. "3", "3.0" and "3.9" all give 3, and "-1.5" gives -1. The same
             // conversion is used for every int field in this file.
-            sFarmConfig config = new sFarmConfig((int)float.Parse(node.Attributes["index"].Value),
-                (int)float.Parse(node.Attributes["row"].Value),
-                (int)float.Parse(node.Attributes["column"].Value),
-                float.Parse(node.Attributes["price"].Value),
-                (int)float.Parse(node.Attributes["blockId"].Value));
+            sFarmConfig config = new sFarmConfig((int)float.Parse(node.Attributes["index"].Value, CultureInfo.InvariantCulture),
+                (int)float.Parse(node.Attributes["row"].Value, CultureInfo.InvariantCulture),
+                (int)float.Parse(node.Attributes["column"].Value, CultureInfo.InvariantCulture),
+                float.Parse(node.Attributes["price"].Value, CultureInfo.InvariantCulture),
+                (int)float.Parse(node.Attributes["blockId"].Value, CultureInfo.InvariantCulture));
             // Dictionary.Add throws on a repeated key. Two rows with the same index stop this
             // table, and the throw leaves InitConfig before any later table is built.
             o_config_farm.Add(config._index, config);
@@ -106,17 +107,17 @@ public class AutoConfig : Singleton<AutoConfig>
         while (node != null)
         {
             o_config_animal o_config = new o_config_animal();
-            o_config.id = (int)float.Parse(node.Attributes["id"].Value);
+            o_config.id = (int)float.Parse(node.Attributes["id"].Value, CultureInfo.InvariantCulture);
             o_config.name = node.Attributes["name"].Value;
-            o_config.childTime = (int)float.Parse(node.Attributes["childTime"].Value);
-            o_config.youthTime = (int)float.Parse(node.Attributes["youthTime"].Value);
-            o_config.adultTime = (int)float.Parse(node.Attributes["adultTime"].Value);
-            o_config.breedTime = (int)float.Parse(node.Attributes["breedTime"].Value);
+            o_config.childTime = (int)float.Parse(node.Attributes["childTime"].Value, CultureInfo.InvariantCulture);
+            o_config.youthTime = (int)float.Parse(node.Attributes["youthTime"].Value, CultureInfo.InvariantCulture);
+            o_config.adultTime = (int)float.Parse(node.Attributes["adultTime"].Value, CultureInfo.InvariantCulture);
+            o_config.breedTime = (int)float.Parse(node.Attributes["breedTime"].Value, CultureInfo.InvariantCulture);
             o_config.childRes = node.Attributes["childRes"].Value;
             o_config.youthRes = node.Attributes["youthRes"].Value;
             o_config.adultRes = node.Attributes["adultRes"].Value;
-            o_config.dropItem = (int)float.Parse(node.Attributes["dropItem"].Value);
-            o_config.dropNum = (int)float.Parse(node.Attributes["dropNum"].Value);
+            o_config.dropItem = (int)float.Parse(node.Attributes["dropItem"].Value, CultureInfo.InvariantCulture);
+            o_config.dropNum = (int)float.Parse(node.Attributes["dropNum"].Value, CultureInfo.InvariantCulture);
             o_config_animal_map.Add(o_config.id, o_config);
             node = node.NextSibling;
         }
@@ -129,18 +130,18 @@ public class AutoConfig : Singleton<AutoConfig>
         while (node != null)
         {
             o_config_block o_config = new o_config_block();
-            o_config.id = (int)float.Parse(node.Attributes["id"].Value);
-            o_config.condition = (int)float.Parse(node.Attributes["condition"].Value);
-            o_config.level = (int)float.Parse(node.Attributes["level"].Value);
+            o_config.id = (int)float.Parse(node.Attributes["id"].Value, CultureInfo.InvariantCulture);
+            o_config.condition = (int)float.Parse(node.Attributes["condition"].Value, CultureInfo.InvariantCulture);
+            o_config.level = (int)float.Parse(node.Attributes["level"].Value, CultureInfo.InvariantCulture);
             // blockType -1 maps to eBlockType.Empty. Other enum attributes map -1 to Invalid. None
             // of these casts is range-checked.
-            o_config.blockType = (eBlockType)(int)float.Parse(node.Attributes["blockType"].Value);
-            o_config.plantType = (ePlantType)(int)float.Parse(node.Attributes["plantType"].Value);
-            o_config.treeType = (eTreeType)(int)float.Parse(node.Attributes["treeType"].Value);
-            o_config.ADType = (eADType)(int)float.Parse(node.Attributes["ADType"].Value);
-            o_config.exp = (int)float.Parse(node.Attributes["exp"].Value);
+            o_config.blockType = (eBlockType)(int)float.Parse(node.Attributes["blockType"].Value, CultureInfo.InvariantCulture);
+            o_config.plantType = (ePlantType)(int)float.Parse(node.Attributes["plantType"].Value, CultureInfo.InvariantCulture);
+            o_config.treeType = (eTreeType)(int)float.Parse(node.Attributes["treeType"].Value, CultureInfo.InvariantCulture);
+            o_config.ADType = (eADType)(int)float.Parse(node.Attributes["ADType"].Value, CultureInfo.InvariantCulture);
+            o_config.exp = (int)float.Parse(node.Attributes["exp"].Value, CultureInfo.InvariantCulture);
             // The XML attribute is spelled "BlindboxID", and it fills the blinkboxId field.
-            o_config.blinkboxId = (int)float.Parse(node.Attributes["BlindboxID"].Value);
+            o_config.blinkboxId = (int)float.Parse(node.Attributes["BlindboxID"].Value, CultureInfo.InvariantCulture);
             o_config_block_map.Add(o_config.id, o_config);
             node = node.NextSibling;
         }
@@ -153,7 +154,7 @@ public class AutoConfig : Singleton<AutoConfig>
         while (node != null)
         {
             o_config_boat o_config = new o_config_boat();
-            o_config.id = (int)float.Parse(node.Attributes["id"].Value);
+            o_config.id = (int)float.Parse(node.Attributes["id"].Value, CultureInfo.InvariantCulture);
             o_config.name = node.Attributes["name"].Value;
             // The cost format is "coinType,num" pairs joined by ';'. For example, "0,100;1,5"
             // gives Gold 100 and Diamond 5, because eCoinType Gold = 0 and Diamond = 1. An empty
@@ -166,11 +167,11 @@ public class AutoConfig : Singleton<AutoConfig>
                 string[] itemStr = costStr[i].Split(',');
                 // The enum cast does not check range. An id outside the eCoinType members is
                 // stored as an unnamed value instead of being rejected.
-                o_config.cost[i] = new sBoatInfo((eCoinType)(int)float.Parse(itemStr[0]),
-                    (int)float.Parse(itemStr[1]));
+                o_config.cost[i] = new sBoatInfo((eCoinType)(int)float.Parse(itemStr[0], CultureInfo.InvariantCulture),
+                    (int)float.Parse(itemStr[1], CultureInfo.InvariantCulture));
             }
-            o_config.attr = float.Parse(node.Attributes["attr"].Value);
-            o_config.add = float.Parse(node.Attributes["add"].Value);
+            o_config.attr = float.Parse(node.Attributes["attr"].Value, CultureInfo.InvariantCulture);
+            o_config.add = float.Parse(node.Attributes["add"].Value, CultureInfo.InvariantCulture);
             o_config_boat_map.Add(o_config.id, o_config);
             node = node.NextSibling;
         }
@@ -183,10 +184,10 @@ public class AutoConfig : Singleton<AutoConfig>
         while (node != null)
         {
             o_config_diamondShop o_config = new o_config_diamondShop();
-            o_config.id = (int)float.Parse(node.Attributes["id"].Value);
-            o_config.coinType = (eCoinType)(int)float.Parse(node.Attributes["coinType"].Value);
-            o_config.price = float.Parse(node.Attributes["price"].Value);
-            o_config.diamond = (int)float.Parse(node.Attributes["diamond"].Value);
+            o_config.id = (int)float.Parse(node.Attributes["id"].Value, CultureInfo.InvariantCulture);
+            o_config.coinType = (eCoinType)(int)float.Parse(node.Attributes["coinType"].Value, CultureInfo.InvariantCulture);
+            o_config.price = float.Parse(node.Attributes["price"].Value, CultureInfo.InvariantCulture);
+            o_config.diamond = (int)float.Parse(node.Attributes["diamond"].Value, CultureInfo.InvariantCulture);
             o_config.icon = node.Attributes["icon"].Value;
             // This is not read from XML. Every record starts with 0 at load.
             o_config.adRemainingCount = 0;
@@ -202,13 +203,13 @@ public class AutoConfig : Singleton<AutoConfig>
         while (node != null)
         {
             o_config_fish o_config = new o_config_fish();
-            o_config.id = (int)float.Parse(node.Attributes["id"].Value);
+            o_config.id = (int)float.Parse(node.Attributes["id"].Value, CultureInfo.InvariantCulture);
             o_config.name = node.Attributes["name"].Value;
-            o_config.speed = float.Parse(node.Attributes["speed"].Value);
-            o_config.hookSpeed = float.Parse(node.Attributes["hookSpeed"].Value);
-            o_config.hook = float.Parse(node.Attributes["hook"].Value);
-            o_config.capacity = (int)float.Parse(node.Attributes["capacity"].Value);
-            o_config.price = (int)float.Parse(node.Attributes["price"].Value);
+            o_config.speed = float.Parse(node.Attributes["speed"].Value, CultureInfo.InvariantCulture);
+            o_config.hookSpeed = float.Parse(node.Attributes["hookSpeed"].Value, CultureInfo.InvariantCulture);
+            o_config.hook = float.Parse(node.Attributes["hook"].Value, CultureInfo.InvariantCulture);
+            o_config.capacity = (int)float.Parse(node.Attributes["capacity"].Value, CultureInfo.InvariantCulture);
+            o_config.price = (int)float.Parse(node.Attributes["price"].Value, CultureInfo.InvariantCulture);
             o_config.resName = node.Attributes["resName"].Value;
             o_config_fish_map.Add(o_config.id, o_config);
             node = node.NextSibling;
@@ -222,10 +223,10 @@ public class AutoConfig : Singleton<AutoConfig>
         while (node != null)
         {
             o_config_goldShop o_config = new o_config_goldShop();
-            o_config.id = (int)float.Parse(node.Attributes["id"].Value);
-            o_config.coinType = (eCoinType)(int)float.Parse(node.Attributes["coinType"].Value);
-            o_config.price = float.Parse(node.Attributes["price"].Value);
-            o_config.gold = (int)float.Parse(node.Attributes["gold"].Value);
+            o_config.id = (int)float.Parse(node.Attributes["id"].Value, CultureInfo.InvariantCulture);
+            o_config.coinType = (eCoinType)(int)float.Parse(node.Attributes["coinType"].Value, CultureInfo.InvariantCulture);
+            o_config.price = float.Parse(node.Attributes["price"].Value, CultureInfo.InvariantCulture);
+            o_config.gold = (int)float.Parse(node.Attributes["gold"].Value, CultureInfo.InvariantCulture);
             o_config.icon = node.Attributes["icon"].Value;
             o_config_goldShop_map.Add(o_config.id, o_config);
             node = node.NextSibling;
@@ -239,9 +240,9 @@ public class AutoConfig : Singleton<AutoConfig>
         while (node != null)
         {
             o_config_level o_config = new o_config_level();
-            o_config.id = (int)float.Parse(node.Attributes["id"].Value);
-            o_config.level = (int)float.Parse(node.Attributes["level"].Value);
-            o_config.allExp = (int)float.Parse(node.Attributes["allExp"].Value);
+            o_config.id = (int)float.Parse(node.Attributes["id"].Value, CultureInfo.InvariantCulture);
+            o_config.level = (int)float.Parse(node.Attributes["level"].Value, CultureInfo.InvariantCulture);
+            o_config.allExp = (int)float.Parse(node.Attributes["allExp"].Value, CultureInfo.InvariantCulture);
             o_config_level_map.Add(o_config.id, o_config);
             node = node.NextSibling;
         }
@@ -254,14 +255,14 @@ public class AutoConfig : Singleton<AutoConfig>
         while (node != null)
         {
             o_config_market o_config = new o_config_market();
-            o_config.id = (int)float.Parse(node.Attributes["id"].Value);
+            o_config.id = (int)float.Parse(node.Attributes["id"].Value, CultureInfo.InvariantCulture);
             // The goods attribute holds ids separated by ';', such as "1;4;7", which becomes {1,
             // 4, 7}. It must not be empty or end with ';'.
             string[] goodsStr = node.Attributes["goods"].Value.Split(';');
             o_config.goods = new int[goodsStr.Length];
             for (int i = 0; i < goodsStr.Length; i++)
             {
-                o_config.goods[i] = (int)float.Parse(goodsStr[i]);
+                o_config.goods[i] = (int)float.Parse(goodsStr[i], CultureInfo.InvariantCulture);
             }
             o_config_market_map.Add(o_config.id, o_config);
             node = node.NextSibling;
@@ -275,18 +276,18 @@ public class AutoConfig : Singleton<AutoConfig>
         while (node != null)
         {
             o_config_plant o_config = new o_config_plant();
-            o_config.id = (int)float.Parse(node.Attributes["id"].Value);
+            o_config.id = (int)float.Parse(node.Attributes["id"].Value, CultureInfo.InvariantCulture);
             o_config.name = node.Attributes["name"].Value;
-            o_config.plantType = (ePlantType)(int)float.Parse(node.Attributes["plantType"].Value);
-            o_config.sproutTime = (int)float.Parse(node.Attributes["sproutTime"].Value);
-            o_config.LeafTime = (int)float.Parse(node.Attributes["LeafTime"].Value);
-            o_config.matureTime = (int)float.Parse(node.Attributes["matureTime"].Value);
-            o_config.harvestMin = (int)float.Parse(node.Attributes["harvestMin"].Value);
-            o_config.harvestMax = (int)float.Parse(node.Attributes["harvestMax"].Value);
+            o_config.plantType = (ePlantType)(int)float.Parse(node.Attributes["plantType"].Value, CultureInfo.InvariantCulture);
+            o_config.sproutTime = (int)float.Parse(node.Attributes["sproutTime"].Value, CultureInfo.InvariantCulture);
+            o_config.LeafTime = (int)float.Parse(node.Attributes["LeafTime"].Value, CultureInfo.InvariantCulture);
+            o_config.matureTime = (int)float.Parse(node.Attributes["matureTime"].Value, CultureInfo.InvariantCulture);
+            o_config.harvestMin = (int)float.Parse(node.Attributes["harvestMin"].Value, CultureInfo.InvariantCulture);
+            o_config.harvestMax = (int)float.Parse(node.Attributes["harvestMax"].Value, CultureInfo.InvariantCulture);
             o_config.sproutRes = node.Attributes["sproutRes"].Value;
             o_config.LeafRes = node.Attributes["LeafRes"].Value;
             o_config.matureRes = node.Attributes["matureRes"].Value;
-            o_config.fruit = (int)float.Parse(node.Attributes["fruit"].Value);
+            o_config.fruit = (int)float.Parse(node.Attributes["fruit"].Value, CultureInfo.InvariantCulture);
             o_config_plant_map.Add(o_config.id, o_config);
             node = node.NextSibling;
         }
@@ -299,8 +300,8 @@ public class AutoConfig : Singleton<AutoConfig>
         while (node != null)
         {
             o_config_pool o_config = new o_config_pool();
-            o_config.id = (int)float.Parse(node.Attributes["id"].Value);
-            o_config.name = (ePoolName)(int)float.Parse(node.Attributes["name"].Value);
+            o_config.id = (int)float.Parse(node.Attributes["id"].Value, CultureInfo.InvariantCulture);
+            o_config.name = (ePoolName)(int)float.Parse(node.Attributes["name"].Value, CultureInfo.InvariantCulture);
             o_config.resBundle = node.Attributes["resBundle"].Value;
             o_config.resName = node.Attributes["resName"].Value;
             o_config_pool_map.Add(o_config.id, o_config);
@@ -315,10 +316,10 @@ public class AutoConfig : Singleton<AutoConfig>
         while (node != null)
         {
             o_config_shop o_config = new o_config_shop();
-            o_config.id = (int)float.Parse(node.Attributes["id"].Value);
-            o_config.type = (eItemType)(int)float.Parse(node.Attributes["type"].Value);
+            o_config.id = (int)float.Parse(node.Attributes["id"].Value, CultureInfo.InvariantCulture);
+            o_config.type = (eItemType)(int)float.Parse(node.Attributes["type"].Value, CultureInfo.InvariantCulture);
             o_config.name = node.Attributes["name"].Value;
-            o_config.price = (int)float.Parse(node.Attributes["price"].Value);
+            o_config.price = (int)float.Parse(node.Attributes["price"].Value, CultureInfo.InvariantCulture);
             o_config.res = node.Attributes["res"].Value;
             o_config_shop_map.Add(o_config.id, o_config);
             node = node.NextSibling;
@@ -332,9 +333,9 @@ public class AutoConfig : Singleton<AutoConfig>
         while (node != null)
         {
             o_config_skinShop o_config = new o_config_skinShop();
-            o_config.id = (int)float.Parse(node.Attributes["id"].Value);
-            o_config.coinType = (eCoinType)(int)float.Parse(node.Attributes["coinType"].Value);
-            o_config.price = float.Parse(node.Attributes["price"].Value);
+            o_config.id = (int)float.Parse(node.Attributes["id"].Value, CultureInfo.InvariantCulture);
+            o_config.coinType = (eCoinType)(int)float.Parse(node.Attributes["coinType"].Value, CultureInfo.InvariantCulture);
+            o_config.price = float.Parse(node.Attributes["price"].Value, CultureInfo.InvariantCulture);
             o_config.name = node.Attributes["name"].Value;
             o_config.skin = node.Attributes["skin"].Value;
             o_config.unlockIcon = node.Attributes["unlockIcon"].Value;
@@ -352,15 +353,15 @@ public class AutoConfig : Singleton<AutoConfig>
         while (node != null)
         {
             o_config_task o_config = new o_config_task();
-            o_config.id = (int)float.Parse(node.Attributes["id"].Value);
-            o_config.type = (eTaskType)(int)float.Parse(node.Attributes["type"].Value);
+            o_config.id = (int)float.Parse(node.Attributes["id"].Value, CultureInfo.InvariantCulture);
+            o_config.type = (eTaskType)(int)float.Parse(node.Attributes["type"].Value, CultureInfo.InvariantCulture);
             // param is a list of ints separated by ';', and its meaning depends on type. An empty
             // attribute throws, so a task with no parameters still needs a value such as "0".
             string[] paramsStr = node.Attributes["param"].Value.Split(';');
             o_config.param = new int[paramsStr.Length];
             for (int i = 0; i < paramsStr.Length; i++)
             {
-                o_config.param[i] = (int)float.Parse(paramsStr[i]);
+                o_config.param[i] = (int)float.Parse(paramsStr[i], CultureInfo.InvariantCulture);
             }
             // reward is "itemId,num" pairs joined by ';'. For example, "0,50;2,3" gives item 0 x50
             // and item 2 x3. Each pair needs both parts, or indexing itemStr[1] throws.
@@ -369,10 +370,10 @@ public class AutoConfig : Singleton<AutoConfig>
             for (int i = 0; i < rewardStr.Length; i++)
             {
                 string[] itemStr = rewardStr[i].Split(',');
-                o_config.reward[i] = new sItemInfo((int)float.Parse(itemStr[0]), (int)float.Parse(itemStr[1]));
+                o_config.reward[i] = new sItemInfo((int)float.Parse(itemStr[0], CultureInfo.InvariantCulture), (int)float.Parse(itemStr[1], CultureInfo.InvariantCulture));
             }
             o_config.content = node.Attributes["content"].Value;
-            o_config.nextTaskId = (int)float.Parse(node.Attributes["nextTaskId"].Value);
+            o_config.nextTaskId = (int)float.Parse(node.Attributes["nextTaskId"].Value, CultureInfo.InvariantCulture);
             o_config_task_map.Add(o_config.id, o_config);
             node = node.NextSibling;
         }
@@ -385,13 +386,13 @@ public class AutoConfig : Singleton<AutoConfig>
         while (node != null)
         {
             o_config_tree o_config = new o_config_tree();
-            o_config.id = (int)float.Parse(node.Attributes["id"].Value);
-            o_config.treeType = (eTreeType)(int)float.Parse(node.Attributes["treeType"].Value);
+            o_config.id = (int)float.Parse(node.Attributes["id"].Value, CultureInfo.InvariantCulture);
+            o_config.treeType = (eTreeType)(int)float.Parse(node.Attributes["treeType"].Value, CultureInfo.InvariantCulture);
             o_config.name = node.Attributes["name"].Value;
             o_config.resName = node.Attributes["resName"].Value;
             o_config.fruitName = node.Attributes["fruitName"].Value;
-            o_config.fruitId = (int)float.Parse(node.Attributes["fruitId"].Value);
-            o_config.recoverTime = (int)float.Parse(node.Attributes["recoverTime"].Value);
+            o_config.fruitId = (int)float.Parse(node.Attributes["fruitId"].Value, CultureInfo.InvariantCulture);
+            o_config.recoverTime = (int)float.Parse(node.Attributes["recoverTime"].Value, CultureInfo.InvariantCulture);
             o_config_tree_map.Add(o_config.id, o_config);
             node = node.NextSibling;
         }
@@ -404,9 +405,9 @@ public class AutoConfig : Singleton<AutoConfig>
         while (node != null)
         {
             o_config_vehicleShop o_config = new o_config_vehicleShop();
-            o_config.id = (int)float.Parse(node.Attributes["id"].Value);
-            o_config.coinType = (eCoinType)(int)float.Parse(node.Attributes["coinType"].Value);
-            o_config.price = float.Parse(node.Attributes["price"].Value);
+            o_config.id = (int)float.Parse(node.Attributes["id"].Value, CultureInfo.InvariantCulture);
+            o_config.coinType = (eCoinType)(int)float.Parse(node.Attributes["coinType"].Value, CultureInfo.InvariantCulture);
+            o_config.price = float.Parse(node.Attributes["price"].Value, CultureInfo.InvariantCulture);
             o_config.name = node.Attributes["name"].Value;
             o_config.vehicle = node.Attributes["vehicle"].Value;
             o_config.unlockIcon = node.Attributes["unlockIcon"].Value;
@@ -427,7 +428,7 @@ public class AutoConfig : Singleton<AutoConfig>
         while (node != null)
         {
             o_config_warehouse o_config = new o_config_warehouse();
-            o_config.id = (int)float.Parse(node.Attributes["id"].Value);
+            o_config.id = (int)float.Parse(node.Attributes["id"].Value, CultureInfo.InvariantCulture);
             // Each npc entry has five comma-separated fields, in this order: price, upgradePrice,
             // blockId, addSpeed, maxLevel. Only addSpeed keeps its fraction. Entries are separated
             // by ';', so "10,20,3,0.5,5" makes one entry with addSpeed 0.5.
@@ -436,10 +437,10 @@ public class AutoConfig : Singleton<AutoConfig>
             for (int i = 0; i < npcInfoStr.Length; i++)
             {
                 string[] npcInfo = npcInfoStr[i].Split(',');
-                o_config.npcInfo[i] = new sNpcInfo((int)float.Parse(npcInfo[0]),
-                    (int)float.Parse(npcInfo[1]),
-                    (int)float.Parse(npcInfo[2]),
-                    float.Parse(npcInfo[3]), (int)float.Parse(npcInfo[4]));
+                o_config.npcInfo[i] = new sNpcInfo((int)float.Parse(npcInfo[0], CultureInfo.InvariantCulture),
+                    (int)float.Parse(npcInfo[1], CultureInfo.InvariantCulture),
+                    (int)float.Parse(npcInfo[2], CultureInfo.InvariantCulture),
+                    float.Parse(npcInfo[3], CultureInfo.InvariantCulture), (int)float.Parse(npcInfo[4], CultureInfo.InvariantCulture));
             }
             // Storage entries are "id,itemType" pairs separated by ';'. The second value maps to
             // eItemType, where 0 is Gold and 1 is Corn.
@@ -448,8 +449,8 @@ public class AutoConfig : Singleton<AutoConfig>
             for (int i = 0; i < storageInfosStr.Length; i++)
             {
                 string[] storageInfo = storageInfosStr[i].Split(',');
-                o_config.storageInfos[i] = new sWarehouseStorage((int)float.Parse(storageInfo[0]),
-                    (eItemType)(int)float.Parse(storageInfo[1]));
+                o_config.storageInfos[i] = new sWarehouseStorage((int)float.Parse(storageInfo[0], CultureInfo.InvariantCulture),
+                    (eItemType)(int)float.Parse(storageInfo[1], CultureInfo.InvariantCulture));
             }
             // Unlike the other list attributes, upgradeGold is split on ',' rather than ';', and
             // its parts are kept as unparsed strings. For example, "100,250,600" becomes ["100",
@@ -460,8 +461,8 @@ public class AutoConfig : Singleton<AutoConfig>
             {
                 o_config.upgradeGold.Add(upgradeGoldStr[i]);
             }
-            o_config.capacity = (int)float.Parse(node.Attributes["capacity"].Value);
-            o_config.upgradeCapacity = (int)float.Parse(node.Attributes["upgradeCapacity"].Value);
+            o_config.capacity = (int)float.Parse(node.Attributes["capacity"].Value, CultureInfo.InvariantCulture);
+            o_config.upgradeCapacity = (int)float.Parse(node.Attributes["upgradeCapacity"].Value, CultureInfo.InvariantCulture);
             o_config_warehouse_map.Add(o_config.id, o_config);
             node = node.NextSibling;
         }
@@ -474,9 +475,9 @@ public class AutoConfig : Singleton<AutoConfig>
         while (node != null)
         {
             o_config_weaponShop o_config = new o_config_weaponShop();
-            o_config.id = (int)float.Parse(node.Attributes["id"].Value);
-            o_config.coinType = (eCoinType)(int)float.Parse(node.Attributes["coinType"].Value);
-            o_config.price = float.Parse(node.Attributes["price"].Value);
+            o_config.id = (int)float.Parse(node.Attributes["id"].Value, CultureInfo.InvariantCulture);
+            o_config.coinType = (eCoinType)(int)float.Parse(node.Attributes["coinType"].Value, CultureInfo.InvariantCulture);
+            o_config.price = float.Parse(node.Attributes["price"].Value, CultureInfo.InvariantCulture);
             o_config.name = node.Attributes["name"].Value;
             o_config.weapon = node.Attributes["weapon"].Value;
             o_config.unlockIcon = node.Attributes["unlockIcon"].Value;
@@ -494,14 +495,14 @@ public class AutoConfig : Singleton<AutoConfig>
         while (node != null)
         {
             o_config_dailyReward o_config = new o_config_dailyReward();
-            o_config.id = (int)float.Parse(node.Attributes["id"].Value);
+            o_config.id = (int)float.Parse(node.Attributes["id"].Value, CultureInfo.InvariantCulture);
             // The XML attribute is "type", but it fills dailyRewardType. eDailyRewardType starts
             // at 1, so type 1 is Gold, 2 is Diamond, 3 is Prop and 4 is BlindBox. A 0 matches no
             // member.
-            o_config.dailyRewardType = (eDailyRewardType)(int)float.Parse(node.Attributes["type"].Value);
-            o_config.day = (int)float.Parse(node.Attributes["day"].Value);
+            o_config.dailyRewardType = (eDailyRewardType)(int)float.Parse(node.Attributes["type"].Value, CultureInfo.InvariantCulture);
+            o_config.day = (int)float.Parse(node.Attributes["day"].Value, CultureInfo.InvariantCulture);
             o_config.name = node.Attributes["name"].Value;
-            o_config.num = (int)float.Parse(node.Attributes["num"].Value);
+            o_config.num = (int)float.Parse(node.Attributes["num"].Value, CultureInfo.InvariantCulture);
             // The signed flag always starts false at load and is not read from XML.
             o_config.sign = false;
             o_config_dailyReward_map.Add(o_config.id, o_config);
@@ -516,12 +517,12 @@ public class AutoConfig : Singleton<AutoConfig>
         while (node != null)
         {
             o_config_blinkBox o_config = new o_config_blinkBox();
-            o_config.id = (int)float.Parse(node.Attributes["id"].Value);
+            o_config.id = (int)float.Parse(node.Attributes["id"].Value, CultureInfo.InvariantCulture);
             // eBlinkBoxType values start at 1, so blinkboxType 1 is Gold and 0 matches no member.
-            o_config.blinkboxType = (eBlinkBoxType)(int)float.Parse(node.Attributes["blinkboxType"].Value);
-            o_config.blinkId = (int)float.Parse(node.Attributes["blinkId"].Value);
-            o_config.num = (int)float.Parse(node.Attributes["num"].Value);
-            o_config.state = (int)float.Parse(node.Attributes["state"].Value);
+            o_config.blinkboxType = (eBlinkBoxType)(int)float.Parse(node.Attributes["blinkboxType"].Value, CultureInfo.InvariantCulture);
+            o_config.blinkId = (int)float.Parse(node.Attributes["blinkId"].Value, CultureInfo.InvariantCulture);
+            o_config.num = (int)float.Parse(node.Attributes["num"].Value, CultureInfo.InvariantCulture);
+            o_config.state = (int)float.Parse(node.Attributes["state"].Value, CultureInfo.InvariantCulture);
             o_config_blinkBox_map.Add(o_config.id, o_config);
             node = node.NextSibling;
         }
@@ -536,8 +537,8 @@ public class AutoConfig : Singleton<AutoConfig>
             o_config_pig o_config = new o_config_pig();
             // This table is keyed by blockIndex, not an id, so each block index can appear in only
             // one row.
-            o_config.blockIndex = (int)float.Parse(node.Attributes["blockIndex"].Value);
-            o_config.num = (int)float.Parse(node.Attributes["num"].Value);
+            o_config.blockIndex = (int)float.Parse(node.Attributes["blockIndex"].Value, CultureInfo.InvariantCulture);
+            o_config.num = (int)float.Parse(node.Attributes["num"].Value, CultureInfo.InvariantCulture);
             o_config_pig_map.Add(o_config.blockIndex, o_config);
             node = node.NextSibling;
         }
@@ -550,9 +551,9 @@ public class AutoConfig : Singleton<AutoConfig>
         while (node != null)
         {
             o_config_npcsayings o_config = new o_config_npcsayings();
-            o_config.blockIndex = (int)float.Parse(node.Attributes["blockIndex"].Value);
+            o_config.blockIndex = (int)float.Parse(node.Attributes["blockIndex"].Value, CultureInfo.InvariantCulture);
             o_config.content = node.Attributes["content"].Value;
-            o_config.time = (int)float.Parse(node.Attributes["time"].Value);
+            o_config.time = (int)float.Parse(node.Attributes["time"].Value, CultureInfo.InvariantCulture);
             // Keyed by blockIndex, so each block holds one saying. A second row for the same block
             // throws.
             o_config_npcsayings_map.Add(o_config.blockIndex, o_config);
@@ -567,9 +568,9 @@ public class AutoConfig : Singleton<AutoConfig>
         while (node != null)
         {
             o_config_values o_config = new o_config_values();
-            o_config.key = (int)float.Parse(node.Attributes["key"].Value);
+            o_config.key = (int)float.Parse(node.Attributes["key"].Value, CultureInfo.InvariantCulture);
             o_config.value = node.Attributes["value"].Value;
-            o_config.time = (int)float.Parse(node.Attributes["time"].Value);
+            o_config.time = (int)float.Parse(node.Attributes["time"].Value, CultureInfo.InvariantCulture);
             // Keyed by key. For the eValueType entry GuideEnd, the key is 1. value stays a string,
             // and readers parse it themselves.
             o_config_values_map.Add(o_config.key, o_config);
@@ -1081,7 +1082,7 @@ public class AutoConfig : Singleton<AutoConfig>
         Weapon,
         Strength,
         Plant,
-        Count = 6,
+        Count,
     }
 
     public enum eWarehouseItemType

@@ -70,16 +70,20 @@ public class LoginView : LayerBase
     {
         Debug.Log("Login Success" + result);
         LoginData loginData = JsonConvert.DeserializeObject<LoginData>(result);
-        // The name is checked before it is saved below, so registration is reported only on the
-        // first successful login.
-        if (PlayerPrefs.GetString(StorageMgr.USER_NAME) == "")
+        // An empty answer parses to null: it has no player to report or save.
+        if (loginData != null)
         {
-            TalkingDataSDK.OnRegister(loginData.player.username, TalkingDataProfile.CreateProfile(), "");
-        }
+            // The name is checked before it is saved below, so registration is reported only on the
+            // first successful login.
+            if (PlayerPrefs.GetString(StorageMgr.USER_NAME) == "")
+            {
+                TalkingDataSDK.OnRegister(loginData.player.username, TalkingDataProfile.CreateProfile(), "");
+            }
 
-        TalkingDataSDK.OnLogin(loginData.player.username, TalkingDataProfile.CreateProfile());
-        PlayerPrefs.SetInt(StorageMgr.USER_ID, loginData.player.userid);
-        PlayerPrefs.SetString(StorageMgr.USER_NAME, loginData.player.username);
+            TalkingDataSDK.OnLogin(loginData.player.username, TalkingDataProfile.CreateProfile());
+            PlayerPrefs.SetInt(StorageMgr.USER_ID, loginData.player.userid);
+            PlayerPrefs.SetString(StorageMgr.USER_NAME, loginData.player.username);
+        }
         // When ifsmrz is false the real-name and anti-addiction steps are skipped and the loading
         // scene opens.
         if (result == string.Empty || !loginData.ifsmrz)

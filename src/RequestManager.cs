@@ -29,7 +29,7 @@ public class RequestManager
         {
             Debug.Log("~~~" + webRequest.downloadHandler.text);
         }
- 
+        webRequest.Dispose();
     }
 
     public static IEnumerator HttpPost(string url, object rbody)
@@ -59,7 +59,7 @@ public class RequestManager
         {
             Debug.Log("~~~" + webRequest.downloadHandler.text);
         }
-
+        webRequest.Dispose();
     }
 
 }

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using Xunit;
 using static AutoConfig;
@@ -34,6 +35,13 @@ public class ConfigTests : OnRepoAssets
         Assert.All(_cfg.o_config_block_map.Values.Where(b => b.blockType == eBlockType.BlinkBox),
             b => Assert.Contains(b.blinkboxId, _cfg.o_config_blinkBox_map.Keys));
         Assert.All(_cfg.o_config_warehouse_map.Values.SelectMany(w => w.npcInfo), n => Assert.Equal(eBlockType.Plant, BlockAt(n._blockId).blockType));
+
+        // Read again after LoadResArray took the whole bundle, on a device whose locale writes a decimal comma.
+        Assert.Equal(23, AssetBundleMgr.LoadResArray<UnityEngine.TextAsset>(AssetBundlePath.XmlConfig).Length);
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        _cfg.InitConfig();
+        Assert.Equal(0.5f, _cfg.o_config_boat_map[3001].add);
+        Assert.Equal(1.5f, _cfg.o_config_fish_map[2].speed);
     }
 
     [Fact]

@@ -1,3 +1,6 @@
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
 using Xunit;
 
 // The start job (issue 10) and login (issue 11, job 2): the host goes from the bootstrap scene through the notice, login
@@ -38,6 +41,20 @@ public class StartTests
             session.Env["FARM_SERVER_URL"] = "http://127.0.0.1:9";
             var output = session.Run("wait 0.5", "tap BtnOk", "wait 1", "show");
             Assert.Contains("world: MainScene, block 461", output);
+            Assert.False(session.Prefs().ContainsKey(StorageMgr.USER_NAME));
+
+            // A server that answers the login with an empty body: the game goes on as offline.
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            string url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+            probe.Stop();
+            using (var empty = new HttpListener { Prefixes = { url } })
+            {
+                empty.Start();
+                Task.Run(() => { while (true) empty.GetContext().Response.Close(); });
+                session.Env["FARM_SERVER_URL"] = url;
+                Assert.Contains("world: MainScene, block 461", session.Run("wait 1.5", "show"));
+            }
             Assert.False(session.Prefs().ContainsKey(StorageMgr.USER_NAME));
         }
     }
