@@ -231,9 +231,10 @@ public static class Program
             Console.WriteLine("audio: music " + (audio.Bgm.isPlaying ? "playing" : "stopped") + " at volume " + audio.Bgm.volume + ", sound at volume " + audio.Sound.volume);
         }
         var player = Singleton<WorldMgr>.Instance.GetPlayer();
-        // At sea the player is the boat: its position stands for the block index.
+        // At sea the player is the boat: its position (and its rocking tilt) stands for the block index.
         var boat = FishWorld.Instance != null ? FishWorld.Instance.GetFishingBoat() : null;
-        Console.WriteLine("world: " + SceneManager.GetActiveScene().name + (boat != null ? ", boat at " + boat.position : ", block " + GameUtils.GetBlockIndex()));
+        Console.WriteLine("world: " + SceneManager.GetActiveScene().name + (boat != null ? ", boat at " + boat.position
+            + " tilted " + Mathf.DeltaAngle(0, boat.localEulerAngles.z).ToString("0.0", CultureInfo.InvariantCulture) : ", block " + GameUtils.GetBlockIndex()));
         if (player == null)
         {
             return;
@@ -345,6 +346,7 @@ public static class Program
                 "    BoatLine0 BoatLine LineRenderer inactive BoatLine.Line=BoatLine0\n" +
                 "    BoatLine1 BoatLine LineRenderer inactive BoatLine.Line=BoatLine1\n" +
                 "    BoatLine2 BoatLine LineRenderer inactive BoatLine.Line=BoatLine2\n" +
+                "    BoatLine3 BoatLine LineRenderer inactive BoatLine.Line=BoatLine3\n" +
                 "  FishStore FishStore BoxCollider BoxCollider.isTrigger=true BoxCollider.size=4,4,4 Transform.localPosition=15,0,-50");
             EngineHost.CreateRoot(
                 "FishBridges FishBridges\n" +

@@ -42,11 +42,11 @@ public class BoatDialogItem : MonoBehaviour
         }
 
         var nextLevel = currentLevel + 1;
-        // The cost array holds one entry per upgrade; with 4 costs, level 3 is shown as maxed.
+        // The cost array holds one entry per upgrade; with 4 costs, level 4 is shown as maxed.
         var count = _config.cost.Length;
 
         //判断是否满级
-        if (nextLevel >= count)
+        if (nextLevel > count)
         {
             // Value grows linearly: attr 10, add 2 at level 3 gives 16.
             var curValue = _config.attr + _config.add * currentLevel;
@@ -67,8 +67,10 @@ public class BoatDialogItem : MonoBehaviour
         switch (coinInfo._coinType)
         {
             case eCoinType.Gold:
+            case eCoinType.Diamond:
                 ImgGold.gameObject.SetActive(true);
                 ImgAd.gameObject.SetActive(false);
+                ImgGold.sprite = UITools.GetCoinIcon(coinInfo._coinType);
                 TextGold.text = coinInfo._num.ToString();
                 break;
 

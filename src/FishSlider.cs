@@ -19,6 +19,7 @@ public class FishSlider : PoolObject
     public void ResetValue()
     {
         Slider.value = 0;
+        TextSlider.text = "0%";
     }
 
     /// <summary>

@@ -80,9 +80,9 @@ public class FishingBoat : MonoBehaviour
         // Endless rocking: tilt +5, swing to -5, back to 0, so each loop starts and ends upright.
         Sequence sequence = DOTween.Sequence();
         sequence.Append(transform.DOLocalRotate(new Vector3(0,0, ShakeAngle), ShakeTime).SetEase(Ease.InOutSine));
-        sequence.Append(transform.DOLocalRotate(new Vector3(0,0, -2 * ShakeAngle), 2 * ShakeTime).SetEase(Ease.InOutSine));
-        sequence.Append(transform.DOLocalRotate(new Vector3(0,0, ShakeAngle), ShakeTime).SetEase(Ease.InOutSine));
-        sequence.SetLoops(-1);
+        sequence.Append(transform.DOLocalRotate(new Vector3(0,0, -ShakeAngle), 2 * ShakeTime).SetEase(Ease.InOutSine));
+        sequence.Append(transform.DOLocalRotate(new Vector3(0,0, 0), ShakeTime).SetEase(Ease.InOutSine));
+        sequence.SetLoops(-1).SetTarget(transform);
 
         // Runs once before binding, so capacity and rod count exist before the first
         // FishCapacityChange is fired.
@@ -403,12 +403,14 @@ public class FishingBoat : MonoBehaviour
             return;
         }
         
-        // Hooks at most one waiting fish per call, then returns before the set could be changed
-        // during enumeration.
+        // Hooks at most one waiting fish that fits the hold per call, then returns before the set
+        // could be changed during enumeration.
         foreach (var fishId in _fishIdSet)
         {
             if (Singleton<FishMgr>.Instance.GetFish(fishId, out FishBase value)
-                && value.GetBoatLineIndex() == -1)
+                && value.GetBoatLineIndex() == -1
+                && !(Singleton<AutoConfig>.Instance.o_config_fish_map.TryGetValue(value.GetFishId(), out AutoConfig.o_config_fish config)
+                     && config.capacity + Singleton<FishMgr>.Instance.GetCapacity() > _maxCapacity))
             {
                 for (int i = 0; i < _boatLineCount && i < Rods.Length; i++)
                 {

@@ -36,6 +36,11 @@ public class FishJobTests
         return int.Parse(Regex.Match(show, @"船舱容量:(\d+)/").Groups[1].Value);
     }
 
+    private static float Tilt(string show)
+    {
+        return float.Parse(Regex.Match(show, @"tilted ([-\d.]+)").Groups[1].Value, CultureInfo.InvariantCulture);
+    }
+
     private static int Slider(string show)
     {
         return int.Parse(Regex.Match(show, @"FishSlider\(Clone\)/TextSlider: (\d+)%").Groups[1].Value);
@@ -68,14 +73,17 @@ public class FishJobTests
         }
     }
 
+    // Parked, the boat rocks between 5 degrees each way over a 4 s loop.
     [Fact]
     public void DragSailsTheBoatThatWayAtTenUnitsASecond()
     {
         using (var session = AtLevelTen(0))
         {
-            var shows = HostSession.Shows(session.Run(Sea, "drag 0 100 1", "show", "drag -100 -100 1", "show"));
-            BoatNear(shows[0], 15, -25);
-            BoatNear(shows[1], 8, -32);
+            var rocking = Enumerable.Repeat("wait 0.5\nshow", 8);
+            var shows = HostSession.Shows(session.Run(rocking.Prepend(Sea).Append("drag 0 100 1\nshow\ndrag -100 -100 1\nshow").ToArray()));
+            Assert.All(shows.Take(8), s => Assert.InRange(Tilt(s), -5, 5));
+            BoatNear(shows[8], 15, -25);
+            BoatNear(shows[9], 8, -32);
         }
     }
 
@@ -124,7 +132,8 @@ public class FishJobTests
     {
         using (var session = AtLevelTen(1000))
         {
-            // The gold runs out at the third upgrade; the speed's next (600 gold) is then refused.
+            // The gold runs out at the third upgrade; the speed's next (600 gold) is then refused. The hold's last cost is
+            // offered at level 2.
             var output = session.Run(Sea, "tap BtnBoat", "show", "tap BtnUpgrade3002", "tap BtnUpgrade3003", "tap BtnUpgrade3004",
                 "tap BtnUpgrade3002", "tap BtnUpgrade3004", "wait 1", "show", "tap btnClose", "drag 0 100 1", "show", "drag 0 100 0.6", "wait 1", "show");
             Assert.DoesNotContain("no such active object", output);
@@ -132,7 +141,7 @@ public class FishJobTests
             Assert.Contains("TextName: 船舱\n  TextValue: <color=cyan>15</color> <color=#117799>>></color><color=red>20</color>", shows[0]);
             Assert.Contains("TextGold: 0\n", shows[1]);
             Assert.Contains("TextCapacity: 船舱容量:0/25", shows[1]);
-            Assert.Contains("TextValue: <color=cyan>25</color>\n  TextCondition: \n  TextGold: 已满级", shows[1]);
+            Assert.Contains("BtnUpgrade3002 (button)\n  TextName: 船舱\n  TextValue: <color=cyan>25</color> <color=#117799>>></color><color=red>30</color>\n  TextCondition: \n  TextGold: 1000", shows[1]);
             Assert.Contains("TextValue: <color=cyan>2</color> <color=#117799>>></color><color=red>3</color>", shows[1]);
             BoatNear(shows[2], 15, -23);
             Assert.Equal(2, Regex.Matches(shows[3], "FishSlider\\(Clone\\)/TextSlider").Count);
@@ -141,8 +150,8 @@ public class FishJobTests
         }
     }
 
-    // Behind the open bridge the fish take 2 and 3; one rod fills the hold to 14 of 15, and after the tip, in its cooldown
-    // and later, no fish is hooked.
+    // Behind the open bridge the fish take 2 and 3; one rod fills the hold to 14 of 15, and from then on (a fish waiting in
+    // reach as the last lands included), in the tip's cooldown and later, no fish is hooked.
     [Fact]
     public void AFullHoldTakesNoMoreFishAndTipsThatItIsFull()
     {
@@ -153,6 +162,7 @@ public class FishJobTests
             Assert.All(shows, s => Assert.InRange(Capacity(s), 0, 15));
             var tip = Array.FindIndex(shows, s => s.Contains("CommonTip(Clone)/textContent: 船舱容量不足!"));
             Assert.True(tip >= 0);
+            Assert.All(shows.Where(s => Capacity(s) == 14), s => Assert.DoesNotContain("FishSlider(Clone)/TextSlider", s));
             Assert.All(shows.Skip(tip + 1), s => Assert.DoesNotContain("FishSlider(Clone)/TextSlider", s));
         }
     }

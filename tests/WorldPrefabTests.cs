@@ -88,7 +88,7 @@ public class WorldPrefabTests : OnRepoAssets
         // The boat takes one rod (with its Point) per fishing line, up to the line upgrade's top level.
         var lines = cfg.o_config_boat_map[3003];
         var rods = Load(AssetBundlePath.PrefabPlayer, "FishingBoat").transform.Find("Rods");
-        Assert.True(rods.childCount >= lines.attr + lines.add * (lines.cost.Length - 1), "rods for every line");
+        Assert.True(rods.childCount >= lines.attr + lines.add * lines.cost.Length, "rods for every line");
         Assert.All(Enumerable.Range(0, rods.childCount), i => Assert.NotNull(rods.GetChild(i).Find("Point")));
     }
 
