@@ -183,7 +183,7 @@ public class FarmerMgr : Singleton<FarmerMgr>
             if (Singleton<WorldMgr>.Instance.GetBlock(warehouseId, out block))
             {
                 warehousePosition = block.transform.position;
-                warehousePosition.y = 1.2f;
+                warehousePosition.y += 1.2f;
             }
             Singleton<WorldMgr>.Instance.AddBiology(inst.transform, warehousePosition);
             SceneFarmer sceneFarmer = inst.GetComponent<SceneFarmer>();

@@ -186,10 +186,10 @@ public class MapView : LayerBase
         }
         else
         {
-            // The fallback for a block without a cell uses its grid column times the cell width in
-            // place of a cell position.
+            // The fallback for a block without a cell uses where its cell would stand: its grid
+            // column times the cell width inside MapGrids.
             var (x, y) = GameUtils.GetBlockXY(idx);
-            var posX = x * GridWidth;
+            var posX = MapGrids.TransformPoint(new Vector3(x * GridWidth, 0, 0)).x;
             var pos = Content.transform.position;
             pos.x = pos.x - posX + Screen.width / 2;
             Content.transform.position = pos;

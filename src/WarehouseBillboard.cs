@@ -32,6 +32,10 @@ public class WarehouseBillboard : MonoBehaviour
     private Image[] _images;
     private Text[] _texts;
 
+    private EventObject _warehouseItemChangeEO;
+    private EventObject _resetWarehouseResourceEO;
+    private EventObject _warehouseUpgradeEO;
+
     void Awake()
     {
         // Gathers the four serialized slots so UpdateItemInfo can index them.
@@ -43,9 +47,16 @@ public class WarehouseBillboard : MonoBehaviour
     void Start()
     {
         // All three events redraw the fill values.
-        Singleton<EventSystem>.Instance.Bind(eEventType.WarehouseItemChange, OnWarehouseItemChange);
-        Singleton<EventSystem>.Instance.Bind(eEventType.ResetWarehouseResource, OnWarehouseItemChange);
-        Singleton<EventSystem>.Instance.Bind(eEventType.WarehouseUpgrade, OnWarehouseItemChange);
+        _warehouseItemChangeEO = Singleton<EventSystem>.Instance.Bind(eEventType.WarehouseItemChange, OnWarehouseItemChange);
+        _resetWarehouseResourceEO = Singleton<EventSystem>.Instance.Bind(eEventType.ResetWarehouseResource, OnWarehouseItemChange);
+        _warehouseUpgradeEO = Singleton<EventSystem>.Instance.Bind(eEventType.WarehouseUpgrade, OnWarehouseItemChange);
+    }
+
+    void OnDestroy()
+    {
+        Singleton<EventSystem>.Instance.UnBind(_warehouseItemChangeEO);
+        Singleton<EventSystem>.Instance.UnBind(_resetWarehouseResourceEO);
+        Singleton<EventSystem>.Instance.UnBind(_warehouseUpgradeEO);
     }
 
     /// <summary>

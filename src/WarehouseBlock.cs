@@ -240,8 +240,8 @@ public class WarehouseBlock : SceneBlock
                     // high.
                     seq.Insert(0, go.transform.DOLocalMoveY(BaseHeight + JumpHeight, FirstJumpTime / 2).SetEase(Ease.OutCirc));
                     seq.Insert(FirstJumpTime / 2, go.transform.DOLocalMoveY(BaseHeight, FirstJumpTime / 2).SetEase(Ease.InCirc));
-                    seq.Insert(FirstJumpTime, go.transform.DOLocalMoveY(BaseHeight + JumpHeight / 3f, FirstJumpTime / 2).SetEase(Ease.OutCirc));
-                    seq.Insert(FirstJumpTime + SecondJumpTime / 2, go.transform.DOLocalMoveY(BaseHeight, FirstJumpTime / 2).SetEase(Ease.InCirc));
+                    seq.Insert(FirstJumpTime, go.transform.DOLocalMoveY(BaseHeight + JumpHeight / 3f, SecondJumpTime / 2).SetEase(Ease.OutCirc));
+                    seq.Insert(FirstJumpTime + SecondJumpTime / 2, go.transform.DOLocalMoveY(BaseHeight, SecondJumpTime / 2).SetEase(Ease.InCirc));
                     // When the sequence ends the fruit is swapped for a UI icon aimed at its slot
                     // in MainView.
                     seq.AppendCallback(() =>

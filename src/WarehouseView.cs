@@ -181,11 +181,11 @@ public class WarehouseView : DialogBase
                 float gold = Singleton<MoneyMgr>.Instance.GetGold();
                 int price = warehouseConfig.npcInfo[i]._upgradePrice;
                 int itemIndex = i;
-                // With too little gold no new listener is added, but the previous one is kept, and
-                // it checks gold again through ConsumeGold.
+                // With too little gold the previous listener (the hire one, after a hire) is removed
+                // and no new one is added.
+                npcItem.btn.onClick.RemoveAllListeners();
                 if (gold >= price)
                 {
-                    npcItem.btn.onClick.RemoveAllListeners();
                     npcItem.btn.onClick.AddListener(delegate ()
                     {
                         if (Singleton<MoneyMgr>.Instance.ConsumeGold(price))

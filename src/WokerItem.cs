@@ -113,9 +113,9 @@ public class WokerItem : MonoBehaviour
 
             float gold = Singleton<MoneyMgr>.Instance.GetGold();
             int price = warehouseConfig.npcInfo[index]._upgradePrice;
+            btn.onClick.RemoveAllListeners();
             if (gold >= price)
             {
-                btn.onClick.RemoveAllListeners();
                 btn.onClick.AddListener(delegate ()
                 {
                     if (Singleton<MoneyMgr>.Instance.ConsumeGold(price))

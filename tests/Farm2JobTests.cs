@@ -128,6 +128,21 @@ public class Farm2JobTests
         }
     }
 
+    // Hiring the corn worker (500 of 700) leaves 200, below its upgrade (300); the gold box of 463 then brings 300 while
+    // the list is open: the row, drawn short of its upgrade, takes no hire price again when tapped.
+    [Fact]
+    public void Workers_ARowHiredShortOfItsUpgrade_TakesNoHirePriceAgain()
+    {
+        using (var s = Session(700, new[] { 421, 425, 463, 464, 465, House }, d => d.BlinkBoxReward.Clear()))
+        {
+            var shows = HostSession.Shows(s.Run("wait 0.5", "drag 100 0 2", "wait 3", "tap BtnCommonReward", "tap BtnWorker",
+                "tap btn#1", "wait 3", "show", "tap btn#1", "show"));
+
+            Assert.All(shows, shown => Assert.Contains("TextGold: 500", shown));
+            Assert.Equal(500f, s.Saved().GoldNum);
+        }
+    }
+
     // The corn farmer brings 52 after two crops to a warehouse holding 90 of 100: it takes 10 and refuses the rest.
     [Fact]
     public void FullWarehouse_RefusesWhatTheFarmerBringsBeyondItsCapacity()
