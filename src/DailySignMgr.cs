@@ -144,8 +144,8 @@ public class DailySignMgr : Singleton<DailySignMgr>
             return true;
         }
 
-        //不是7且未被签且昨天被签
-        return dailyReward.day != 7 && dailyReward.sign == false && tDailyReward.sign == true;
+        //不是7且未被签且昨天被签，且不是今天
+        return dailyReward.day != 7 && dailyReward.sign == false && tDailyReward.sign == true && !isCurrentDay(dailyReward);
     }
 
     public bool isCurrentDay(AutoConfig.o_config_dailyReward dailyReward)

@@ -371,7 +371,7 @@ public class GuideMgr : Singleton<GuideMgr>
     {
         var stageIndex = Singleton<StorageMgr>.Instance.sData.GuideStep;
         //根据一些条件确定是否需要打开这个
-        if (stageIndex >= eGuideStep.Sell)      //引导步骤大于Sell
+        if (stageIndex >= eGuideStep.OpenBlock)      //引导步骤大于OpenBlock
         {
             return;
         }
@@ -486,6 +486,6 @@ public class GuideMgr : Singleton<GuideMgr>
     }
     public void TrackNewerStrengthTip()
     {
-        TDGAScript.TrackNewer("新手-进入游戏-强化领取", "新手开地", StorageMgr.STRENGTHTIP);
+        TDGAScript.TrackNewer("新手-进入游戏-强化领取", "新手强化领取", StorageMgr.STRENGTHTIP);
     }
 }

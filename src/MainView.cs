@@ -266,6 +266,8 @@ public class MainView : LayerBase
         BtnWorker.onClick.AddListener(OnBtnWorker);
         //仓库
         BtnWarehouse.onClick.AddListener(OnBtnWarehouse);
+        //蔬菜店
+        BtnFruit.onClick.AddListener(OnBtnFruit);
     }
     protected override void OnUpdate()
     {

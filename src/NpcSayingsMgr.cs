@@ -48,6 +48,7 @@ public class NpcSayingsMgr : Singleton<NpcSayingsMgr>
 
     private void OnCompleted()
     {
+        if (_sceneNpc == null) { return; }
         _sceneNpc.gameObject.SetActive(false);
         Object.Destroy(_sceneNpc);
         // Cleared so the next Say creates a new NPC at its own block.

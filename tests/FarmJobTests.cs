@@ -39,14 +39,17 @@ public class FarmJobTests
     }
 
     // 8: corn grows 5 s a stage. Sowing hides BtnPlant and shows the countdown; the button is back after each stage with
-    // the next action (water, water, harvest); the harvest puts 1 to 3 corn a dirt (16 dirts) into the produce list and the backpack.
+    // the next action (water, water, harvest); the harvest puts 1 to 3 corn a dirt (16 dirts) into the produce list and the backpack;
+    // BtnFruit slides the list.
     [Fact]
     public void CropCycle_SowsWatersTwiceAndHarvests_IntoTheProduceList()
     {
         using (var s = Session(0, new int[0]))
         {
-            var shows = HostSession.Shows(s.Run("wait 0.5", "drag 300 100 0.88", "show", "tap BtnPlant", "wait 1", "show", "wait 4.5", "show",
-                "tap BtnPlant", "wait 5.5", "show", "tap BtnPlant", "wait 5.5", "show", "tap BtnPlant", "wait 1", "show"));
+            var output = s.Run("wait 0.5", "drag 300 100 0.88", "show", "tap BtnPlant", "wait 1", "show", "wait 4.5", "show",
+                "tap BtnPlant", "wait 5.5", "show", "tap BtnPlant", "wait 5.5", "show", "tap BtnPlant", "wait 1", "show",
+                "tap BtnFruit", "wait 1.1", "drag SVFruit 0 0");
+            var shows = HostSession.Shows(output);
 
             Assert.Contains("BtnPlant (button sow)", shows[0]);
             Assert.DoesNotContain("BtnPlant", shows[1]);
@@ -58,6 +61,7 @@ public class FarmJobTests
             Assert.InRange(corn, 16, 48);
             Assert.Contains("text: " + corn + "\n", shows[5]);
             Assert.DoesNotContain("text: " + corn + "\n", shows[4]);
+            Assert.Contains("dragged SVFruit to (50.0, 0.0, 0.0)", output);
         }
     }
 

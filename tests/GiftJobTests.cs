@@ -85,7 +85,7 @@ public class GiftJobTests : IDisposable
             Assert.Contains("[DailySignDialog]", shows[0]);
 
             // Day 1, every plot up to 1200 bought: today's gold is 70-90 % of the cheapest left (1500). It shows, later
-            // days are hidden; the ad pays twice the day's amount; then only "claimed".
+            // days are hidden; the ad pays twice the day's amount; then only "claimed", and day 2 shows its preview.
             data.GoldNum = 0;
             HostSession.Buy(data, HostSession.Cheapest(51));
             session.Save(data, StorageMgr.STORYPLAYEND, StorageMgr.FIRST_COMPLETE);
@@ -98,17 +98,18 @@ public class GiftJobTests : IDisposable
             Assert.InRange(DayNum(session, 1), 1050, 1350);
             Assert.Equal(2 * DayNum(session, 1), first);
             Assert.Contains("HasReward (button, off)", shows[2]);
+            Assert.Matches(@"^最低X", Texts(shows[2], "textNum")[0]);
             Assert.DoesNotContain("BtnDoubleReward", shows[2]);
             Assert.DoesNotContain("BtnNormalReward", shows[2]);
             Assert.Equal(first / 10 * 10, session.Saved().GoldNum);
 
-            // Day 2: offered the day after; the free button (after 3 s) pays the amount once.
+            // Day 2: offered the day after, its tile showing its amount; the free button (after 3 s) pays it once.
             SignedYesterday(session);
             shows = HostSession.Shows(session.Run("wait 0.5", "tap BtnSign", "wait 3.5", "show", "tap BtnNormalReward", "wait 0.2", "show",
                 "tap btnClose", "wait 3"));
-            Assert.Matches(@"^最低X", Texts(shows[0], "textNum")[0]);
             Assert.Contains("BtnDoubleReward (button)", shows[0]);
             int second = Reward(shows[1]);
+            Assert.Equal("金币X" + MathUtils.GetShowNum(second), Texts(shows[0], "textNum")[0]);
             Assert.Equal(DayNum(session, 2), second);
             Assert.Equal(first / 10 * 10 + second / 10 * 10, session.Saved().GoldNum);
 

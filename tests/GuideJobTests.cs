@@ -54,12 +54,13 @@ public class GuideJobTests
     [Fact]
     public void TutorialTipsFollowSowingWateringHarvestAndPlotsToTheAppleTreeWhichEndsIt()
     {
-        // From the first step: into the corn field 462, its four actions, then the plot 463 (its box already seen).
+        // From the first step: into the corn field 462, its four actions, then the plot 463 (its box already seen); sowing
+        // again on the way takes the tutorial back to no earlier step.
         using (var session = InTutorial(eGuideStep.BaseOperate, 0, 0))
         {
             var shows = HostSession.Shows(session.Run("wait 1", "drag 100 0 0.85", "drag 0 100 0.3", "wait 1", "show",
                 "tap BtnPlant", "wait 8", "show", "tap BtnPlant", "wait 8", "show", "tap BtnPlant", "wait 8", "show",
-                "tap BtnPlant", "wait 3", "show", "tap btnClose", "wait 2", "drag 100 0 1.2", "wait 1", "show"));
+                "tap BtnPlant", "wait 3", "show", "tap btnClose", "tap BtnPlant", "wait 5", "drag 100 0 1.2", "wait 1", "show"));
             Assert.Contains("Text: 点击按钮播种", shows[0]);
             Assert.Contains("Text: 点击按钮浇水", shows[1]);
             Assert.Contains("Text: 再浇一次水", shows[2]);
@@ -69,6 +70,7 @@ public class GuideJobTests
             Assert.Contains("TextGold: 500", shows[5]);
             Assert.Contains("Text: 解锁", shows[5]);
             Assert.Contains("world: MainScene, block 463", shows[5]);
+            Assert.DoesNotContain("Text: 点击按钮浇水", shows[5]);
             Assert.Equal(eGuideStep.BlinkBoxTip, session.Saved().GuideStep);
         }
         // Past the strength tip, the apple tree plot 325 is reached over 463, 417 and the bridge 371.
