@@ -1,6 +1,6 @@
 /// <summary>
 /// Tutorial steps, in tutorial order from 0: GuideView indexes its tips by the value, GuideMgr
-/// compares steps (&lt;= Sow, &gt;= Sell) and takes the next step as value + 1, and GuideText's
+/// compares steps (&lt;= Sow, &gt;= OpenBlock) and takes the next step as value + 1, and GuideText's
 /// inspector index is cast to it. Count means the tutorial is complete.
 /// </summary>
 public enum eGuideStep
