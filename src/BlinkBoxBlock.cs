@@ -62,6 +62,7 @@ public class BlinkBoxBlock : SceneBlock
     private void OnDestroy()
     {
         Singleton<EventSystem>.Instance.UnBind(_playPlantCollectEO);
+        Singleton<TimerManager>.Instance.Kill(eTimerName.WarehouseEffectStop, this);
     }
 
     private void OnTriggerEnter(Collider other)

@@ -13,6 +13,8 @@ public class CoinObj : PoolObject
 
 	private bool _isLoad;
 
+	private bool _isReward;
+
 	/// <summary>
 	/// Start marks the coin loaded, so later SetGoldNum or OnPlayRewardAni calls play their
 	/// animation at once.
@@ -20,7 +22,14 @@ public class CoinObj : PoolObject
 	void Start()
 	{
 		_isLoad = true;
-		PlayAni();
+		if (_isReward)
+		{
+			PlayRewardAni();
+		}
+		else
+		{
+			PlayAni();
+		}
 	}
 	
 	
@@ -71,6 +80,7 @@ public class CoinObj : PoolObject
 	public void OnPlayRewardAni(int goldNum)
 	{
 		_gold = goldNum;
+		_isReward = true;
 		if (_isLoad)
 		{
 			PlayRewardAni();

@@ -34,7 +34,7 @@ public class Fruit : MonoBehaviour
         }
         if (_curTime < _jumpDuration)
         {
-            _curTime += Time.deltaTime;
+            _curTime = Mathf.Clamp(_curTime + Time.deltaTime, 0, _jumpDuration);
             _tempPos = _homePos + (_a * Mathf.Pow(_curTime, 2) + _b * _curTime) * Vector3.up;
             transform.position = _tempPos;
         }

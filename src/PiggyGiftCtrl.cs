@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using MEvent;
 using UnityEngine;
 
@@ -94,18 +95,18 @@ public class PiggyGiftCtrl : Singleton<PiggyGiftCtrl>
         if (!_piggyTrans.TryGetValue(blockIndex, out var tf)) return;
         tf.GetComponent<Pig>().MoveOutOfScreen();
         // The pig is forgotten right away; a new one on the same block is scheduled after 300
-        // seconds.
+        // seconds, on a timer of the block's own, so other blocks' pending pigs are kept.
         _piggyTrans.Remove(blockIndex);
-        Singleton<TimerManager>.Instance.Kill(eTimerName.CreatePiggy, this);
+        Singleton<TimerManager>.Instance.Kill(eTimerName.CreatePiggy, blockIndex);
         Singleton<TimerManager>.Instance.Launch(eTimerName.CreatePiggy, TimeUtils.GetTimerDelay(300),
-            1, 1, this, CreatePiggy, new object[] {blockIndex});
+            1, 1, blockIndex, CreatePiggy, new object[] {blockIndex});
     }
 
     public void GuideCompleteCreatePiggy()
     {
         Singleton<TimerManager>.Instance.Kill(eTimerName.CreatePiggy, this);
         Singleton<TimerManager>.Instance.Launch(eTimerName.CreatePiggy, TimeUtils.GetTimerDelay(300),
-            1, 1, this, CreatePiggy);
+            1, 1, this, CreatePiggys, new object[] {Singleton<AutoConfig>.Instance.o_config_pig_map.Keys.Where(Singleton<WorldMgr>.Instance.CheckBlockExist).ToArray()});
     }
 
     public void ChangeFishWorld()
@@ -121,5 +122,7 @@ public class PiggyGiftCtrl : Singleton<PiggyGiftCtrl>
         _piggyTrans.Clear();
 
         Singleton<TimerManager>.Instance.Kill(eTimerName.CreatePiggy, this);
+        foreach (var blockIndex in Singleton<AutoConfig>.Instance.o_config_pig_map.Keys)
+            Singleton<TimerManager>.Instance.Kill(eTimerName.CreatePiggy, blockIndex);
     }
 }

@@ -24,8 +24,8 @@ public class PlantInfo : MonoBehaviour
             gameObject.SetActive(false);
             return;
         }
-        img.transform.eulerAngles = new Vector3(0, 0, _time * 1f / _countdown * 360);
-        text.text = TimeUtils.GetTimeFormat(TimeUtils.GetTimestamp(_time--), TimeUtils.TimeFormat[0]);
+        img.transform.eulerAngles = new Vector3(0, 0, (_time - 60) * 1f / _countdown * 360);
+        text.text = TimeUtils.GetTimeFormat(TimeUtils.GetTimestamp(_time-- - 60), TimeUtils.TimeFormat[0]);
     }
 
     void LateUpdate()

@@ -99,12 +99,12 @@ public class PlantUnionBlock
         // The ±46 offsets assume rows 46 blocks wide, the same layout PlantBlock uses.
         _aroundBlockIdList.Add(plantBlockIndex - 46);
         _aroundBlockIdList.Add(plantBlockIndex + 46);
-        // Removes member blocks from the neighbour list, so only outside blocks stay. Remove
-        // deletes one occurrence at a time, so duplicates from shared edges can remain.
+        // Removes member blocks from the neighbour list, so only outside blocks stay. Every copy
+        // goes, as a block bordering two members was added once for each.
         for (var i = 0; i < _plantBlockList.Count; i++)
         {
             var tempPlantId = _plantBlockList[i].GetIndex();
-            _aroundBlockIdList.Remove(tempPlantId);
+            _aroundBlockIdList.RemoveAll(id => id == tempPlantId);
         }
     }
 

@@ -13,7 +13,7 @@ public class Point2
 
     public bool IsValid()
     {
-        return (x < 0 || x >= GlobalDefine.MapWidth || y < 0 || y >= GlobalDefine.MapHeight);
+        return !(x < 0 || x >= GlobalDefine.MapWidth || y < 0 || y >= GlobalDefine.MapHeight);
     }
 
     /// <summary>

@@ -13,6 +13,8 @@ public class TreeView : LayerBase
 
     private Vector2 _touchPoint;
 
+    private EventObject _appleDropEO;
+
     protected override void InitUI()
     {
         Singleton<UIManager>.Instance.HideMainView();
@@ -28,7 +30,12 @@ public class TreeView : LayerBase
 
     protected override void InitEvent()
     {
-        Singleton<EventSystem>.Instance.Bind(eEventType.AppleDrop, OnAppleDrop);
+        _appleDropEO = Singleton<EventSystem>.Instance.Bind(eEventType.AppleDrop, OnAppleDrop);
+    }
+
+    protected override void OnDestroy()
+    {
+        Singleton<EventSystem>.Instance.UnBind(_appleDropEO);
     }
 
     protected override void OnUpdate()

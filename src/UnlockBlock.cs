@@ -34,8 +34,8 @@ public class UnlockBlock : SceneBlock
 
     /// <summary>
     /// Drains the price in whole steps while _reduceFlag is set: below 4 the step is the floored
-    /// price, otherwise a hundredth rounded up with a floor of 4. A price of 950 drains 10 per
-    /// tick, a price of 3.5 drains 3.
+    /// price but at least 1, otherwise a hundredth rounded up with a floor of 4. A price of 950
+    /// drains 10 per tick, a price of 3.5 drains 3 and then 1.
     /// </summary>
     private void FixedUpdate()
     {
@@ -43,7 +43,7 @@ public class UnlockBlock : SceneBlock
         int star;
         if (_priceNum < 4)
         {
-            star = Mathf.FloorToInt(_priceNum);
+            star = Mathf.Max(1, Mathf.FloorToInt(_priceNum));
         }
         else
         {
@@ -62,8 +62,8 @@ public class UnlockBlock : SceneBlock
                 Singleton<AudioMgr>.Instance.PlayOneSound("blockOpen", 1f);
             }
         }
-        // Nothing clears or guards this, so once the price reaches zero the event, the record log
-        // and the level report run again on every later FixedUpdate.
+        // Once the price reaches zero the event, the record log and the level report run, and the
+        // script is disabled, so no later FixedUpdate runs them again.
         if (_priceNum <= 0)
         {
             Singleton<AudioMgr>.Instance.PlayOneSound("blockAdd", 1f);
@@ -71,6 +71,7 @@ public class UnlockBlock : SceneBlock
             StartCoroutine(Farm.NetRequest.GameNetMgr.SendPlayerRecordLog(new PlayerRecord(PlayerPrefs.GetInt(StorageMgr.USER_ID), 
                                                                              _blockId, ((int)_blockType), -1)));
             TalkingDataSDK.OnLevelPass(StorageMgr.GetUserName(), "BlockId_" + _blockId.ToString() + "_BlockType_" + ((int)_blockType).ToString());
+            enabled = false;
         }
     }
 

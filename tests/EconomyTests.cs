@@ -76,6 +76,22 @@ public class EconomyTests : IDisposable
         Assert.Equal(0f, Money.GetGold());
     }
 
+    // An unlock block pays a remainder below 1 too (4 then 1 of 4.5) and, bought, fires AddBlock once, whatever ticks follow.
+    [Fact]
+    public void UnlockBlock_PaysTheRemainderBelowOne_AndOpensOnce()
+    {
+        int opened = 0;
+        _bound.Add(Singleton<EventSystem>.Instance.Bind(eEventType.AddBlock, a => opened++));
+        PlayerPrefs.SetInt("sound", 1);
+        var block = EngineHost.CreateRoot("UnlockBlock UnlockBlock").GetComponent<UnlockBlock>();
+        block.SetInitTextNum(4.5f);
+        block.SetReduceFlag(true);
+        Money.AddGold(10);
+        EngineHost.RunSeconds(0.2f);
+        UnityEngine.Object.Destroy(block.gameObject);
+        Assert.Equal((5f, 1), (Money.GetGold(), opened));
+    }
+
     [Fact]
     public void Selling_RemovesTheStockWithoutANegativeItemChange()
     {

@@ -220,6 +220,23 @@ public class Farm2JobTests
         }
     }
 
+    // 17: the pigs of 460 and 469 sent away in turn, 12 s apart: each comes back 300 s after its own gift closed.
+    [Fact]
+    public void TwoPigsSentAwayInTurn_EachComesBack()
+    {
+        using (var s = Session(0, new[] { 463, 464, 465, House, 467, 468, 469 }))
+        {
+            var shows = HostSession.Shows(s.Run("wait 22", "drag -100 50 0.6", "wait 4", "tap btnClose", "wait 1", "drag 100 -50 0.6",
+                "drag 100 0 5.6", "drag 100 50 0.6", "show", "wait 4", "tap btnClose", "drag -100 -50 0.6", "drag -100 0 5.6", "wait 290",
+                "drag -100 50 0.6", "show"));
+
+            Assert.Contains("[PiggyGiftDialog]", shows[0]);
+            Assert.Equal("469", HostSession.Block(shows[0]));
+            Assert.Contains("[PiggyGiftDialog]", shows[1]);
+            Assert.Equal("460", HostSession.Block(shows[1]));
+        }
+    }
+
     // 18: a second's walk east reaches 462 on foot and 463 on the tractor (x 1.5); BtnMount again gets off.
     [Fact]
     public void Vehicle_MountedThePlayerWalksFarther()

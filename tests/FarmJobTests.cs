@@ -53,7 +53,7 @@ public class FarmJobTests
 
             Assert.Contains("BtnPlant (button sow)", shows[0]);
             Assert.DoesNotContain("BtnPlant", shows[1]);
-            Assert.Contains("text: 00:05", shows[1]);
+            Assert.Contains("text: 00:04", shows[1]);
             Assert.Contains("BtnPlant (button water)", shows[2]);
             Assert.Contains("BtnPlant (button water)", shows[3]);
             Assert.Contains("BtnPlant (button harvest)", shows[4]);

@@ -196,5 +196,9 @@ public class FrameworkTests
         }
         walkable.Remove(new Point2(2, 2));
         Assert.Empty(new PathGrid(5, 3, walkable).FindPath(new Point2(0, 0), new Point2(4, 0)));
+        // FindWayHelper's grid walks open cells only (none is open here); IsValid is true inside the 46 x 11 map.
+        Assert.Empty(Singleton<FindWayHelper>.Instance.GetPathGrid().FindPath(new Point2(0, 0), new Point2(2, 0)));
+        Assert.True(new Point2(45, 10).IsValid());
+        Assert.False(new Point2(46, 0).IsValid());
     }
 }

@@ -282,7 +282,7 @@ public class GiftJobTests : IDisposable
             int corn = int.Parse(Assert.Single(Texts(shows[1], "text")));
             // Only the 4 plots left ripe pay, 1 to 3 each.
             Assert.InRange(corn - picked, 4, 12);
-            Assert.Contains("text: 00:05", shows[2]);
+            Assert.Contains("text: 00:04", shows[2]);
             Assert.DoesNotContain("[OneClickSellDialog]", shows[3]);
             Assert.Equal(new[] { corn.ToString() }, Texts(shows[3], "text"));
             Assert.Equal(new[] { corn.ToString(), "7" }, Texts(shows[4], "text"));
