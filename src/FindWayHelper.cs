@@ -15,7 +15,7 @@ public class FindWayHelper : Singleton<FindWayHelper>
             for (int y = 0; y < GlobalDefine.MapHeight; ++y)
             {
                 bool wall = WorldMgr.Instance.CheckBlockWall(y, x);
-                if (!wall)
+                if (wall)
                 {
                     walls.Add(new Point2(x, y));
                 }
@@ -46,7 +46,7 @@ public class FindWayHelper : Singleton<FindWayHelper>
             for (int y = 0; y < GlobalDefine.MapHeight; ++y)
             {
                 bool wall = WorldMgr.Instance.CheckBlockWall(y, x);
-                if (!wall)
+                if (wall)
                 {
                     walls.Add(new Point2(x, y));
                 }

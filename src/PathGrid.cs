@@ -15,12 +15,11 @@ public class PathGrid
     private readonly bool[] _closed;
 
     /// <summary>
-    /// walkable lists the cells a path may cross: FindWayHelper.OnInit, whose grid FindPath searches,
-    /// fills it with the cells WorldMgr.CheckBlockWall does not call walls (open blocks other than
-    /// markets), despite the list's name. Every other cell is a wall. Points outside the grid are
+    /// walls lists the cells a path may not cross: FindWayHelper fills it with the cells
+    /// WorldMgr.CheckBlockWall calls walls. Every other cell is walkable. Points outside the grid are
     /// ignored.
     /// </summary>
-    public PathGrid(int width, int height, List<Point2> walkable)
+    public PathGrid(int width, int height, List<Point2> walls)
     {
         _width = width;
         _height = height;
@@ -28,11 +27,12 @@ public class PathGrid
         _cost = new int[width * height];
         _from = new int[width * height];
         _closed = new bool[width * height];
-        foreach (var p in walkable)
+        Array.Fill(_walkable, true);
+        foreach (var p in walls)
         {
             if (Inside(p))
             {
-                _walkable[p.x + p.y * width] = true;
+                _walkable[p.x + p.y * width] = false;
             }
         }
         ResetFindPath();

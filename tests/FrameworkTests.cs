@@ -175,15 +175,11 @@ public class FrameworkTests
     // ---- Path grid ----
 
     [Fact]
-    public void PathGrid_GoesAroundAWallThroughListedCellsOnly()
+    public void PathGrid_GoesAroundTheListedWalls()
     {
-        // 5 x 3; the list holds the walkable cells; column 2 is open only in row 2.
-        var walkable = new List<Point2>();
-        for (int x = 0; x < 5; x++)
-            for (int y = 0; y < 3; y++)
-                if (x != 2 || y == 2)
-                    walkable.Add(new Point2(x, y));
-        var grid = new PathGrid(5, 3, walkable);
+        // 5 x 3; the list holds the walls: column 2 is open only in row 2.
+        var walls = new List<Point2> { new Point2(2, 0), new Point2(2, 1) };
+        var grid = new PathGrid(5, 3, walls);
         grid.ResetFindPath();
         var path = grid.FindPath(new Point2(0, 0), new Point2(4, 0));
         Assert.Equal(9, path.Count);
@@ -191,13 +187,14 @@ public class FrameworkTests
         Assert.Equal(new Point2(4, 0), path[8]);
         for (int i = 1; i < path.Count; i++)
         {
-            Assert.Contains(path[i], walkable);
+            Assert.DoesNotContain(path[i], walls);
             Assert.Equal(1, System.Math.Abs(path[i].x - path[i - 1].x) + System.Math.Abs(path[i].y - path[i - 1].y));
         }
-        walkable.Remove(new Point2(2, 2));
-        Assert.Empty(new PathGrid(5, 3, walkable).FindPath(new Point2(0, 0), new Point2(4, 0)));
+        walls.Add(new Point2(2, 2));
+        Assert.Empty(new PathGrid(5, 3, walls).FindPath(new Point2(0, 0), new Point2(4, 0)));
         // FindWayHelper's grid walks open cells only (none is open here); IsValid is true inside the 46 x 11 map.
-        Assert.Empty(Singleton<FindWayHelper>.Instance.GetPathGrid().FindPath(new Point2(0, 0), new Point2(2, 0)));
+        Singleton<FindWayHelper>.Instance.OnInit();
+        Assert.Empty(Singleton<FindWayHelper>.Instance.FindPath(new Point2(0, 0), new Point2(2, 0)));
         Assert.True(new Point2(45, 10).IsValid());
         Assert.False(new Point2(46, 0).IsValid());
     }
