@@ -12,8 +12,8 @@ namespace MEvent
     /// queued in (events are stamped with Time.frameCount), so a queued event always goes out after
     /// that frame's destroys. Dispatch runs over a snapshot of the handlers: a handler bound during it
     /// is first called by the next event, one unbound during it is no longer called. A handler whose
-    /// object has been destroyed (TreeView never unbinds) is unbound instead of called. An exception
-    /// in a handler does not stop the others (see ThrowLater).
+    /// object has been destroyed is unbound instead of called. An exception in a handler does not stop
+    /// the others (see ThrowLater).
     /// </summary>
     public class EventSystem : Singleton<EventSystem>
     {

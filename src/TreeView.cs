@@ -35,6 +35,7 @@ public class TreeView : LayerBase
 
     protected override void OnDestroy()
     {
+        base.OnDestroy();
         Singleton<EventSystem>.Instance.UnBind(_appleDropEO);
     }
 
