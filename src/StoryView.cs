@@ -45,8 +45,7 @@ public class StoryView : LayerBase
     /// <param name="args"></param>
     private void OnNextStep(params System.Object[] args)
     {
-        currentStep = (int)args[0];      //播放下一步
-        PlayDialog();
+        PlayDialog((int)args[0]);      //播放下一步
     }
 
     /// <summary>
@@ -66,18 +65,18 @@ public class StoryView : LayerBase
     /// <summary>
     /// 播放
     /// </summary>
-    private void PlayDialog()
+    private void PlayDialog(int nextStep)
     {
         var timerValue = TimeUtils.GetTimerDelay(1f);
         // Killing first leaves at most one pending advance per view, even if OnNextStep arrives
         // mid-wait.
         Singleton<TimerManager>.Instance.Kill(eTimerName.StoryViewTime, this);
-        // One run after a one-second delay. It hides the current dialogue, then shows the next
-        // one.
+        // One run after a one-second delay. It hides the current dialogue, then shows the one the
+        // event named.
         Singleton<TimerManager>.Instance.Launch(eTimerName.StoryViewTime, timerValue, 1, 1, this, param =>
         {
             Dialogues[currentStep].gameObject.SetActive(false);     //隐藏显示
-            currentStep++;      //切换到下一个步骤ID
+            currentStep = nextStep;      //切换到下一个步骤ID
             // Indices 0 to 10 are shown, so Dialogues needs at least 11 entries. Index 11 is never
             // shown; the view closes instead.
             if (currentStep == 11)      //最后一段剧情语音播放完成

@@ -10,7 +10,7 @@ public enum eEventType
     AddFarmer,                  // (int farmer count)
     AddGold,                    // (float amount) MoneyMgr.AddGold; TaskMgr casts args[0] to float
     AppleDrop,                  // (int dropped, int max)
-    AutoTextPlayEnd,            // (int text index); StoryView's own Close fires it with none
+    AutoTextPlayEnd,            // (int index of the dialogue to jump to); StoryView's own Close fires it with none
     ChangeMainCameraOver,       // ()
     ChickenBreed,               // (int animal id)
     CloseView,                  // (eUIType)
