@@ -318,13 +318,13 @@ public class BlinkBoxRewardDialog : DialogBase
                 _isFree = true;
             }
         }
-        // Gold, diamond and plant boxes get the double button; the other types get the single
-        // claim button.
+        // Gold, diamond and plant boxes get the double button; the other types, and a free box,
+        // get the single claim button.
         if (_canBeMultiSell)
         {
             BtnMultiReward.gameObject.SetActive(true);
         }
-        else
+        if (!_canBeMultiSell || _isFree)
         {
             BtnRward.gameObject.SetActive(true);
         }

@@ -90,6 +90,7 @@ public class DiamondShopItemRender : MonoBehaviour
         if (_configDiamond.adRemainingCount < _configDiamond.price)
         {
             SaveAdRemaining(_configDiamond.id, _configDiamond);
+            UpdatePriceInfo();
         }
         else
         {

@@ -130,7 +130,7 @@ public class MapView : LayerBase
 
                 default:
                 {
-                    var spr = AssetBundleMgr.LoadResUI<Sprite>(eUIType.MapView, nameBlock);
+                    var spr = AssetBundleMgr.LoadResUI<Sprite>(eUIType.MapView, Enum.GetName(typeof(AutoConfig.eBlockType), blockCfg.blockType));
                     if (spr == null) continue;
                     var iconObj = new GameObject();
                     var icon = iconObj.AddComponent<Image>();

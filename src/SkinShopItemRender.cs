@@ -151,7 +151,10 @@ public class SkinShopItemRender : MonoBehaviour
         // The counter is changed on the shared config object, so other views of this entry see the
         // new value.
         if (++_configSkin.adRemainingCount < _configSkin.price)
+        {
             SkinMgr.Instance.SaveAdRemaining(_configSkin.id, _configSkin);
+            context.Post(t => UpdatePriceInfo(), null);
+        }
         else
         {
             _configSkin.adRemainingCount = 0;

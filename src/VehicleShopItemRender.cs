@@ -153,7 +153,10 @@ public class VehicleShopItemRender : MonoBehaviour
         if (_configVehicle == null)
             return;
         if (++_configVehicle.adRemainingCount < _configVehicle.price)
+        {
             VehicleMgr.Instance.SaveAdRemaining(_configVehicle.id, _configVehicle);
+            context.Post(t => UpdatePriceInfo(), null);
+        }
         else
         {
             _configVehicle.adRemainingCount = 0;

@@ -219,6 +219,7 @@ public class WeaponShopItemRender : MonoBehaviour
         else
         {
             Singleton<WeaponMgr>.Instance.SaveAdRemaining(_configWeapon.id, _configWeapon);
+            context.Post(t => UpdatePriceInfo(), null);
         }
 
         // Reports the ad reward to the server on every rewarded view, whether or not it completed

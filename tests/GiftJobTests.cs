@@ -206,8 +206,10 @@ public class GiftJobTests : IDisposable
                 "drag 0 100 0.21", "drag 100 0 2", "show", "tap BtnRward", "wait 3", "show",
                 "drag 100 0 0.25", "drag 0 -100 0.5", "drag 100 0 2", "wait 2", "show", "tap BtnCommonReward", "wait 1",
                 "drag 100 0 0.73", "drag 0 100 1", "show", "tap BtnRward", "wait 1"));
-            foreach (var (show, button, num) in new[] { (0, "BtnMultiReward", 300), (1, "BtnRward", 1), (2, "BtnRward", 1),
-                         (3, "BtnRward", 1), (5, "BtnMultiReward", 5), (6, "BtnRward", 1) })
+            // The gold and plant boxes are free the first time: their free claim stands beside the double one.
+            const string FreeOrDouble = "BtnRward (button)\n  BtnMultiReward";
+            foreach (var (show, button, num) in new[] { (0, FreeOrDouble, 300), (1, "BtnRward", 1), (2, "BtnRward", 1),
+                         (3, "BtnRward", 1), (5, FreeOrDouble, 5), (6, "BtnRward", 1) })
             {
                 Assert.Contains("[BlinkBoxRewardDialog]\n  " + button + " (button)", shows[show]);
                 Assert.Equal(num, Reward(shows[show]));
