@@ -11,7 +11,7 @@ public class PlantIcon : PoolObject
     public Image icon;
     private Vector3 _worldPosition;
     
-    public void SetParentPlantUnionBlock(Vector3 worldPosition)
+    public void SetWorldPosition(Vector3 worldPosition)
     {
         _worldPosition = worldPosition;
     }

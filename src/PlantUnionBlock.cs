@@ -308,7 +308,7 @@ public class PlantUnionBlock
             _plantIcon.icon.sprite = sprite;
             _plantIcon.icon.GetComponent<RectTransform>().sizeDelta = new Vector2(50f, 50f);
             var midPos = GetMidPosition();
-            _plantIcon.SetParentPlantUnionBlock(midPos);
+            _plantIcon.SetWorldPosition(midPos);
             var screenPosition = Camera.main.WorldToScreenPoint(midPos);
             Singleton<UIManager>.Instance.AddLowerLayer(_plantIcon.transform, screenPosition);
         }
