@@ -69,11 +69,11 @@ public class PiggyGiftCtrl : Singleton<PiggyGiftCtrl>
         foreach (var blockIndex in blockIndexes)
         {
             var index = Convert.ToInt32(blockIndex);
-            CreatePiggy1(index);
+            CreatePiggyOnBlock(index);
         }
     }
 
-    private void CreatePiggy1(int blockIndex)
+    private void CreatePiggyOnBlock(int blockIndex)
     {
         // Skips blocks that already have a pig, so repeated timers cannot duplicate one.
         if (_piggyTrans.ContainsKey(blockIndex)) return;
@@ -87,7 +87,7 @@ public class PiggyGiftCtrl : Singleton<PiggyGiftCtrl>
     private void CreatePiggy(params object[] param)
     {
         var blockIndex = (int) param[0];
-        CreatePiggy1(blockIndex);
+        CreatePiggyOnBlock(blockIndex);
     }
 
     public void PiggyDisappear(int blockIndex)
