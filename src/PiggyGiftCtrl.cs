@@ -68,8 +68,7 @@ public class PiggyGiftCtrl : Singleton<PiggyGiftCtrl>
         var blockIndexes = (int[]) param[0];
         foreach (var blockIndex in blockIndexes)
         {
-            var index = Convert.ToInt32(blockIndex);
-            CreatePiggyOnBlock(index);
+            CreatePiggyOnBlock(blockIndex);
         }
     }
 
