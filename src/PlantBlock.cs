@@ -122,7 +122,7 @@ public class PlantBlock : SceneBlock
         var playerBlockIndex = GameUtils.GetBlockIndex();
         // The ±46 offsets mean the grid rows are 46 blocks wide, so these are the four orthogonal
         // neighbours.
-        if (playerBlockIndex == (_index - 1) || playerBlockIndex == (_index + 1) || playerBlockIndex == (_index - 46) || playerBlockIndex == (_index + 46))
+        if (playerBlockIndex == (_index - 1) || playerBlockIndex == (_index + 1) || playerBlockIndex == (_index - GlobalDefine.MapWidth) || playerBlockIndex == (_index + GlobalDefine.MapWidth))
         {
             ShowPlantIcon();
         }

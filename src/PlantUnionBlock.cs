@@ -97,8 +97,8 @@ public class PlantUnionBlock
         _aroundBlockIdList.Add(plantBlockIndex - 1);
         _aroundBlockIdList.Add(plantBlockIndex + 1);
         // The ±46 offsets assume rows 46 blocks wide, the same layout PlantBlock uses.
-        _aroundBlockIdList.Add(plantBlockIndex - 46);
-        _aroundBlockIdList.Add(plantBlockIndex + 46);
+        _aroundBlockIdList.Add(plantBlockIndex - GlobalDefine.MapWidth);
+        _aroundBlockIdList.Add(plantBlockIndex + GlobalDefine.MapWidth);
         // Removes member blocks from the neighbour list, so only outside blocks stay. Every copy
         // goes, as a block bordering two members was added once for each.
         for (var i = 0; i < _plantBlockList.Count; i++)

@@ -202,10 +202,10 @@ public class SceneWorld : MonoBehaviour
 	private void CreateAroundUnlockBlock(int index)
 	{
 		// The grid is 46 cells wide: ±46 is the row above or below, ±1 the next column.
-		CreateUnlockBlock(index + 46);
+		CreateUnlockBlock(index + GlobalDefine.MapWidth);
 		CreateUnlockBlock(index - 1);
 		CreateUnlockBlock(index + 1);
-		CreateUnlockBlock(index - 46);
+		CreateUnlockBlock(index - GlobalDefine.MapWidth);
 	}
 
 	private void CreateUnlockBlock(int index)
@@ -262,16 +262,16 @@ public class SceneWorld : MonoBehaviour
 	{
 		// Empty filler covers all eight neighbours, diagonals included, using the same width of
 		// 46.
-		CreateEmptyBlock(id + 46 - 1);
-		CreateEmptyBlock(id + 46);
-		CreateEmptyBlock(id + 46 + 1);
+		CreateEmptyBlock(id + GlobalDefine.MapWidth - 1);
+		CreateEmptyBlock(id + GlobalDefine.MapWidth);
+		CreateEmptyBlock(id + GlobalDefine.MapWidth + 1);
 
 		CreateEmptyBlock(id - 1);
 		CreateEmptyBlock(id + 1);
 
-		CreateEmptyBlock(id - 46 - 1);
-		CreateEmptyBlock(id - 46);
-		CreateEmptyBlock(id - 46 + 1);
+		CreateEmptyBlock(id - GlobalDefine.MapWidth - 1);
+		CreateEmptyBlock(id - GlobalDefine.MapWidth);
+		CreateEmptyBlock(id - GlobalDefine.MapWidth + 1);
 	}
 
 	private void CreateEmptyBlock(int index)
