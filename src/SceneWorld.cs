@@ -127,7 +127,7 @@ public class SceneWorld : MonoBehaviour
 
 		if (config._price == price || isNew)
 		{
-			string blockTypeName = System.Enum.GetName(typeof(AutoConfig.eBlockType), (int)configBlock.blockType);
+			string blockTypeName = System.Enum.GetName(typeof(AutoConfig.eBlockType), configBlock.blockType);
 			GameObject unlockPrefab = LoadHelper.LoadRes<GameObject>("Block", blockTypeName);
 			if (unlockPrefab == null)
 				return;
