@@ -284,11 +284,11 @@ public class SceneWorld : MonoBehaviour
 			return;
 
 		string blockTypeName = "Empty";
-		GameObject unlockPrefab = LoadHelper.LoadRes<GameObject>("Block", blockTypeName);
-		if (unlockPrefab == null)
+		GameObject emptyPrefab = LoadHelper.LoadRes<GameObject>("Block", blockTypeName);
+		if (emptyPrefab == null)
 			return;
 
-		GameObject go = Instantiate(unlockPrefab);
+		GameObject go = Instantiate(emptyPrefab);
 		Transform trans = go.transform;
 		trans.SetParent(blockParent, false);
 		trans.name = blockTypeName;
