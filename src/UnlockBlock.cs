@@ -40,21 +40,21 @@ public class UnlockBlock : SceneBlock
     private void FixedUpdate()
     {
         MoneyMgr moneyMgr = Singleton<MoneyMgr>.Instance;
-        int star;
+        int step;
         if (_priceNum < 4)
         {
-            star = Mathf.Max(1, Mathf.FloorToInt(_priceNum));
+            step = Mathf.Max(1, Mathf.FloorToInt(_priceNum));
         }
         else
         {
-            star = Mathf.CeilToInt(_priceNum / 100);
-            star = Mathf.Max(4, star);
+            step = Mathf.CeilToInt(_priceNum / 100);
+            step = Mathf.Max(4, step);
         }
         // The step is charged only when ConsumeGold accepts it, so with too little gold the price
         // stays where it is.
-        if (_reduceFlag && _priceNum > 0 && moneyMgr.ConsumeGold(star))
+        if (_reduceFlag && _priceNum > 0 && moneyMgr.ConsumeGold(step))
         {
-            _priceNum -= star;
+            _priceNum -= step;
             // Plays the open sound on the first paid step and then once every 21 paid steps.
             if (--_soundFlag < 0)
             {
