@@ -43,7 +43,7 @@ public class SceneWorld : MonoBehaviour
 
         // CreateBlock repeats on a timer until the queue is empty; it is killed there and again in
         // OnDestroy in case the scene unloads mid-build.
-        Singleton<TimerManager>.Instance.Launch(eTimerName.CreateBlock, 0, -1, 1, this, CreateBlock);
+        Singleton<TimerManager>.Instance.Launch(eTimerName.CreateBlock, GlobalDefine.Nodelay, GlobalDefine.Unlimited, 1, this, CreateBlock);
         TDGAScript.TrackNewer("新手-进入游戏-进入主场景", "开始加载主场景", StorageMgr.STARTLOAD_MAIN);
     }
 
