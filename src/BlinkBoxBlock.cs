@@ -130,29 +130,29 @@ public class BlinkBoxBlock : SceneBlock
             clone.transform.localScale = Vector3.one * BaseScale;
             // Horizontal drift spans the whole 1.0 s of both jumps.
             var finalTime = FirstJumpTime + SecondJumpTime;
-            var seund = DOTween.Sequence();
-            seund.Append(clone.transform
+            var sequence = DOTween.Sequence();
+            sequence.Append(clone.transform
                 .DOLocalMoveX(Random.Range(-RangeXPosition, RangeXPosition), finalTime)
                 .SetEase(Ease.Linear));
-            seund.Insert(0,
+            sequence.Insert(0,
                 clone.transform.DOLocalMoveZ(Random.Range(-RangeZPosition - ZOffset, RangeZPosition - ZOffset),
                         finalTime)
                     .SetEase(Ease.Linear));
-            seund.Insert(0,
+            sequence.Insert(0,
                 clone.transform.DOLocalMoveY(BaseHeight + JumpHeight, FirstJumpTime / 2f)
                     .SetEase(Ease.OutCirc));
             // First hop: up 2 units and down over 0.7 s; second smaller hop rises 2/3 unit
             // starting at 0.7 s.
-            seund.Insert(0 + FirstJumpTime / 2f,
+            sequence.Insert(0 + FirstJumpTime / 2f,
                 clone.transform.DOLocalMoveY(BaseHeight, FirstJumpTime / 2f).SetEase(Ease.InCirc));
-            seund.Insert(0 + FirstJumpTime,
+            sequence.Insert(0 + FirstJumpTime,
                 clone.transform.DOLocalMoveY(BaseHeight + JumpHeight / 3f, FirstJumpTime / 2f)
                     .SetEase(Ease.OutCirc));
             // Each half of the second hop lasts 0.35 s against a 0.3 s second phase, so the halves
             // overlap by 0.05 s and the tail ends after 1.0 s.
-            seund.Insert(0 + FirstJumpTime + SecondJumpTime / 2f,
+            sequence.Insert(0 + FirstJumpTime + SecondJumpTime / 2f,
                 clone.transform.DOLocalMoveY(BaseHeight, FirstJumpTime / 2f).SetEase(Ease.InCirc));
-            seund.AppendCallback(() =>
+            sequence.AppendCallback(() =>
             {
                 StartCoroutine(CreateItemIcon(configPlant.fruit, clone.transform));
             });
