@@ -124,8 +124,7 @@ public class BlinkBoxBlock : SceneBlock
         {
             var clone = UnityEngine.Object.Instantiate(iconRes);
             clone.transform.SetParent(transform, false);
-            var localPosition = new Vector3(0, BaseHeight, 0);
-            clone.transform.localPosition = localPosition;
+            clone.transform.localPosition = new Vector3(0, BaseHeight, 0);
             clone.transform.eulerAngles = new Vector3(60f, 0f, 0f);
             clone.transform.localScale = Vector3.one * BaseScale;
             // Horizontal drift spans the whole 1.0 s of both jumps.

@@ -72,8 +72,7 @@ public class MarketBlock : SceneBlock
             if (Random.Range(0, 100) > 30)
             {
                 _multiRet = true;
-                var that = this;
-                Singleton<UIManager>.Instance.ShowLayer<SellDialog>(eUIType.SellDialog, (a) => { that.onCloseMulti(); });
+                Singleton<UIManager>.Instance.ShowLayer<SellDialog>(eUIType.SellDialog, (a) => { onCloseMulti(); });
             }
             else
             {

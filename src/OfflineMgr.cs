@@ -69,8 +69,7 @@ public class OfflineMgr : Singleton<OfflineMgr>
     /// </summary>
     public int GetMaxOfflineNum()
     {
-        var time = _second;
         // Seconds times ratio, rounded down. For example, 125 s at a ratio of 0.5 pays 62.
-        return Mathf.FloorToInt(time * OfflineRewardRatio);
+        return Mathf.FloorToInt(_second * OfflineRewardRatio);
     }
 }

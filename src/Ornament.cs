@@ -33,7 +33,6 @@ public class Ornament : MonoBehaviour
         var enumer = farmDic.GetEnumerator();
         while (enumer.MoveNext())
         {
-            var key = enumer.Current.Key;
             var value = enumer.Current.Value;
             var go = Instantiate(parent);
             go.name = value._index.ToString();

@@ -346,8 +346,7 @@ public class PlantUnionBlock
             return;
         }
 
-        var kvPairs = _dirtMap.Values;
-        foreach (var dirtBlock in kvPairs)
+        foreach (var dirtBlock in _dirtMap.Values)
         {
             if (dirtBlock.GetPlantStage() == AutoConfig.ePlantStage.Mature)
                 dirtBlock.OnHarvest();
