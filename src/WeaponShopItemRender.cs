@@ -141,7 +141,7 @@ public class WeaponShopItemRender : MonoBehaviour
                     // unlocked and only a tip is shown.
                     if (Singleton<MoneyMgr>.Instance.ConsumeGold(_configWeapon.price))
                     {
-                        GetVehicle();
+                        GetWeapon();
                     }
                     else
                     {
@@ -152,7 +152,7 @@ public class WeaponShopItemRender : MonoBehaviour
                 case AutoConfig.eCoinType.Diamond:
                     if (Singleton<MoneyMgr>.Instance.ConsumeDiamond(_configWeapon.price))
                     {
-                        GetVehicle();
+                        GetWeapon();
                     }
                     else
                     {
@@ -213,7 +213,7 @@ public class WeaponShopItemRender : MonoBehaviour
             //当前线程切换到主线程
             context.Post(t =>
             {
-                GetVehicle();
+                GetWeapon();
             }, null);
         }
         else
@@ -229,7 +229,7 @@ public class WeaponShopItemRender : MonoBehaviour
         TalkingDataSDK.OnEvent("商城-武器-广告点击", kv);
     }
 
-    private void GetVehicle()
+    private void GetWeapon()
     {
         // Unlock then select, so the new weapon becomes the current one immediately.
         Singleton<WeaponMgr>.Instance.UnlockWeapon(_configWeapon.id);

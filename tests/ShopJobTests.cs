@@ -125,7 +125,7 @@ public class ShopJobTests
         }
     }
 
-    // What a shop gives is put on the player: each shop item unlocks then selects (GetSkin, GetVehicle), and the player
+    // What a shop gives is put on the player: each shop item unlocks then selects (GetSkin, GetVehicle, GetWeapon), and the player
     // wears the skin, mounts the vehicle under Tractor and hangs the weapon on HarvestProp (also the first weapon
     // bought, while the default one is still held).
     [Fact]
