@@ -11,7 +11,7 @@ public class WeaponShopView : MonoBehaviour
 
     void Start()
     {
-        InitSVVehicle();
+        InitSVWeapon();
     }
 
     private void OnDestroy()
@@ -19,7 +19,7 @@ public class WeaponShopView : MonoBehaviour
         AssetBundleMgr.DisposeAsset(eUIType.WeaponShopView);
     }
 
-    private void InitSVVehicle()
+    private void InitSVWeapon()
     {
         // Cell order follows the enumeration order of the config map.
         var enumerator = Singleton<AutoConfig>.Instance.o_config_weaponShop_map.GetEnumerator();
