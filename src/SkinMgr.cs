@@ -55,7 +55,7 @@ public class SkinMgr : Singleton<SkinMgr>
     /// 是否拥有皮肤
     /// </summary>
     /// <returns></returns>
-    public bool HasVehicle() { return _skinIdList.Count > 0; }
+    public bool HasSkin() { return _skinIdList.Count > 0; }
 
     /// <summary>
     /// 是否拥有id为t的皮肤
