@@ -69,11 +69,11 @@ public class VehicleMgr : Singleton<VehicleMgr>
         var list = Singleton<AutoConfig>.Instance.o_config_vehicleShop_map;
         foreach (var item in list)
         {
-            var skin = item.Value;
-            if (!_vehicleIdList.Contains(skin.id))
+            var vehicle = item.Value;
+            if (!_vehicleIdList.Contains(vehicle.id))
             {
-                UnlockVehicle(skin.id);
-                return skin;
+                UnlockVehicle(vehicle.id);
+                return vehicle;
             }
         }
         return null;
