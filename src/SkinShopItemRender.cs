@@ -52,10 +52,10 @@ public class SkinShopItemRender : MonoBehaviour
             return;
         if (!SkinMgr.Instance.HasSkin(_configSkin.id))
         {
-            var spriteVehicle = AssetBundleMgr.LoadResUI<Sprite>(eUIType.SkinShopView, _configSkin.unlockIcon);
-            if (spriteVehicle != null)
+            var spriteSkin = AssetBundleMgr.LoadResUI<Sprite>(eUIType.SkinShopView, _configSkin.unlockIcon);
+            if (spriteSkin != null)
             {
-                this.imgVehicle.sprite = spriteVehicle;
+                this.imgVehicle.sprite = spriteSkin;
                 this.imgVehicle.SetNativeSize();
             }
             //没拥有，显示价格
@@ -71,10 +71,10 @@ public class SkinShopItemRender : MonoBehaviour
         }
         else
         {
-            var spriteVehicle = AssetBundleMgr.LoadResUI<Sprite>(eUIType.SkinShopView, _configSkin.icon);
-            if (spriteVehicle != null)
+            var spriteSkin = AssetBundleMgr.LoadResUI<Sprite>(eUIType.SkinShopView, _configSkin.icon);
+            if (spriteSkin != null)
             {
-                this.imgVehicle.sprite = spriteVehicle;
+                this.imgVehicle.sprite = spriteSkin;
                 this.imgVehicle.SetNativeSize();
             }
             //拥有，显示选择
