@@ -45,10 +45,10 @@ public class NewFeatureDialog : DialogBase
         switch (type)
         {
             case NewFeatureType.Warehouse:
-                var radar = AssetBundleMgr.LoadRes<Sprite>(AssetBundlePath.RslOther, "warehouse");
-                if (radar != null)
+                var warehouse = AssetBundleMgr.LoadRes<Sprite>(AssetBundlePath.RslOther, "warehouse");
+                if (warehouse != null)
                 {
-                    ImgItem.sprite = radar;
+                    ImgItem.sprite = warehouse;
                     ImgItem.SetNativeSize();
                 }
                 TextNum.text = "仓库";
