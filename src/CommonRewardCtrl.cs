@@ -25,7 +25,7 @@ public class CommonRewardCtrl : Singleton<CommonRewardCtrl>
     {
         if (args.Length == 4 && (RewardShowIntersAd)args[3] == RewardShowIntersAd.Yes)
         {
-            var dialog = Singleton<UIManager>.Instance.ShowLayer<CommonRewardDialog>(eUIType.CommonRewardDialog, TaskBgCallBack);
+            var dialog = Singleton<UIManager>.Instance.ShowLayer<CommonRewardDialog>(eUIType.CommonRewardDialog, ShowInterstitialCallBack);
             if (dialog != null)
             {
                 dialog.SetRewardType((eCommonRewardType)args[0], (string)args[1], (int)args[2]);
@@ -88,7 +88,7 @@ public class CommonRewardCtrl : Singleton<CommonRewardCtrl>
     /// <summary>
     /// Passed to ShowLayer as the return callback.
     /// </summary>
-    private void TaskBgCallBack(LayerReturnData data)
+    private void ShowInterstitialCallBack(LayerReturnData data)
     {
         Singleton<InterstitialPlugin>.Instance.showInterstitialAd();
     }
