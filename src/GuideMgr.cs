@@ -89,10 +89,10 @@ public class GuideMgr : Singleton<GuideMgr>
     public void OnInit()
     {
         bool isFinish = Singleton<StorageMgr>.Instance.isFirstComplete();         //新手引导的流程是否完成
-        bool isPlayEndZero = Singleton<StorageMgr>.Instance.isStoryPlayEnd();     //游戏中的背景故事剧情是否第一次播放过
+        bool isStoryPlayEnd = Singleton<StorageMgr>.Instance.isStoryPlayEnd();    //游戏中的背景故事剧情是否第一次播放过
         // The story always comes first. When it has not played yet, the guide starts later, from
         // onStoryPlayEnd, when StoryView raises StoryViewPlayEnd.
-        if (!isPlayEndZero)                    //背景剧情没有播放过
+        if (!isStoryPlayEnd)                   //背景剧情没有播放过
         {
             StartPlayBackgroundStory();                                           //播放背景剧情
         }
@@ -369,16 +369,16 @@ public class GuideMgr : Singleton<GuideMgr>
     /// <param name="args"></param>
     private void OnPlantChangeStageComplete(params System.Object[] args)
     {
-        var stageIndex = Singleton<StorageMgr>.Instance.sData.GuideStep;
+        var guideStep = Singleton<StorageMgr>.Instance.sData.GuideStep;
         //根据一些条件确定是否需要打开这个
-        if (stageIndex >= eGuideStep.OpenBlock)      //引导步骤大于OpenBlock
+        if (guideStep >= eGuideStep.OpenBlock)       //引导步骤大于OpenBlock
         {
             return;
         }
 
         //Sow播种后显示浇水1  Watering/FirstWatering 浇水1显示浇水2  Watering2/SecondWatering 浇水2显示收获 Harvest
-        var ePlantStage = (AutoConfig.ePlantStage)args[1];
-        switch (ePlantStage)
+        var plantStage = (AutoConfig.ePlantStage)args[1];
+        switch (plantStage)
         {
             case AutoConfig.ePlantStage.Sprout:
                 Singleton<StorageMgr>.Instance.sData.GuideStep = eGuideStep.Watering;
