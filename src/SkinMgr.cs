@@ -126,8 +126,8 @@ public class SkinMgr : Singleton<SkinMgr>
     /// </summary>
     public void SaveAdRemaining(int id, AutoConfig.o_config_skinShop skin)
     {
-        string jilu = JsonConvert.SerializeObject(skin);
-        PlayerPrefs.SetString("skin-" + id, jilu);
+        string json = JsonConvert.SerializeObject(skin);
+        PlayerPrefs.SetString("skin-" + id, json);
         PlayerPrefs.Save();
     }
 
@@ -136,12 +136,12 @@ public class SkinMgr : Singleton<SkinMgr>
     /// </summary>
     public AutoConfig.o_config_skinShop GetAdRemaining(int id)
     {
-        string get = PlayerPrefs.GetString("skin-" + id);
-        Debug.Log($"GetAdRemaining skin-{id}  {get}");
-        if (get == null)
+        string json = PlayerPrefs.GetString("skin-" + id);
+        Debug.Log($"GetAdRemaining skin-{id}  {json}");
+        if (json == null)
         {
             return null;
         }
-        return JsonConvert.DeserializeObject<AutoConfig.o_config_skinShop>(get);
+        return JsonConvert.DeserializeObject<AutoConfig.o_config_skinShop>(json);
     }
 }

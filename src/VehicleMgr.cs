@@ -131,8 +131,8 @@ public class VehicleMgr : Singleton<VehicleMgr>
     /// </summary>
     public void SaveAdRemaining(int id, AutoConfig.o_config_vehicleShop vehicle)
     {
-        string jilu = JsonConvert.SerializeObject(vehicle);
-        PlayerPrefs.SetString("vehicle-" + id, jilu);
+        string json = JsonConvert.SerializeObject(vehicle);
+        PlayerPrefs.SetString("vehicle-" + id, json);
         PlayerPrefs.Save();
     }
 
@@ -141,12 +141,12 @@ public class VehicleMgr : Singleton<VehicleMgr>
     /// </summary>
     public AutoConfig.o_config_vehicleShop GetAdRemaining(int id)
     {
-        string get = PlayerPrefs.GetString("vehicle-" + id);
-        Debug.Log($"GetAdRemaining vehicle-{id}  {get}");
-        if (get == null)
+        string json = PlayerPrefs.GetString("vehicle-" + id);
+        Debug.Log($"GetAdRemaining vehicle-{id}  {json}");
+        if (json == null)
         {
             return null;
         }
-        return JsonConvert.DeserializeObject<AutoConfig.o_config_vehicleShop>(get);
+        return JsonConvert.DeserializeObject<AutoConfig.o_config_vehicleShop>(json);
     }
 }

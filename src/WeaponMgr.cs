@@ -118,8 +118,8 @@ public class WeaponMgr : Singleton<WeaponMgr>
     /// </summary>
     public void SaveAdRemaining(int id, AutoConfig.o_config_weaponShop weapon)
     {
-        string jilu = JsonConvert.SerializeObject(weapon);
-        PlayerPrefs.SetString("weapon-" + id, jilu);
+        string json = JsonConvert.SerializeObject(weapon);
+        PlayerPrefs.SetString("weapon-" + id, json);
         PlayerPrefs.Save();
     }
 
@@ -128,12 +128,12 @@ public class WeaponMgr : Singleton<WeaponMgr>
     /// </summary>
     public AutoConfig.o_config_weaponShop GetAdRemaining(int id)
     {
-        string get = PlayerPrefs.GetString("weapon-" + id);
-        Debug.Log($"GetAdRemaining weapon-{id}  {get}");
-        if (get == null)
+        string json = PlayerPrefs.GetString("weapon-" + id);
+        Debug.Log($"GetAdRemaining weapon-{id}  {json}");
+        if (json == null)
         {
             return null;
         }
-        return JsonConvert.DeserializeObject<AutoConfig.o_config_weaponShop>(get);
+        return JsonConvert.DeserializeObject<AutoConfig.o_config_weaponShop>(json);
     }
 }
