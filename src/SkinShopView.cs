@@ -37,12 +37,12 @@ public class SkinShopView : MonoBehaviour
             {
                 o_config_skinShop config = item.Value;
 
-                var o_config = SkinMgr.Instance.GetAdRemaining(config.id);
-                if (o_config != null)
+                var adRemaining = SkinMgr.Instance.GetAdRemaining(config.id);
+                if (adRemaining != null)
                 {
                     // Writes the saved count into the shared config entry, so it stays there after
                     // this view is gone.
-                    config.adRemainingCount = o_config.adRemainingCount;
+                    config.adRemainingCount = adRemaining.adRemainingCount;
                 }
 
                 render.SetConfig(config);

@@ -34,12 +34,12 @@ public class VehicleShopView : MonoBehaviour
             {
                 o_config_vehicleShop config = item.Value;
 
-                var o_config = VehicleMgr.Instance.GetAdRemaining(config.id);
-                if (o_config != null)
+                var adRemaining = VehicleMgr.Instance.GetAdRemaining(config.id);
+                if (adRemaining != null)
                 {
                     // Copies the saved progress into the shared config entry, where it stays after
                     // the view closes.
-                    config.adRemainingCount = o_config.adRemainingCount;
+                    config.adRemainingCount = adRemaining.adRemainingCount;
                 }
 
                 render.SetConfig(config);
