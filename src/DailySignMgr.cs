@@ -98,9 +98,9 @@ public class DailySignMgr : Singleton<DailySignMgr>
     /// <summary>
     /// Returns true only when every entry is signed, or when there are no entries at all.
     /// </summary>
-    public bool IfReGenerate(Dictionary<int, AutoConfig.o_config_dailyReward> cday)
+    public bool IfReGenerate(Dictionary<int, AutoConfig.o_config_dailyReward> rewards)
     {
-        foreach (var kv in cday)
+        foreach (var kv in rewards)
         {
             if (!kv.Value.sign)
                 return false;
@@ -138,14 +138,14 @@ public class DailySignMgr : Singleton<DailySignMgr>
 
         // The dictionary indexer throws for a missing previous day rather than returning null, so
         // the null check covers only stored null values.
-        var tDailyReward = _RewardList[dailyReward.day - 1];
-        if (tDailyReward == null)
+        var previousDayReward = _RewardList[dailyReward.day - 1];
+        if (previousDayReward == null)
         {
             return true;
         }
 
         //不是7且未被签且昨天被签，且不是今天
-        return dailyReward.day != 7 && dailyReward.sign == false && tDailyReward.sign == true && !isCurrentDay(dailyReward);
+        return dailyReward.day != 7 && dailyReward.sign == false && previousDayReward.sign == true && !isCurrentDay(dailyReward);
     }
 
     public bool isCurrentDay(AutoConfig.o_config_dailyReward dailyReward)
