@@ -42,7 +42,7 @@ public class BlinkBoxRewardDialog : DialogBase
     private int _blinkboxId;
     private int _blockId;
     private bool _isFree;
-    private bool _canBeMultiSell;
+    private bool _canBeDoubled;
     private bool _isDoubleReward;
 
     private AutoConfig.o_config_blinkBox configBlinkBox;
@@ -167,7 +167,7 @@ public class BlinkBoxRewardDialog : DialogBase
     /// </summary>
     private void ShowCloseBtn(params object[] param)
     {
-        if (_canBeMultiSell)
+        if (_canBeDoubled)
         {
             BtnCommonReward.gameObject.SetActive(true);
         }
@@ -237,7 +237,7 @@ public class BlinkBoxRewardDialog : DialogBase
         switch (configBlinkBox.blinkboxType)
         {
             case AutoConfig.eBlinkBoxType.Gold:
-                _canBeMultiSell = true;
+                _canBeDoubled = true;
                 var goldSprite = AssetBundleMgr.LoadResUI<Sprite>(eUIType.GoldShopView, icon);
                 if (goldSprite != null)
                 {
@@ -246,7 +246,7 @@ public class BlinkBoxRewardDialog : DialogBase
                 }
                 break;
             case AutoConfig.eBlinkBoxType.Diamond:
-                _canBeMultiSell = true;
+                _canBeDoubled = true;
                 var diamondSprite = AssetBundleMgr.LoadResUI<Sprite>(eUIType.DiamondShopView, icon);
                 if (diamondSprite != null)
                 {
@@ -255,7 +255,7 @@ public class BlinkBoxRewardDialog : DialogBase
                 }
                 break;
             case AutoConfig.eBlinkBoxType.Vehicle:
-                _canBeMultiSell = false;
+                _canBeDoubled = false;
                 var vehicleSprite = AssetBundleMgr.LoadResUI<Sprite>(eUIType.VehicleShopView, icon);
                 if (vehicleSprite != null)
                 {
@@ -264,7 +264,7 @@ public class BlinkBoxRewardDialog : DialogBase
                 }
                 break;
             case AutoConfig.eBlinkBoxType.Skin:
-                _canBeMultiSell = false;
+                _canBeDoubled = false;
                 var skinSprite = AssetBundleMgr.LoadResUI<Sprite>(eUIType.SkinShopView, icon);
                 if (skinSprite != null)
                 {
@@ -273,7 +273,7 @@ public class BlinkBoxRewardDialog : DialogBase
                 }
                 break;
             case AutoConfig.eBlinkBoxType.Weapon:
-                _canBeMultiSell = false;
+                _canBeDoubled = false;
                 var weaponSprite = AssetBundleMgr.LoadResUI<Sprite>(eUIType.WeaponShopView, icon);
                 if (weaponSprite != null)
                 {
@@ -282,7 +282,7 @@ public class BlinkBoxRewardDialog : DialogBase
                 }
                 break;
             case AutoConfig.eBlinkBoxType.Strength:
-                _canBeMultiSell = false;
+                _canBeDoubled = false;
                 var hearSprite = AssetBundleMgr.LoadResUI<Sprite>(eUIType.MainView, "icon_head");
                 if (hearSprite != null)
                 {
@@ -294,7 +294,7 @@ public class BlinkBoxRewardDialog : DialogBase
                 }
                 break;
             case AutoConfig.eBlinkBoxType.Plant:
-                _canBeMultiSell = true;
+                _canBeDoubled = true;
                 var plantSprite = AssetBundleMgr.LoadRes<Sprite>(AssetBundlePath.PlantIcon, icon);
                 if (plantSprite != null)
                 {
@@ -320,11 +320,11 @@ public class BlinkBoxRewardDialog : DialogBase
         }
         // Gold, diamond and plant boxes get the double button; the other types, and a free box,
         // get the single claim button.
-        if (_canBeMultiSell)
+        if (_canBeDoubled)
         {
             BtnMultiReward.gameObject.SetActive(true);
         }
-        if (!_canBeMultiSell || _isFree)
+        if (!_canBeDoubled || _isFree)
         {
             BtnRward.gameObject.SetActive(true);
         }
