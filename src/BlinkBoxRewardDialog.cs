@@ -38,7 +38,7 @@ public class BlinkBoxRewardDialog : DialogBase
 
     Tweener _tweenLight;
 
-    private int _gold;
+    private int _rewardNum;
     private int _blinkboxId;
     private int _blockId;
     private bool _isFree;
@@ -142,7 +142,7 @@ public class BlinkBoxRewardDialog : DialogBase
         if (configBlinkBox.blinkboxType == AutoConfig.eBlinkBoxType.Gold)
         {
             var count = 10;
-            var num = Mathf.FloorToInt((_isDoubleReward ? _gold * 2 : _gold) / count);
+            var num = Mathf.FloorToInt((_isDoubleReward ? _rewardNum * 2 : _rewardNum) / count);
             for (int i = 1; i <= count; i++)
             {
                 if (!Singleton<PoolMgr>.Instance.GetPool(AutoConfig.ePoolName.ItemIcon, out var pool)) { return; }
@@ -157,7 +157,7 @@ public class BlinkBoxRewardDialog : DialogBase
         }
         else if (configBlinkBox.blinkboxType == AutoConfig.eBlinkBoxType.Diamond)
         {
-            Singleton<MoneyMgr>.Instance.AddDiamond(_isDoubleReward ? _gold * 2 : _gold);
+            Singleton<MoneyMgr>.Instance.AddDiamond(_isDoubleReward ? _rewardNum * 2 : _rewardNum);
         }
     }
 
@@ -233,7 +233,7 @@ public class BlinkBoxRewardDialog : DialogBase
     {
         var icon = GetRewardIcon();
         // Holds the config amount for every box type, not only gold; it is shown as "X{amount}".
-        _gold = GetRewardNum();
+        _rewardNum = GetRewardNum();
         switch (configBlinkBox.blinkboxType)
         {
             case AutoConfig.eBlinkBoxType.Gold:
@@ -304,7 +304,7 @@ public class BlinkBoxRewardDialog : DialogBase
                 }
                 break;
         }
-        TextNum.text = string.Format("X{0}",_gold);
+        TextNum.text = string.Format("X{0}",_rewardNum);
 
 
         // State 0 boxes are free once per box id. The PlayerPrefs key is the box id itself, so
