@@ -182,7 +182,7 @@ public class BlinkBoxRewardDialog : DialogBase
     {
         _blinkboxId = blinkId;
         _blockId = blockId;
-        Singleton<AutoConfig>.Instance.o_config_blinkBox_map.TryGetValue((int)_blinkboxId, out configBlinkBox);
+        Singleton<AutoConfig>.Instance.o_config_blinkBox_map.TryGetValue(_blinkboxId, out configBlinkBox);
         SetRewardBlinkBox();
     }
     /// <summary>
@@ -339,17 +339,17 @@ public class BlinkBoxRewardDialog : DialogBase
         var config = Singleton<AutoConfig>.Instance;
         if (configBlinkBox.blinkboxType == AutoConfig.eBlinkBoxType.Vehicle)
         {
-            config.o_config_vehicleShop_map.TryGetValue((int)configBlinkBox.blinkId, out var cfg);
+            config.o_config_vehicleShop_map.TryGetValue(configBlinkBox.blinkId, out var cfg);
             return cfg.icon;
         }
         if (configBlinkBox.blinkboxType == AutoConfig.eBlinkBoxType.Skin)
         {
-            config.o_config_skinShop_map.TryGetValue((int)configBlinkBox.blinkId, out var cfg);
+            config.o_config_skinShop_map.TryGetValue(configBlinkBox.blinkId, out var cfg);
             return cfg.icon;
         }
         if (configBlinkBox.blinkboxType == AutoConfig.eBlinkBoxType.Weapon)
         {
-            config.o_config_weaponShop_map.TryGetValue((int)configBlinkBox.blinkId, out var cfg);
+            config.o_config_weaponShop_map.TryGetValue(configBlinkBox.blinkId, out var cfg);
             return cfg.icon;
         }
         if (configBlinkBox.blinkboxType == AutoConfig.eBlinkBoxType.Strength)
@@ -358,7 +358,7 @@ public class BlinkBoxRewardDialog : DialogBase
         }
         if (configBlinkBox.blinkboxType == AutoConfig.eBlinkBoxType.Plant)
         {
-            config.o_config_plant_map.TryGetValue((int)configBlinkBox.blinkId, out var cfg);
+            config.o_config_plant_map.TryGetValue(configBlinkBox.blinkId, out var cfg);
             return cfg.fruit.ToString();
         }
         return "";
@@ -366,6 +366,6 @@ public class BlinkBoxRewardDialog : DialogBase
 
     public int GetRewardNum()
     {
-        return (int)configBlinkBox.num;
+        return configBlinkBox.num;
     }
 }

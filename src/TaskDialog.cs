@@ -73,8 +73,8 @@ public class TaskDialog : DialogBase
         Button btnDo = parentTrans.Find("BtnDo").GetComponent<Button>();
         Text  btnText = btnDo.GetComponentInChildren<Text>();
 
-        // Only the first reward entry is shown, truncated to int.
-        textGold.text = MathUtils.GetShowNum((int)configTask.reward[0]._itemNum);
+        // Only the first reward entry is shown.
+        textGold.text = MathUtils.GetShowNum(configTask.reward[0]._itemNum);
         int targetNum = 0;
         // Unlisted task types leave targetNum at 0 and the text unchanged.
         switch (configTask.type)
@@ -91,7 +91,7 @@ public class TaskDialog : DialogBase
                 targetNum = configTask.param[0];
                 // Plant tasks use param[1] as the shop id for the item name; if it is missing the
                 // text stays as the template's.
-                int shopId = (int)configTask.param[1];
+                int shopId = configTask.param[1];
                 AutoConfig.o_config_shop c;
                 if (Singleton<AutoConfig>.Instance.o_config_shop_map.TryGetValue(shopId, out c))
                 {

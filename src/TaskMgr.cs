@@ -51,7 +51,7 @@ public class TaskMgr : Singleton<TaskMgr>
                 break;
             case AutoConfig.eTaskType.Plant:
                 targetNum = task.param[0];
-                int shopId = (int) task.param[1];
+                int shopId = task.param[1];
                 AutoConfig.o_config_shop c;
                 if (Singleton<AutoConfig>.Instance.o_config_shop_map.TryGetValue(shopId, out c))
                 {
@@ -90,7 +90,7 @@ public class TaskMgr : Singleton<TaskMgr>
             return;
         }
 
-        int num = (int) task.reward[0]._itemNum;
+        int num = task.reward[0]._itemNum;
         Singleton<MEvent.EventSystem>.Instance.FireNextFrame(eEventType.ShowRewardDialog,
             eCommonRewardType.Gold, "gold0", num, RewardShowIntersAd.ShowIntersAd);
         Singleton<TaskMgr>.Instance.RefreshTask();
