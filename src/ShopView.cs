@@ -99,7 +99,7 @@ public class ShopView : LayerBase
     {
         var str = Enum.GetName(typeof(eUIType), _selectUIType);
         var srcUI = AssetBundleMgr.LoadResUI<GameObject>(_selectUIType, str);
-        _selectLayer = (GameObject)Instantiate(srcUI);
+        _selectLayer = Instantiate(srcUI);
         _selectLayer.transform.SetParent(this.Content, false);
     }
 
@@ -142,7 +142,7 @@ public class ShopView : LayerBase
         var UiType = _uiList[index];
         var str = Enum.GetName(typeof(eUIType), UiType);
         var srcUI = AssetBundleMgr.LoadResUI<GameObject>(UiType, str);
-        _selectLayer = (GameObject)Instantiate(srcUI);
+        _selectLayer = Instantiate(srcUI);
         _selectLayer.transform.SetParent(this.Content, false);
     }
 

@@ -29,7 +29,7 @@ public class SkinShopView : MonoBehaviour
         foreach (var item in skinList)
         {
             // The template itemRender is copied per entry; only the copies are switched on.
-            var goRender = Instantiate(itemRender.gameObject as Object) as GameObject;
+            var goRender = Instantiate(itemRender.gameObject);
             goRender.SetActive(true);
             goRender.transform.SetParent(this.rect.content, false);
             var render = goRender.GetComponent<SkinShopItemRender>();

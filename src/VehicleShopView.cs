@@ -26,7 +26,7 @@ public class VehicleShopView : MonoBehaviour
         var vehicleList = Singleton<AutoConfig>.Instance.o_config_vehicleShop_map;
         foreach (var item in vehicleList)
         {
-            var goRender = Instantiate(itemRender.gameObject as Object) as GameObject;
+            var goRender = Instantiate(itemRender.gameObject);
             goRender.SetActive(true);
             goRender.transform.SetParent(this.rect.content, false);
             var render = goRender.GetComponent<VehicleShopItemRender>();
