@@ -33,7 +33,7 @@ public class MagicGiftDialog : DialogBase
                 // Any earlier countdown owned by this dialog is stopped first, so two timers never
                 // decrease the same counter.
                 TimerManager.Instance.Kill(eTimerName.MagicGiftDialogCD, this);
-                TimerManager.Instance.Launch(eTimerName.MagicGiftDialogCD, 0, _magicGiftCd, interval, this,
+                TimerManager.Instance.Launch(eTimerName.MagicGiftDialogCD, GlobalDefine.Nodelay, _magicGiftCd, interval, this,
                     (_) =>
                     {
                         // The text is updated before subtracting, so the first tick shows the full
