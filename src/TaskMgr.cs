@@ -197,9 +197,9 @@ public class TaskMgr : Singleton<TaskMgr>
         }
         
         // args[0] must be a boxed float; another numeric type throws on unboxing.
-        float p = (float)args[0];
+        float gold = (float)args[0];
         StorageData data = Singleton<StorageMgr>.Instance.sData;
-        data.TaskParam += p;
+        data.TaskParam += gold;
         
         // TaskComplete fires again on each further event once the goal is reached.
         if (task.param[0] <= data.TaskParam)
