@@ -64,10 +64,10 @@ public class MapView : LayerBase
         var dicBlock = Singleton<AutoConfig>.Instance.o_config_block_map;
         // The world is read as 11 rows of 46 blocks, so index = y * 46 + x; for example x = 3, y =
         // 2 gives index 95.
-        for (var y = 0; y < 11; y++)
-        for (var x = 0; x < 46; x++)
+        for (var y = 0; y < GlobalDefine.MapHeight; y++)
+        for (var x = 0; x < GlobalDefine.MapWidth; x++)
         {
-            var index = y * 46 + x;
+            var index = y * GlobalDefine.MapWidth + x;
             if (!Singleton<WorldMgr>.Instance.GetBlock(index, out var sceneBlock)) continue;
             // A block missing from either the farm or the block config is skipped entirely and
             // never gets a cell.
@@ -216,7 +216,7 @@ public class MapView : LayerBase
 
         // Adding 46 moves one row up the grid, so the player lands on the block just above the
         // configured one.
-        blockIndex = blockIndex + 46;
+        blockIndex = blockIndex + GlobalDefine.MapWidth;
         if (!Singleton<WorldMgr>.Instance.GetBlock(blockIndex, out var block)) return;
 
         var pos = block.transform.position;
