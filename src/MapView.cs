@@ -221,7 +221,7 @@ public class MapView : LayerBase
 
         var pos = block.transform.position;
         // Fixed height, pulled 2 units back along z from the block's own position.
-        pos.y = 1.3f;
+        pos.y = GlobalDefine.WorldHight;
         pos.z -= 2;
 
         Singleton<WorldMgr>.Instance.TransmitPlayer(pos);
