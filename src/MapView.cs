@@ -60,8 +60,8 @@ public class MapView : LayerBase
     private void CreateMap()
     {
         var grid = AssetBundleMgr.LoadRes<GameObject>(AssetBundlePath.UIComponent, "MapGrid");
-        var dic = Singleton<AutoConfig>.Instance.o_config_farm;
-        var dicBlock = Singleton<AutoConfig>.Instance.o_config_block_map;
+        var farmCfgMap = Singleton<AutoConfig>.Instance.o_config_farm;
+        var blockCfgMap = Singleton<AutoConfig>.Instance.o_config_block_map;
         // The world is read as 11 rows of 46 blocks, so index = y * 46 + x; for example x = 3, y =
         // 2 gives index 95.
         for (var y = 0; y < GlobalDefine.MapHeight; y++)
@@ -71,8 +71,8 @@ public class MapView : LayerBase
             if (!Singleton<WorldMgr>.Instance.GetBlock(index, out var sceneBlock)) continue;
             // A block missing from either the farm or the block config is skipped entirely and
             // never gets a cell.
-            if (!dic.TryGetValue(index, out var farmCfg) ||
-                !dicBlock.TryGetValue(farmCfg._blockId, out var blockCfg))
+            if (!farmCfgMap.TryGetValue(index, out var farmCfg) ||
+                !blockCfgMap.TryGetValue(farmCfg._blockId, out var blockCfg))
                 continue;
             if (sceneBlock.GetBlockType() == AutoConfig.eBlockType.Empty) continue;
 
