@@ -226,8 +226,7 @@ public class WarehouseBlock : SceneBlock
                 {
                     GameObject go = GameObject.Instantiate(goOri);
                     go.transform.SetParent(transform, false);
-                    Vector3 target = new Vector3(0, BaseHeight, 0f);
-                    go.transform.localPosition = target;
+                    go.transform.localPosition = new Vector3(0, BaseHeight, 0f);
                     go.transform.eulerAngles = new Vector3(60, 0, 0);
                     go.transform.localScale = Vector3.one * BaseScale;
                     // The X and Z drift lasts the whole time of both hops.
