@@ -63,11 +63,11 @@ public class SceneFarmer : MonoBehaviour
     /// Ids come from the caller; the warehouse index is also used as a block index to find where to
     /// drop the crop, and the bind index names the plant block this farmer serves.
     /// </summary>
-    public void OnInit(int id, int warehouseId, int index)
+    public void OnInit(int id, int warehouseId, int blockIndex)
     {
         _id = id;
         _warehouseIndex = warehouseId;
-        _bindBlockIndex = index;
+        _bindBlockIndex = blockIndex;
     }
 
     private void Awake()
