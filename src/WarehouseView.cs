@@ -111,7 +111,6 @@ public class WarehouseView : DialogBase
         bool preNpcActive = true;
         for (int i = 0; i < npcList.Length; i++)
         {
-            int id = Singleton<FarmerMgr>.Instance.GetFarmerId(_attachId, i);
             sFarmerInfo farmerInfo;
             // i indexes both npcList and warehouseConfig.npcInfo, so npcInfo must have at least as
             // many entries as npcList.
