@@ -28,10 +28,10 @@ public class FishBridge : MonoBehaviour
             return;
         }
 
-        var reqText = AssetBundleMgr.LoadRes<GameObject>(AssetBundlePath.UIComponent, "BridgeLimit");
-        if (reqText != null)
+        var limitPrefab = AssetBundleMgr.LoadRes<GameObject>(AssetBundlePath.UIComponent, "BridgeLimit");
+        if (limitPrefab != null)
         {
-            var go = Instantiate(reqText);
+            var go = Instantiate(limitPrefab);
             _bridgeLimit = go.transform;
             // The label stays hidden until the player's boat enters the trigger.
             _bridgeLimit.gameObject.SetActive(false);
