@@ -72,13 +72,13 @@ public class FishPoint : MonoBehaviour
 
         // Weighted pick: weights 1, 3 and a roll of 2.5 go 1.5, then -1.5, choosing the second
         // fish.
-        var allWeight = Random.Range(0f, _allWeight);
+        var roll = Random.Range(0f, _allWeight);
         var fishId = 0;
         for (var i = 0; i < FishPointInfos.Length; i++)
         {
             var config = FishPointInfos[i];
-            allWeight -= config.weight;
-            if (allWeight <= 0)
+            roll -= config.weight;
+            if (roll <= 0)
             {
                 fishId = config.fishId;
                 break;
