@@ -50,10 +50,10 @@ public class FishBase : MonoBehaviour
         }
 
         // 3001 is the boat upgrade this fish reads its hook level from.
-        if (Singleton<AutoConfig>.Instance.o_config_boat_map.TryGetValue(3001, out var config1))
+        if (Singleton<AutoConfig>.Instance.o_config_boat_map.TryGetValue(3001, out var hookConfig))
         {
-            _configHook = config1.attr;
-            _configHookAdd = config1.add;
+            _configHook = hookConfig.attr;
+            _configHookAdd = hookConfig.add;
         }
 
         if (!Singleton<StorageMgr>.Instance.sData.BoatLevel.TryGetValue(3001, out _hookLevel))
