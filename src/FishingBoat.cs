@@ -265,9 +265,9 @@ public class FishingBoat : MonoBehaviour
                 return;
             }
         }
-        int fishOldId = (int) args[2];
+        int boatLineIndex = (int) args[2];
         // Removes the rod's entry so ChangeFish sees that slot as free.
-        _currentFishMap.Remove(fishOldId);
+        _currentFishMap.Remove(boatLineIndex);
         
         if (Singleton<AutoConfig>.Instance.o_config_fish_map.TryGetValue(fishBaseId, out AutoConfig.o_config_fish confFish))
         {
