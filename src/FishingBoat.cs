@@ -301,15 +301,15 @@ public class FishingBoat : MonoBehaviour
     {
         //容量
         int capacityId = 3002;
-        if (Singleton<AutoConfig>.Instance.o_config_boat_map.TryGetValue(capacityId, out AutoConfig.o_config_boat p) &&
+        if (Singleton<AutoConfig>.Instance.o_config_boat_map.TryGetValue(capacityId, out AutoConfig.o_config_boat capacityConfig) &&
             Singleton<StorageMgr>.Instance.sData.BoatLevel.TryGetValue(capacityId, out int capacityLevel))
         {
-            _maxCapacity = Mathf.FloorToInt(p.attr + p.add * capacityLevel);
+            _maxCapacity = Mathf.FloorToInt(capacityConfig.attr + capacityConfig.add * capacityLevel);
         }
         else
         {
             // Falls back to 15 only when config id 3002 is missing entirely.
-            _maxCapacity = p == null ? 15 : Mathf.FloorToInt(p.attr);
+            _maxCapacity = capacityConfig == null ? 15 : Mathf.FloorToInt(capacityConfig.attr);
         }
 
         if (Singleton<UIManager>.Instance.GetSingletonUi(eUIType.FishView, out FishView fishView))
