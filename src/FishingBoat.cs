@@ -372,8 +372,7 @@ public class FishingBoat : MonoBehaviour
             }
             else if (touch.phase == TouchPhase.Canceled || touch.phase == TouchPhase.Ended)
             {
-                Vector2 value = Vector3.zero;
-                _touchPoint = value;
+                _touchPoint = Vector2.zero;
                 input = Vector3.zero;
                 fishCamera.SetDefaultCamera();
             }
