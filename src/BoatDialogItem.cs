@@ -57,9 +57,9 @@ public class BoatDialogItem : MonoBehaviour
         }
 
         //显示不同数据
-        var curValue1 = _config.attr + _config.add * currentLevel; //当前收益
-        var nextValue1 = _config.attr + _config.add * nextLevel; //下一级收益
-        TextValue.text = $"<color=cyan>{curValue1}</color> <color=#117799>>></color><color=red>{nextValue1}</color>";
+        var currentValue = _config.attr + _config.add * currentLevel; //当前收益
+        var nextValue = _config.attr + _config.add * nextLevel; //下一级收益
+        TextValue.text = $"<color=cyan>{currentValue}</color> <color=#117799>>></color><color=red>{nextValue}</color>";
 
 
         //消耗
