@@ -18,7 +18,7 @@ public class FishGold : PoolObject
     private FishGoldInfo _fishGoldInfo;
 
     // 动画完成
-    private bool _ret;
+    private bool _burstDone;
 
     // 开始位置
     private Vector3 _position;
@@ -48,7 +48,7 @@ public class FishGold : PoolObject
         // given distance in 0.5 seconds.
         transform.DOMove(transform.position + _fishGoldInfo.distance * new Vector3(Mathf.Sin(_fishGoldInfo.angle * Mathf.PI / 180), 0, Mathf.Cos(_fishGoldInfo.angle * Mathf.PI / 180)), t).OnComplete(() =>
         {
-            _ret = true;
+            _burstDone = true;
             _position = transform.position;
             _target = FishWorld.Instance.GetFishingBoat();
         });
@@ -56,7 +56,7 @@ public class FishGold : PoolObject
 
     private void Update()
     {
-        if (!_ret)
+        if (!_burstDone)
             return;
 
         _time += Time.deltaTime;
@@ -94,7 +94,7 @@ public class FishGold : PoolObject
     public override void OnInit()
     {
         _target = null;
-        _ret = false;
+        _burstDone = false;
         _position = Vector3.zero;
         _time = 0;
     }
