@@ -25,11 +25,9 @@ public class FishView : LayerBase
     {
         // Initial values come straight from saved data; later updates read MoneyMgr when an event
         // arrives.
-        float GoldNum = Singleton<StorageMgr>.Instance.sData.GoldNum;
-        TextGold.text = MathUtils.GetShowNum(GoldNum);
+        TextGold.text = MathUtils.GetShowNum(Singleton<StorageMgr>.Instance.sData.GoldNum);
 
-        float DiamondNum = Singleton<StorageMgr>.Instance.sData.DiamondNum;
-        TextDiamond.text = MathUtils.GetShowNum(DiamondNum);
+        TextDiamond.text = MathUtils.GetShowNum(Singleton<StorageMgr>.Instance.sData.DiamondNum);
         
         // The slider starts empty until the boat fires its first FishCapacityChange from its
         // Start.
