@@ -155,7 +155,7 @@ public class WorldMgr : Singleton<WorldMgr>
     public bool CheckBlockWall(int row, int col)
     {
         // Example: row 2, col 3 gives 2 * 46 + 3 = 95.
-        var index = row * 46 + col;
+        var index = row * GlobalDefine.MapWidth + col;
         // Plots that are not open count as walls, as do market plots.
         if (!CheckBlockExist(index))
         {
@@ -292,8 +292,8 @@ public class WorldMgr : Singleton<WorldMgr>
 
         var id = -1;
         // 向上下左右查找
-        if (_plantUnionSearchMap.TryGetValue(index + 46, out id) ||
-            _plantUnionSearchMap.TryGetValue(index - 46, out id) ||
+        if (_plantUnionSearchMap.TryGetValue(index + GlobalDefine.MapWidth, out id) ||
+            _plantUnionSearchMap.TryGetValue(index - GlobalDefine.MapWidth, out id) ||
             _plantUnionSearchMap.TryGetValue(index - 1, out id) ||
             _plantUnionSearchMap.TryGetValue(index + 1, out id))
         {
