@@ -1037,7 +1037,7 @@ public class MainView : LayerBase
         // Any running countdown is killed first, so a repeated reward restarts the cooldown
         // instead of stacking timers.
         Singleton<TimerManager>.Instance.Kill(eTimerName.MagicGiftIconCD, this);
-        Singleton<TimerManager>.Instance.Launch(eTimerName.MagicGiftIconCD, 0, _magicGiftCd, interval, this, (args) =>
+        Singleton<TimerManager>.Instance.Launch(eTimerName.MagicGiftIconCD, GlobalDefine.Nodelay, _magicGiftCd, interval, this, (args) =>
         {
             TextGiftCD.text = TimeUtils.GetTimeFormat(_magicGiftCd, "{0}:{1}");
             _magicGiftCd -= interval;
@@ -1073,7 +1073,7 @@ public class MainView : LayerBase
         int interval = TimeUtils.GetTimerDelay(1);
         TextPiggyBankCD.transform.parent.gameObject.SetActive(true);
         Singleton<TimerManager>.Instance.Kill(eTimerName.PiggyBankIconCD, this);
-        Singleton<TimerManager>.Instance.Launch(eTimerName.PiggyBankIconCD, 0, _piggyBankCd, interval, this, (args) =>
+        Singleton<TimerManager>.Instance.Launch(eTimerName.PiggyBankIconCD, GlobalDefine.Nodelay, _piggyBankCd, interval, this, (args) =>
         {
             TextPiggyBankCD.text = TimeUtils.GetTimeFormat(_piggyBankCd, "{0}:{1}");
             _piggyBankCd -= interval;
@@ -1099,7 +1099,7 @@ public class MainView : LayerBase
         int frame = TimeUtils.GetTimerDelay(Singleton<PlayerMgr>.Instance.EnhanceCD);
         TextEnhanceTime.transform.parent.gameObject.SetActive(true);
         Singleton<TimerManager>.Instance.Kill(eTimerName.EnhanceTime, this);
-        Singleton<TimerManager>.Instance.Launch(eTimerName.EnhanceTime, 0, frame, interval, this, (args) =>
+        Singleton<TimerManager>.Instance.Launch(eTimerName.EnhanceTime, GlobalDefine.Nodelay, frame, interval, this, (args) =>
         {
             TextEnhanceTime.text = TimeUtils.GetTimeFormat(frame, "{0}:{1}");
             frame -= interval;
