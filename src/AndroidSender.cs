@@ -2,17 +2,17 @@ using UnityEngine;
 
 public class AndroidSender : Singleton<AndroidSender>
 {
-    private AndroidJavaObject _callAJO;
+    private AndroidJavaObject _currentActivity;
     public AndroidJavaObject CurrentContext()
     {
         // The activity is looked up once and cached, and every later call reuses that same Java
         // reference.
-        if (_callAJO == null)
+        if (_currentActivity == null)
         {
-            AndroidJavaClass mUnityCls = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-            _callAJO = mUnityCls.GetStatic <AndroidJavaObject>("currentActivity");
+            AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+            _currentActivity = unityPlayer.GetStatic <AndroidJavaObject>("currentActivity");
         }
-        return _callAJO;
+        return _currentActivity;
     }
 
     #region 方法2,unity层调java层方法
