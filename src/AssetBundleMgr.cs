@@ -42,9 +42,9 @@ public class AssetBundleMgr
     {
         // Reads bundles from inside the Android package (the "!assets/" form of the path), so this
         // layout only holds on Android.
-        var path1 = Application.dataPath + "!assets/" + path;
-        Debug.Log(path1);
-        return path1;
+        var correctPath = Application.dataPath + "!assets/" + path;
+        Debug.Log(correctPath);
+        return correctPath;
     }
 
     /// <summary>
@@ -105,8 +105,8 @@ public class AssetBundleMgr
     //AssetBundleName 统一为"ui_xx"
     public static T LoadResUI<T>(eUIType uIType, string fileName) where T : UnityEngine.Object
     {
-        var strUp = System.Enum.GetName(typeof(eUIType), uIType);
-        var res = LoadRes<T>(string.Format("{0}_{1}", AssetBundlePath.UIPrefix, strUp.ToLower()), fileName);
+        var typeName = System.Enum.GetName(typeof(eUIType), uIType);
+        var res = LoadRes<T>(string.Format("{0}_{1}", AssetBundlePath.UIPrefix, typeName.ToLower()), fileName);
         return res;
     }
 
@@ -115,8 +115,8 @@ public class AssetBundleMgr
     /// </summary>
     public static void DisposeAsset(eUIType uiType)
     {
-        var strUp = System.Enum.GetName(typeof(eUIType), uiType);
-        var assetBundlePath = string.Format("{0}_{1}", AssetBundlePath.UIPrefix, strUp.ToLower());
+        var typeName = System.Enum.GetName(typeof(eUIType), uiType);
+        var assetBundlePath = string.Format("{0}_{1}", AssetBundlePath.UIPrefix, typeName.ToLower());
         var correctPath = GetCorrectPath(assetBundlePath);
         if (_assetBundles.ContainsKey(correctPath))
         {
