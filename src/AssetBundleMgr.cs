@@ -83,8 +83,7 @@ public class AssetBundleMgr
             return null;
         }
 
-        var asset = res.LoadAsset<T>(fileName);
-        return asset;
+        return res.LoadAsset<T>(fileName);
     }
 
     public static T[] LoadResArray<T>(string path) where T : UnityEngine.Object
@@ -106,8 +105,7 @@ public class AssetBundleMgr
     public static T LoadResUI<T>(eUIType uIType, string fileName) where T : UnityEngine.Object
     {
         var typeName = System.Enum.GetName(typeof(eUIType), uIType);
-        var res = LoadRes<T>(string.Format("{0}_{1}", AssetBundlePath.UIPrefix, typeName.ToLower()), fileName);
-        return res;
+        return LoadRes<T>(string.Format("{0}_{1}", AssetBundlePath.UIPrefix, typeName.ToLower()), fileName);
     }
 
     /// <summary>
