@@ -148,7 +148,7 @@ public class MainView : LayerBase
     private EventObject _consumeDiamondEO;
     private EventObject _addGoldEO;
     private EventObject _consumeGoldEO;
-    private EventObject _PlantChangeStage;
+    private EventObject _plantChangeStageEO;
     private EventObject _plantChangeStageCompleteEO;
     private EventObject _itemChangeEO;
     private EventObject _sellAllItemEO;
@@ -216,7 +216,7 @@ public class MainView : LayerBase
         _consumeGoldEO = ms.Bind(eEventType.ConsumeGold, OnConsumeGold);
 
 
-        _PlantChangeStage = ms.Bind(eEventType.PlantChangeStage, OnPlantChangeStage);
+        _plantChangeStageEO = ms.Bind(eEventType.PlantChangeStage, OnPlantChangeStage);
         _plantChangeStageCompleteEO = ms.Bind(eEventType.PlantChangeStageComplete, OnPlantChangeStageComplete);
 
         _itemChangeEO = ms.Bind(eEventType.ItemChange, OnItemChange);
@@ -304,7 +304,7 @@ public class MainView : LayerBase
         ms.UnBind(_addGoldEO);
         ms.UnBind(_consumeGoldEO);
 
-        ms.UnBind(_PlantChangeStage);
+        ms.UnBind(_plantChangeStageEO);
         ms.UnBind(_plantChangeStageCompleteEO);
 
         ms.UnBind(_itemChangeEO);
