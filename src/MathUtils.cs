@@ -14,7 +14,7 @@ public static class MathUtils
     /// </summary>
     public static string GetShowNum(float num)
     {
-        double abs = Math.Abs((double)num);
+        double abs = Math.Abs(num);
         decimal value = double.IsNaN(abs) ? 0m : (decimal)Math.Min(abs, 1e27);
         string sign = num <= -1f ? "-" : "";
         if (value < 1000m)
